@@ -1,0 +1,10 @@
+namespace TALDAREN.DB
+{
+    public abstract class DBFilterBase
+    {
+        protected DBFilterBase() : base()
+        {
+
+        }
+    }
+}

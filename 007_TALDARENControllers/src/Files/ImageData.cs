@@ -1,0 +1,13 @@
+using TALDAREN.DB;
+using ExifLib;
+
+namespace TALDAREN.Controllers.Files
+{
+    public class ImageData : FileData
+    {
+        public int Width;
+        public int Height;
+        public int HorizontalResolution;
+        public int VerticalResolution;
+    }
+}
