@@ -53,6 +53,11 @@ namespace BELVOVEX.Log
 
         public LogDetail LogDetail { get; set; }
 
+        public void Add(string message)
+        {
+            Add(message, LogDetail.Information);
+        }
+
         public void Add(string message, LogDetail detail)
         {
             if (loggers.Count == 0 || LogDetail == LogDetail.None)

@@ -64,7 +64,7 @@ namespace TALDAREN.Controllers
             {
                 OnLoading();
                 var sql = query.ToString();
-                LogBook.Instance.Add("SQL: " + sql, LogDetail.Trace);
+                LogBook.Instance.Add("SQL: " + sql, LogDetail.Any);
                 var result = query.FirstOrDefault();
                 OnLoaded();
                 return result;
@@ -101,7 +101,7 @@ namespace TALDAREN.Controllers
             {
                 OnLoading();
                 var sql = (query as DbQuery<T>).ToString();
-                LogBook.Instance.Add("SQL: " + sql, LogDetail.Trace);
+                LogBook.Instance.Add("SQL: " + sql, LogDetail.Any);
                 var result = query.FirstOrDefault();
                 OnLoaded();
                 return result;
@@ -138,7 +138,7 @@ namespace TALDAREN.Controllers
             {
                 OnLoading();
                 var sql = query.ToString();
-                LogBook.Instance.Add("SQL: " + sql, LogDetail.Trace);
+                LogBook.Instance.Add("SQL: " + sql, LogDetail.Any);
                 List<T> result = query.ToList();
                 OnLoaded();
                 return result;
@@ -175,8 +175,8 @@ namespace TALDAREN.Controllers
             {
                 OnLoading();
                 var sql = (query as DbQuery<T>).ToString();
-                LogBook.Instance.Add("Expression: " + query.Expression?.ToString(), LogDetail.Trace);
-                LogBook.Instance.Add("SQL: " + sql, LogDetail.Trace);
+                LogBook.Instance.Add("Expression: " + query.Expression?.ToString(), LogDetail.Any);
+                LogBook.Instance.Add("SQL: " + sql, LogDetail.Any);
                 List<T> result = query.ToList();
                 OnLoaded();
                 return result;

@@ -553,10 +553,10 @@ namespace TALDAREN.Controllers.Acquisition
             };
 
             var entry = context.Entry(project);
-            LogBook.Instance.Add("New project created. Status: " + entry.State.ToString(), LogDetail.All);
+            LogBook.Instance.Add("New project created. Status: " + entry.State.ToString(), LogDetail.Any);
 
             context.Projects.Add(project);
-            LogBook.Instance.Add("New project added to context. Status: " + entry.State.ToString(), LogDetail.All);
+            LogBook.Instance.Add("New project added to context. Status: " + entry.State.ToString(), LogDetail.Any);
 
             project.CostAccount = costAccount;            
             project.Contract = contract;
@@ -565,17 +565,17 @@ namespace TALDAREN.Controllers.Acquisition
                 project.Country = opportunity.Country;
             }
             project.Name = opportunity.Name;
-            LogBook.Instance.Add("Project name: " + project.Name, LogDetail.All);
+            LogBook.Instance.Add("Project name: " + project.Name, LogDetail.Any);
 
             project.Address1 = opportunity.Address1;
             project.Address2 = opportunity.Address2;
             project.Address3 = opportunity.Address3;
             project.Street = opportunity.Street;
             project.Description = opportunity.Description;
-            LogBook.Instance.Add("Project name: " + project.Description, LogDetail.All);
+            LogBook.Instance.Add("Project name: " + project.Description, LogDetail.Any);
 
             project.Comments = opportunity.Comments;
-            LogBook.Instance.Add("Project name: " + project.Comments, LogDetail.All);
+            LogBook.Instance.Add("Project name: " + project.Comments, LogDetail.Any);
 
             project.Region = opportunity.Region;
             project.SolicitationNumber = solicitationNumber;
@@ -584,11 +584,11 @@ namespace TALDAREN.Controllers.Acquisition
             if (opportunity.ProjectManager != null)
             {
                 project.ProjectManager = opportunity.ProjectManager;
-                LogBook.Instance.Add("Project name: " + project.ProjectManager?.Name, LogDetail.All);
+                LogBook.Instance.Add("Project name: " + project.ProjectManager?.Name, LogDetail.Any);
             }
 
             project.ProjectNumber = projectNumber;
-            LogBook.Instance.Add("Project number: " + project.ProjectNumber, LogDetail.All);
+            LogBook.Instance.Add("Project number: " + project.ProjectNumber, LogDetail.Any);
 
             project.ContractualStartDate = opportunity.ProjectStart;
             project.ContractualEndDate = opportunity.ProjectEnd;
@@ -608,7 +608,7 @@ namespace TALDAREN.Controllers.Acquisition
                 projectPOC.Employee = item.Employee;
                 projectPOC.Company = item.Company;
                 projectPOC.Description = item.Description;
-                LogBook.Instance.Add("Contracting POC added: " + projectPOC.Employee?.ToString() + " (" + projectPOC.Company?.ToString() + ")", LogDetail.All);
+                LogBook.Instance.Add("Contracting POC added: " + projectPOC.Employee?.ToString() + " (" + projectPOC.Company?.ToString() + ")", LogDetail.Any);
                 project.ContractingPointsOfContact.Add(projectPOC);
             }
             context.Entry(opportunity).LoadCollectionIfNotLoaded(x => x.TechnicalPointsOfContact);
@@ -620,18 +620,18 @@ namespace TALDAREN.Controllers.Acquisition
                 projectPOC.Employee = item.Employee;
                 projectPOC.Company = item.Company;
                 projectPOC.Description = item.Description;
-                LogBook.Instance.Add("Contracting POC added: " + projectPOC.Employee?.ToString() + " (" + projectPOC.Company?.ToString() + ")", LogDetail.All); 
+                LogBook.Instance.Add("Contracting POC added: " + projectPOC.Employee?.ToString() + " (" + projectPOC.Company?.ToString() + ")", LogDetail.Any); 
                 project.TechnicalPointsOfContact.Add(projectPOC);
             }
             context.Entry(opportunity).LoadCollectionIfNotLoaded(x => x.Attachments);
             foreach (var item in opportunity.Attachments)
             {
-                LogBook.Instance.Add("Adding attachment: " + item.Description, LogDetail.All);
+                LogBook.Instance.Add("Adding attachment: " + item.Description, LogDetail.Any);
                 if (item.GUID != null)
                 {
-                    LogBook.Instance.Add("Attachment GUI (old): " + item.GUID.Value.ToString(), LogDetail.All);
+                    LogBook.Instance.Add("Attachment GUI (old): " + item.GUID.Value.ToString(), LogDetail.Any);
                     var newGuid = CopyFile(item.GUID.Value);
-                    LogBook.Instance.Add("Attachment GUI (new): " + newGuid.ToString(), LogDetail.All);
+                    LogBook.Instance.Add("Attachment GUI (new): " + newGuid.ToString(), LogDetail.Any);
                     if (newGuid != Guid.Empty)
                     {
                         UploadedFiles.Add(newGuid);
@@ -644,9 +644,9 @@ namespace TALDAREN.Controllers.Acquisition
                             GUID = newGuid
                         };
                         project.Attachments.Add(projectAttachment);
-                        LogBook.Instance.Add("Attachment file name: " + item.FileName, LogDetail.All);
-                        LogBook.Instance.Add("Attachment file size: " + item.FileSize.ToString(), LogDetail.All);
-                        LogBook.Instance.Add("Attachment file date: " + item.FileDate, LogDetail.All);
+                        LogBook.Instance.Add("Attachment file name: " + item.FileName, LogDetail.Any);
+                        LogBook.Instance.Add("Attachment file size: " + item.FileSize.ToString(), LogDetail.Any);
+                        LogBook.Instance.Add("Attachment file date: " + item.FileDate, LogDetail.Any);
                     }
                 }
             }

@@ -57,7 +57,7 @@ namespace TALDAREN.Controllers.Configuration
             TALDARENContext context = new TALDARENContext(connection, true);
             context.Database.Log = (msg) =>
             {
-                LogBook.Instance.Add(msg, BELVOVEX.Log.LogDetail.Verbose);
+                LogBook.Instance.Add(msg, BELVOVEX.Log.LogDetail.Any);
             };
 
             return context;
@@ -296,7 +296,7 @@ namespace TALDAREN.Controllers.Configuration
 
         protected void OnMessage(string message)
         {
-            LogBook.Instance.Add(message, LogDetail.Verbose);
+            LogBook.Instance.Add(message, LogDetail.Any);
             Message?.Invoke(this, new MessageEventArgs(message));
         }
 

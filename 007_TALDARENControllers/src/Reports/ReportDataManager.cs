@@ -268,7 +268,7 @@ namespace TALDAREN.Controllers.Reports
         protected void OnMessage(string text)
         {
             Message?.Invoke(this, new MessageEventArgs(text));
-            LogBook.Instance.Add(text, LogDetail.Success);
+            LogBook.Instance.Add(text, LogDetail.Information);
         }
         #endregion
 
