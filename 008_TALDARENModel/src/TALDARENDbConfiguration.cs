@@ -20,7 +20,6 @@ namespace TALDAREN.Model
             SetProviderFactory(MySqlInvariantName, new MySqlClientFactory());
             SetProviderServices(MySqlInvariantName, new MySqlProviderServices());
             SetMigrationSqlGenerator(MySqlInvariantName, () => new MySqlMigrationSqlGenerator());
-            SetHistoryContext(MySqlInvariantName, (connection, schema) => new MySqlHistoryContext(connection, schema));
 
             SetProviderFactory(SqlServerInvariantName, System.Data.SqlClient.SqlClientFactory.Instance);
             SetProviderServices(SqlServerInvariantName, SqlProviderServices.Instance);
