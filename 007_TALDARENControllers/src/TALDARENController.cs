@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
+using ErrorEventArgs = BELVOVEX.Tools.General.ErrorEventArgs;
 
 namespace TALDAREN.Controllers
 {

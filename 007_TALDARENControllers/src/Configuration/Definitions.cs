@@ -11,21 +11,21 @@ namespace TALDAREN.Controllers.Configuration
 {
 	public static class Definitions
 	{
-		private static Model.Config config;
+		private static Config config;
 
 		public static event EventHandler<BELVOVEX.Tools.General.MessageEventArgs> Message;
 
-		private static Model.Config LoadConfig()
+		private static Config LoadConfig()
 		{
 			if (Globals.TALDARENSettingsFileExists)
 			{
 				var path = Globals.TALDARENSettingsLoadPath;
 				try
 				{
-					var serializer = new XmlSerializer(typeof(Model.Config));
+					var serializer = new XmlSerializer(typeof(Config));
 					using (var file = File.OpenRead(path))
 					{
-						var config = (Model.Config)serializer.Deserialize(file);
+						var config = (Config)serializer.Deserialize(file);
 						file.Close();
 						Message?.Invoke(null, new BELVOVEX.Tools.General.MessageEventArgs(string.Format(ResX.TALDAREN.ConnectionFileLoaded, path)));
 						return config;
@@ -37,7 +37,7 @@ namespace TALDAREN.Controllers.Configuration
 					LogBook.Instance.Add(new ExceptionLogProvider(ex));
 				}
 			}
-			return new Model.Config();
+			return new Config();
 		}
 
 		public static void SaveConfig()
@@ -50,7 +50,7 @@ namespace TALDAREN.Controllers.Configuration
 				using (XmlWriter xmlWriter = XmlWriter.Create(fs, xmlWriterSettings))
 				{
 					var ns = new XmlSerializerNamespaces(new XmlQualifiedName[] { XmlQualifiedName.Empty });
-					var serializer = new XmlSerializer(typeof(Model.Config));
+					var serializer = new XmlSerializer(typeof(Config));
 					serializer.Serialize(xmlWriter, Definitions.Config, ns);
 					xmlWriter.Flush();
 					xmlWriter.Close();
@@ -104,7 +104,7 @@ namespace TALDAREN.Controllers.Configuration
 
 		#region Properties
 
-		public static Model.Config Config
+		public static Config Config
 		{
 			get
 			{

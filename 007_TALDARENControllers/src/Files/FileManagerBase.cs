@@ -9,31 +9,6 @@ using ErrorEventArgs = BELVOVEX.Tools.General.ErrorEventArgs;
 
 namespace TALDAREN.Controllers.Files;
 
-public interface IFileManager
-{
-    Guid Copy(Guid id);
-    bool Delete(Guid id);
-    byte[] Download(Guid id, uint? crc = null);
-    bool Download(Guid id, string fileName, uint? crc = null);
-    string[] GetFileList();
-    Guid Upload(byte[] buffer);
-    Guid Upload(Stream input);
-    Guid Upload(string fileName);
-    bool CheckConnection();
-    void UnbindEvents();
-    FileServerType FileServerType { get; }
-    bool IsCached { get; }
-
-    event EventHandler<ProgressEventArgs> FileProgress;
-    event EventHandler<ErrorEventArgs> Error;
-    event EventHandler FileUploading;
-    event EventHandler<ItemEventArgs<Guid>> FileUploaded;
-    event EventHandler FileDownloading;
-    event EventHandler<ItemEventArgs<byte[]>> FileDownloaded;
-    event EventHandler FileCopying;
-    event EventHandler<ItemEventArgs<Guid>> FileCopied;
-}
-
 internal abstract class FileManagerBase : IFileManager
 {
     public abstract Guid Upload(Stream input);

@@ -1,5 +1,4 @@
 using TALDAREN.DB;
-using ExifLib;
 
 namespace TALDAREN.Controllers.Files
 {

@@ -9,7 +9,7 @@ using System.Net;
 
 namespace TALDAREN.Controllers.License
 {
-    using TALDAREN.Controllers.Configuration.Definitions;
+    using TALDAREN.Controllers.Configuration;
     using TALDAREN.ResX;
     using Model;
     using System.Collections.Generic;
@@ -19,11 +19,11 @@ namespace TALDAREN.Controllers.License
     public class LicenseController : DBControllerBase<TALDARENContext>
     {
         private readonly string licenseServer;
-        private static Model.License license;
+        private static License license;
 
         public LicenseController() : base()
         {
-            var settings = Config.GetCurrentConnection();
+            var settings = Definitions.Config.GetCurrentConnection();
             licenseServer = settings.LicenseServer;
             if (!licenseServer.EndsWith("/", StringComparison.Ordinal))
             {
@@ -31,7 +31,7 @@ namespace TALDAREN.Controllers.License
             }
         }
 
-        public Model.License SyncLicense(bool skipSync)
+        public License SyncLicense(bool skipSync)
         {
             ApplicationSetting settings = context.ApplicationSettings.GetFirstOrDefault();
             if (settings == null || string.IsNullOrWhiteSpace(settings.License) || string.IsNullOrWhiteSpace(settings.Code))
@@ -45,7 +45,7 @@ namespace TALDAREN.Controllers.License
                 )
             {
                 var text = x.DecryptText(settings.License, "ENCRYPTION_PASSWORD_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER");
-                license = JsonConvert.DeserializeObject<Model.License>(text);
+                license = JsonConvert.DeserializeObject<License>(text);
                 if (license.IsActive)
                 {
                     return license;
@@ -73,7 +73,7 @@ namespace TALDAREN.Controllers.License
                         return null;
                     }
                     var text = x.DecryptText(content2, "ENCRYPTION_PASSWORD_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER");
-                    var temporaryLicense = JsonConvert.DeserializeObject<Model.License>(text);
+                    var temporaryLicense = JsonConvert.DeserializeObject<License>(text);
                     settings.Code = temporaryLicense.Code;
                     settings.CompanyName = temporaryLicense.Company;
                     settings.License = content2;
@@ -101,7 +101,7 @@ namespace TALDAREN.Controllers.License
                 }
             }
             var text2 = x.DecryptText(settings.License, "ENCRYPTION_PASSWORD_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER");
-            license = JsonConvert.DeserializeObject<Model.License>(text2);
+            license = JsonConvert.DeserializeObject<License>(text2);
             return license;
         }
 
@@ -128,7 +128,7 @@ namespace TALDAREN.Controllers.License
             }
         }
 
-        public Model.License ActivateLicense(SyncLicenseDTO dto)
+        public License ActivateLicense(SyncLicenseDTO dto)
         {
             try
             {
@@ -162,7 +162,7 @@ namespace TALDAREN.Controllers.License
                         return null;
                     }
                     var text = x.DecryptText(content2, "ENCRYPTION_PASSWORD_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER");
-                    license = JsonConvert.DeserializeObject<Model.License>(text);
+                    license = JsonConvert.DeserializeObject<License>(text);
                     result.Code = license.Code;
                     result.CompanyName = license.Company;
                     result.License = content2;
@@ -182,7 +182,7 @@ namespace TALDAREN.Controllers.License
             return null;
         }
 
-        public Model.License RequestTrialLicense(RequestLicenseDTO dto)
+        public License RequestTrialLicense(RequestLicenseDTO dto)
         {
             try
             {
@@ -206,7 +206,7 @@ namespace TALDAREN.Controllers.License
                 request.AddParameter("company", dto.Company);
                 request.AddParameter("name", dto.Name);
                 request.AddParameter("email", dto.EmailAddress);
-                var response = client.Get<Model.License>(request);
+                var response = client.Get<License>(request);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     license = response.Data;

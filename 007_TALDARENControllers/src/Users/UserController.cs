@@ -11,6 +11,7 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Reflection;
 using System.Globalization;
+using Module = TALDAREN.Model.Module;
 
 namespace TALDAREN.Controllers.Users
 {
