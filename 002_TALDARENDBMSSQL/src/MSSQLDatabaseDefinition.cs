@@ -11,7 +11,7 @@ namespace TALDAREN.DB.MSSQL
 		/// <returns>DatabaseType</returns>
 		public override DatabaseType DatabaseType
 		{
-			get { return DatabaseType.Sql; }
+			get { return DatabaseType.MSSQLServer; }
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace TALDAREN.DB.MSSQL
 		{
 			get
 			{
-				return Necessity.Allow;
+				return Necessity.Optional;
 			}
 		}
 
@@ -86,7 +86,7 @@ namespace TALDAREN.DB.MSSQL
 		/// <returns>Necessity</returns>
 		public override Necessity UserRequired
 		{
-			get { return Necessity.Allow; }
+			get { return Necessity.Optional; }
 		}
 
 		/// <summary>

@@ -60,17 +60,17 @@ namespace TALDAREN.DB.MSSQL
 		{
 			switch (item)
 			{
-				case ComparisonOperator.Equal:
+				case ComparisonOperator.Equals:
 					return "=";
-				case ComparisonOperator.Greater:
+				case ComparisonOperator.IsGreaterThan:
 					return ">";
-				case ComparisonOperator.GreaterEqual:
+				case ComparisonOperator.IsGreaterThanOrEqual:
 					return ">=";
-				case ComparisonOperator.Less:
+				case ComparisonOperator.IsSmallerThan:
 					return "<";
-				case ComparisonOperator.LessEqual:
+				case ComparisonOperator.IsSmallerThanOrEqual:
 					return "<=";
-				case ComparisonOperator.NotEqual:
+				case ComparisonOperator.IsNotEqual:
 					return "<>";
 			}
 			return "";
@@ -85,9 +85,9 @@ namespace TALDAREN.DB.MSSQL
 		{
 			switch (item)
 			{
-				case FilterCombinationType.AND:
+				case FilterCombinationType.And:
 					return "AND";
-				case FilterCombinationType.OR:
+				case FilterCombinationType.Or:
 					return "OR";
 			}
 
@@ -396,16 +396,16 @@ namespace TALDAREN.DB.MSSQL
 			sb.Append(this.q(foreignTableName)).Append("(").Append(this.q(foreignColumnName)).Append(") ");
 			switch (onDelete)
 			{
-				case ForeignKeyUpdateType.NotAllow:
+				case ForeignKeyUpdateType.NoAction:
 					sb.Append("ON DELETE NO ACTION");
 					break;
 				case ForeignKeyUpdateType.SetNull:
 					sb.Append("ON DELETE SET NULL");
 					break;
-				case ForeignKeyUpdateType.CascadeUpdate:
+				case ForeignKeyUpdateType.Update:
 					sb.Append("ON DELETE UPDATE");
 					break;
-				case ForeignKeyUpdateType.CascadeDelete:
+				case ForeignKeyUpdateType.Cascade:
 					sb.Append("ON DELETE CASCADE");
 					break;
 			}
@@ -414,16 +414,16 @@ namespace TALDAREN.DB.MSSQL
 
 			switch (onUpdate)
 			{
-				case ForeignKeyUpdateType.NotAllow:
+				case ForeignKeyUpdateType.NoAction:
 					sb.Append("ON UPDATE NO ACTION");
 					break;
 				case ForeignKeyUpdateType.SetNull:
 					sb.Append("ON UPDATE SET NULL");
 					break;
-				case ForeignKeyUpdateType.CascadeUpdate:
+				case ForeignKeyUpdateType.Update:
 					sb.Append("ON UPDATE UPDATE");
 					break;
-				case ForeignKeyUpdateType.CascadeDelete:
+				case ForeignKeyUpdateType.Cascade:
 					sb.Append("ON UPDATE CASCADE");
 					break;
 			}
@@ -545,14 +545,14 @@ namespace TALDAREN.DB.MSSQL
 			sb.Append(") ");
 			sb.Append("VALUES");
 			sb.Append(" (");
-			foreach (object item in values)
+			for (int i = 0; i < values.Length; i++)
 			{
-				if (item != values.First())
+				if (i > 0)
 				{
 					sb.Append(", ");
 				}
 
-				sb.Append(this.GetValue(item));
+				sb.Append(this.GetValue(values[i]));
 			}
 			sb.Append(")");
 

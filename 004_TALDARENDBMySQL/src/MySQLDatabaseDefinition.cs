@@ -12,7 +12,7 @@ namespace TALDAREN.DB.MySQL {
     /// </summary>
     public override DatabaseType DatabaseType {
       get {
-        return DatabaseType.MySQL;
+        return DatabaseType.MySQLServer;
       }
     }
 

@@ -70,17 +70,17 @@ namespace TALDAREN.DB.MySQL {
     /// <returns>Comparison operator string for MySQL</returns>
     public override string GetOperator(ComparisonOperator item) {
       switch (item) {
-        case ComparisonOperator.EqualTo:
+        case ComparisonOperator.Equals:
           return "=";
-        case ComparisonOperator.GreaterThen:
+        case ComparisonOperator.IsGreaterThan:
           return ">";
-        case ComparisonOperator.GreaterThenOrEqual:
+        case ComparisonOperator.IsGreaterThanOrEqual:
           return ">=";
-        case ComparisonOperator.LessThen:
+        case ComparisonOperator.IsSmallerThan:
           return "<";
-        case ComparisonOperator.LessThenOrEqual:
+        case ComparisonOperator.IsSmallerThanOrEqual:
           return "<=";
-        case ComparisonOperator.Unlike:
+        case ComparisonOperator.IsNotEqual:
           return "<>";
       }
       return "";

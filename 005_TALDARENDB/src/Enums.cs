@@ -27,7 +27,7 @@ namespace TALDAREN.DB
 
     public enum ForeignKeyUpdateType
     {
-        NoAction, SetNull, Update, Cascade
+        NoAction, SetNull, Update, Cascade, SetDefault
     }
 
     public enum MailEncryptionProtocol
@@ -37,6 +37,6 @@ namespace TALDAREN.DB
 
     public enum Necessity
     {
-        Required, NotRequired, Optional
+        Required, NotRequired, Optional, Recommended
     }
 }

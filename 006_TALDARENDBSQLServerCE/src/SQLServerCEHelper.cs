@@ -61,17 +61,17 @@ namespace TALDAREN.DB.SQLServerCE
         {
             switch (item)
             {
-                case ComparisonOperator.Equal:
+                case ComparisonOperator.Equals:
                     return "=";
-                case ComparisonOperator.Greater:
+                case ComparisonOperator.IsGreaterThan:
                     return ">";
-                case ComparisonOperator.GreaterEqual:
+                case ComparisonOperator.IsGreaterThanOrEqual:
                     return ">=";
-                case ComparisonOperator.Less:
+                case ComparisonOperator.IsSmallerThan:
                     return "<";
-                case ComparisonOperator.LessEqual:
+                case ComparisonOperator.IsSmallerThanOrEqual:
                     return "<=";
-                case ComparisonOperator.NotEqual:
+                case ComparisonOperator.IsNotEqual:
                     return "<>";
                 default:
                     return "";
@@ -394,7 +394,7 @@ namespace TALDAREN.DB.SQLServerCE
             sb.Append(q(foreignTableName)).Append("(").Append(q(foreignColumnName)).Append(") ");
             switch (onDelete)
             {
-                case ForeignKeyUpdateType.None:
+                case ForeignKeyUpdateType.NoAction:
                     sb.Append("ON DELETE NO ACTION");
                     break;
                 case ForeignKeyUpdateType.SetNull:
@@ -410,7 +410,7 @@ namespace TALDAREN.DB.SQLServerCE
             sb.Append(" ");
             switch (onUpdate)
             {
-                case ForeignKeyUpdateType.None:
+                case ForeignKeyUpdateType.NoAction:
                     sb.Append("ON UPDATE NO ACTION");
                     break;
                 case ForeignKeyUpdateType.SetNull:
@@ -521,10 +521,10 @@ namespace TALDAREN.DB.SQLServerCE
 
             sb.Append("VALUES");
             sb.Append(" (");
-            foreach (object val in values)
+            for (int i = 0; i < values.Length; i++)
             {
-                if (val != values.First()) sb.Append(", ");
-                sb.Append(GetValue(val));
+                if (i > 0) sb.Append(", ");
+                sb.Append(GetValue(values[i]));
             }
             sb.Append(")");
             if (filter != null) sb.Append(" WHERE ").Append(GetFilter(filter));

@@ -121,11 +121,11 @@ namespace TALDAREN.Controllers.Emails
                     {
                         client.EnableSsl = true;
 
-                        if (connection.SMTPEncryption == MailEncryptionProtocol.SSLv3)
+                        if (connection.SMTPEncryption == MailEncryptionProtocol.SSL)
                         {
                             ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
                         }
-                        else if (connection.SMTPEncryption == MailEncryptionProtocol.TLSv10)
+                        else if (connection.SMTPEncryption == MailEncryptionProtocol.TLS)
                         {
                             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
                         }

@@ -41,7 +41,7 @@ public class FileManagerFactory
 
                 switch (connection.FileServerType)
                 {
-                    case FileServerType.Ftp:
+                    case FileServerType.FTP:
                         var encrypted = connection.FTPPassword;
                         if (string.IsNullOrEmpty(encrypted))
                             encrypted = connection.Password;

@@ -456,7 +456,7 @@ namespace TALDAREN.Controllers.Files
 		{
 			get 
 			{
-				return FileServerType.TALDAREN;
+				return FileServerType.WebService;
 			}
 		}
 	}
