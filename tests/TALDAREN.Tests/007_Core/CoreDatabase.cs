@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using BELVOVEX.Tools.Infrastructure;
+using BELVOVEX.Tools.Security;
+using TALDAREN.Controllers.Configuration;
+using TALDAREN.DB;
+using TALDAREN.DB.MSSQL;
+using TALDAREN.DB.MySQL;
+using TALDAREN.DB.SQLServerCE;
+using TALDAREN.Model;
+using Xunit;
+
+namespace TALDAREN.Tests.TALDARENControllers
+{
+    /// <summary>
+    /// Minimal resolver for the tests, listing the three database definitions (the start program brings its own).
+    /// </summary>
+    public class TestDBResolver : IDBResolver
+    {
+        public IEnumerable<Type> GetDatabaseDefinitions() =>
+            new[] { typeof(MySQLDatabaseDefinition), typeof(MSSQLDatabaseDefinition), typeof(SQLServerCEDatabaseDefinition) };
+    }
+
+    /// <summary>
+    /// One MariaDB database with a unique name for the controllers' core, created by the model on first use (schema and
+    /// seed) and dropped at the end. Its connection is the current one of Definitions.Config; files go to a folder
+    /// (DirectoryManager) and the licence server setting points at a closed local port.
+    /// </summary>
+    public class CoreDatabase : IDisposable
+    {
+        public const string ConnectionName = "core-tests";
+
+        public CoreDatabase()
+        {
+            Services.Register<IDBResolver>(new TestDBResolver());
+            Folder = Path.Combine(Path.GetTempPath(), "taldaren-core-" + Guid.NewGuid().ToString("N"));
+            Globals.SettingsFolder = Path.Combine(Folder, "settings");
+            Directory.CreateDirectory(Path.Combine(Folder, "files"));
+
+            Connection = new DatabaseConnection
+            {
+                Name = ConnectionName,
+                DatabaseType = DatabaseType.MySQLServer,
+                Server = "127.0.0.1",
+                Port = 3306,
+                User = "taldaren",
+                Password = new Encryption(EncryptionType.Rijndael).EncryptText("taldaren", "<ENCRYPTION_KEY>", "<ENCRYPTION_IV>"),
+                Database = "taldaren_test_core_" + Guid.NewGuid().ToString("N").Substring(0, 12),
+                FileServerType = FileServerType.Directory,
+                DirectoryPath = Path.Combine(Folder, "files"),
+                LicenseServer = "http://127.0.0.1:" + ClosedPort() + "/",
+            };
+            Definitions.Config.Connections.Add(Connection);
+            Definitions.Config.SetCurrentConnection(ConnectionName);
+
+            Manager = new ConnectionManager(Connection);
+            using (var context = Manager.GetTALDARENContext())
+                context.Database.Initialize(false);
+        }
+
+        public string Folder { get; }
+
+        public DatabaseConnection Connection { get; }
+
+        public ConnectionManager Manager { get; }
+
+        public TALDARENContext NewContext() => Manager.GetTALDARENContext();
+
+        private static int ClosedPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            using (var context = Manager.GetTALDARENContext())
+                context.Database.Delete();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    [CollectionDefinition("Core")]
+    public class CoreCollection : ICollectionFixture<CoreDatabase>
+    {
+    }
+}
