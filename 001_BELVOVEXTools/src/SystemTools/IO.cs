@@ -31,7 +31,7 @@ namespace BELVOVEX.Tools.SystemTools
         /// Directory separators are among them, so a path collapses into one name: on Windows,
         /// dir\a?.txt becomes dir_a_.txt.
         /// </summary>
-        public static string GetValidFileName(string fileName)
+        public static string GetValidFileName(this string fileName)
         {
             foreach (var c in Path.GetInvalidFileNameChars())
             {
@@ -46,7 +46,7 @@ namespace BELVOVEX.Tools.SystemTools
         /// bytes. The sign is kept, and N2 formats with the current culture: under en-US, 1536
         /// gives 1.50 KB and -2048 gives -2.00 KB.
         /// </summary>
-        public static string FileSize(long fileSize)
+        public static string FileSize(this long fileSize)
         {
             var absFileSize = Math.Abs(fileSize);
 

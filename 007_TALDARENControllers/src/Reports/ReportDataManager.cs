@@ -8,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using BELVOVEX.Tools.Imaging;
 using BELVOVEX.Tools.General;
 using BELVOVEX.Tools;
 using BELVOVEX.Log;

@@ -1,6 +1,6 @@
 /*
  * Adapts ColorComboBox to the DataGridView editing contract. The grid sets the formatted value as
- * a colour name, and the control selects the matching entry. The selected Color is returned as the
+ * a colour name, and the control selects the matching entry. The selected colour's name is returned as the
  * formatted value, and the cell is flagged dirty whenever focus leaves.
  */
 using System;
@@ -22,8 +22,8 @@ namespace BELVOVEX.Tools.Windows.Forms
         {
             get
             {
-                // Returns the Color object itself, not its name.
-                return Color;
+                // The colour's name: the text cell's formatted value is a string, which ParseFormattedValue turns back into a Color.
+                return Color.Name;
             }
             set
             {
