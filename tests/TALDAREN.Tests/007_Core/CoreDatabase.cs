@@ -27,7 +27,8 @@ namespace TALDAREN.Tests.TALDARENControllers
     /// <summary>
     /// One MariaDB database with a unique name for the controllers' core, created by the model on first use (schema and
     /// seed) and dropped at the end. Its connection is the current one of Definitions.Config; files go to a folder
-    /// (DirectoryManager) and the licence server setting points at a closed local port.
+    /// (DirectoryManager) and the licence server setting points at a closed local port (the licence tests point it at
+    /// the stand-in of LocalHosts).
     /// </summary>
     public class CoreDatabase : IDisposable
     {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TALDAREN.Controllers.License;
 using TALDAREN.Model;
 using Xunit;
@@ -6,15 +7,21 @@ using Xunit;
 namespace TALDAREN.Tests.TALDARENControllers
 {
     [Collection("Core")]
-    public class LicenseControllerTests
+    public class LicenseControllerTests : IClassFixture<LocalHosts>
     {
         private readonly CoreDatabase db;
+        private readonly LocalHosts hosts;
 
-        public LicenseControllerTests(CoreDatabase db) => this.db = db;
+        public LicenseControllerTests(CoreDatabase db, LocalHosts hosts)
+        {
+            this.db = db;
+            this.hosts = hosts;
+        }
 
         [Fact]
-        public void WithoutLicenseServer_NoLicenseIsGranted()
+        public void RefusingLicenseServer_GrantsNoLicense()
         {
+            db.Connection.LicenseServer = "http://127.0.0.1:" + hosts.LicenseServerPort;
             using (var controller = new LicenseController())
             {
                 var errors = new List<string>();
@@ -22,6 +29,8 @@ namespace TALDAREN.Tests.TALDARENControllers
 
                 Assert.Null(controller.ActivateLicense(new SyncLicenseDTO { Company = "Test GmbH", Code = "CODE" }));
                 Assert.Null(controller.RequestTrialLicense(new RequestLicenseDTO { Company = "Test GmbH", Name = "Anna", EmailAddress = "anna@example.com" }));
+                // The server's message reaches the DataError handlers.
+                Assert.Equal(new[] { "This licence server stand-in grants no licences." }, errors.Distinct());
                 Assert.Equal(2, errors.Count);
 
                 // No licence was stored, so none is synchronised and no module is available.

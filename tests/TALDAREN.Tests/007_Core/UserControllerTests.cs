@@ -44,6 +44,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.Equal("en", UserSession.Instance.Language);
                 Assert.True(UserSession.Instance.IsAdmin);
 
+                EntryAssembly.Ensure(db.Folder);
                 users.LoginUser("Anna");
                 Assert.True(users.GetUser("Anna").Online);
                 users.LogoutUser("Anna");
@@ -62,6 +63,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.NotNull(login.LoginDate);
                 Assert.NotNull(login.LogoutDate);
                 Assert.Equal(System.Environment.MachineName, login.Host);
+                Assert.Equal(System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString(3), login.Version);
                 var anna = context.Users.Single(x => x.UserName == "Anna");
                 Assert.False(anna.Online);
                 Assert.Null(anna.Session);
