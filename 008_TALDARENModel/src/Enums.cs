@@ -103,4 +103,14 @@ namespace TALDAREN.Model
         ToDo,
         UserPermissions,
     }
+
+    /// <summary>
+    /// How a concrete is specified (stored by name in Concrete.ConcreteSpecification).
+    /// </summary>
+    public enum ConcreteSpecification
+    {
+        NormalConcrete,
+        Specification,
+        Certification,
+    }
 }

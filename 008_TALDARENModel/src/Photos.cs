@@ -9,6 +9,7 @@ namespace TALDAREN.Model
     public partial class TALDARENContext
     {
         public virtual DbSet<Photo> Photos { get; set; }
+        public virtual DbSet<PhotoResponsible> PhotoResponsibles { get; set; }
     }
 
     public partial class Photo : IGeneralFileAttachment
@@ -17,5 +18,11 @@ namespace TALDAREN.Model
         public int ProjectID { get; set; }
         public string Location { get; set; }
         public Guid? GUID { get; set; }
+    }
+
+    public partial class PhotoResponsible
+    {
+        public int ID { get; set; }
+        public virtual Company Company { get; set; }
     }
 }

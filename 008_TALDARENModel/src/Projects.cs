@@ -27,6 +27,11 @@ namespace TALDAREN.Model
         public virtual DbSet<WBSItem> WBSItems { get; set; }
         public virtual DbSet<EmailList> EmailLists { get; set; }
         public virtual DbSet<EmailListItem> EmailListItems { get; set; }
+        public virtual DbSet<ProjectStatus> ProjectStatuses { get; set; }
+        public virtual DbSet<Machine> Machines { get; set; }
+        public virtual DbSet<ProjectLetter> ProjectLetters { get; set; }
+        public virtual DbSet<ReportTemplate> ReportTemplates { get; set; }
+        public virtual DbSet<ContractStatus> ContractStatuses { get; set; }
     }
 
     public partial class Project : IComparable<Project>
@@ -69,6 +74,10 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+        public virtual ICollection<Role> Roles { get; set; } = new HashSet<Role>();
 
         /// <summary>
         /// Regions sort by Order, then by name.
@@ -87,6 +96,16 @@ namespace TALDAREN.Model
     public partial class Country
     {
         public int ID { get; set; }
+        public string Name { get; set; }
+        public string NameDE { get; set; }
+        public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
+        public virtual ICollection<Company> Companies { get; set; } = new HashSet<Company>();
+        public virtual ICollection<Employee> Employees { get; set; } = new HashSet<Employee>();
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+
+        public override string ToString() => NameDE;
     }
 
     public partial class Currency
@@ -137,6 +156,7 @@ namespace TALDAREN.Model
         public int? CompanyID { get; set; }
         public virtual Company Company { get; set; }
         public bool Inactive { get; set; }
+        public virtual CompanyCategory Category { get; set; }
     }
 
     public partial class ProjectEmployee
@@ -152,11 +172,13 @@ namespace TALDAREN.Model
     public partial class ProjectContractingPointOfContact
     {
         public int ID { get; set; }
+        public virtual Company Company { get; set; }
     }
 
     public partial class ProjectTechnicalPointOfContact
     {
         public int ID { get; set; }
+        public virtual Company Company { get; set; }
     }
 
     public partial class WBSItem
@@ -187,6 +209,7 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string Name { get; set; }
         public int? ProjectID { get; set; }
+        public virtual Project Project { get; set; }
         public virtual ICollection<EmailListItem> Items { get; set; } = new HashSet<EmailListItem>();
 
         public override string ToString() => Name;
@@ -196,5 +219,81 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public virtual EmailList List { get; set; }
+    }
+
+    public partial class Project
+    {
+        public virtual ProjectStatus Status { get; set; }
+        public virtual ICollection<ProjectAttachment> Attachments { get; set; } = new HashSet<ProjectAttachment>();
+        public virtual ICollection<EmailList> EmailLists { get; set; } = new HashSet<EmailList>();
+        public virtual ICollection<VisibleProject> VisibleProjects { get; set; } = new HashSet<VisibleProject>();
+        public virtual ICollection<Machine> Machines { get; set; } = new HashSet<Machine>();
+        public virtual ICollection<ProjectLetter> Letters { get; set; } = new HashSet<ProjectLetter>();
+        public virtual ICollection<ReportTemplate> ReportTemplates { get; set; } = new HashSet<ReportTemplate>();
+        public virtual ICollection<DailyReport> DailyReports { get; set; } = new HashSet<DailyReport>();
+        public virtual ICollection<Deficiency> Deficiencies { get; set; } = new HashSet<Deficiency>();
+        public virtual ICollection<DeficiencyOccasion> DeficiencyOccasions { get; set; } = new HashSet<DeficiencyOccasion>();
+        public virtual ICollection<Photo> Photos { get; set; } = new HashSet<Photo>();
+        public virtual ICollection<QCList> QCLists { get; set; } = new HashSet<QCList>();
+        public virtual ICollection<Drawing> Drawings { get; set; } = new HashSet<Drawing>();
+        public virtual ICollection<Designer> DrawingDesigners { get; set; } = new HashSet<Designer>();
+        public virtual ICollection<DrawingCustomAttribute> DrawingCustomAttributes { get; set; } = new HashSet<DrawingCustomAttribute>();
+        public virtual ICollection<DesignPhase> DesignPhases { get; set; } = new HashSet<DesignPhase>();
+        public virtual ICollection<DesignState> DesignStates { get; set; } = new HashSet<DesignState>();
+        public virtual ICollection<DrawingKind> DrawingKinds { get; set; } = new HashSet<DrawingKind>();
+        public virtual ICollection<DrawingType> DrawingTypes { get; set; } = new HashSet<DrawingType>();
+        public virtual ICollection<SendingItem> SendingItems { get; set; } = new HashSet<SendingItem>();
+        public virtual ICollection<MeetingType> MeetingTypes { get; set; } = new HashSet<MeetingType>();
+    }
+
+    public partial class ProjectStatus
+    {
+        public int ID { get; set; }
+        public string NameDE { get; set; }
+        public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
+
+        public override string ToString() => NameDE;
+    }
+
+    /// <summary>
+    /// A machine of a project, or a global one when ProjectID is null.
+    /// </summary>
+    public partial class Machine
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public int? ProjectID { get; set; }
+
+        public override string ToString() => Name;
+    }
+
+    public partial class ProjectLetter
+    {
+        public int ID { get; set; }
+    }
+
+    public partial class ReportTemplate
+    {
+        public int ID { get; set; }
+        public int? ProjectID { get; set; }
+    }
+
+    public partial class ContractStatus
+    {
+        public int ID { get; set; }
+        public string NameDE { get; set; }
+        public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Subcontract> Subcontracts { get; set; } = new HashSet<Subcontract>();
+
+        public override string ToString() => NameDE;
+    }
+
+    public partial class Subcontract
+    {
+        public int ID { get; set; }
+        public virtual ContractStatus ContractStatus { get; set; }
     }
 }

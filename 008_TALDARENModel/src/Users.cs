@@ -22,6 +22,9 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string UserName { get; set; }
         public string FullName { get; set; }
+        public string Email { get; set; }
+        /// <summary>The signature of the user's e-mails.</summary>
+        public string Signature { get; set; }
         public string PasswordHash { get; set; }
         /// <summary>Encrypted session token (user name and expiry).</summary>
         public string Session { get; set; }

@@ -1,5 +1,4 @@
 using TALDAREN.Controllers.Configuration;
-using TALDAREN.Controllers.Configuration.Definitions;
 using TALDAREN.Controllers.Files;
 using TALDAREN.Model;
 using TALDAREN.ResX;
@@ -764,7 +763,7 @@ namespace TALDAREN.Controllers.Addresses
                 newEmployee.WorkPermitValidUntil = oldEmployee.WorkPermitValidUntil;
             }
 
-            if(strategy == EmployeeMovingStrategy.MoveToCompany || strategy == EmployeeMovingStrategy.Copy)
+            if(strategy == EmployeeMovingStrategy.Move || strategy == EmployeeMovingStrategy.Copy)
             {
                 oldEmployee.Company = newCompany;
                 oldEmployee.Department = null;
@@ -913,7 +912,7 @@ namespace TALDAREN.Controllers.Addresses
 
         public int CountEmployees(int id)
         {
-            ConnectionManager currentConnectionManager = new ConnectionManager(Config.GetCurrentConnection());
+            ConnectionManager currentConnectionManager = new ConnectionManager(Definitions.Config.GetCurrentConnection());
             using (TALDARENContext context = connectionManager.GetTALDARENContext())
             {
                 return context.Employees.Where(x => x.CompanyID == id).Count();

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using TALDAREN.Controllers.Configuration;
 using TALDAREN.Model;
+using Region = TALDAREN.Model.Region;
 using BELVOVEX.Tools.Drawing;
 
 namespace TALDAREN.Controllers.Admin

@@ -1,5 +1,4 @@
 using TALDAREN.Controllers.Configuration;
-using TALDAREN.DB.Extensions;
 using TALDAREN.Model;
 using TALDAREN.Model.Extensions;
 using System;
