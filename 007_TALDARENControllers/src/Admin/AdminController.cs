@@ -102,7 +102,7 @@ namespace TALDAREN.Controllers.Admin
         public ApplicationTemplate GetApplicationTemplate()
         {
             var query = from i in context.ApplicationTemplates select i;
-            ApplicationTemplate setting = Executor.GetFirstOrDefault(query);
+            ApplicationTemplate setting = context.ApplicationTemplates.Local.FirstOrDefault() ?? Executor.GetFirstOrDefault(query);
             if (setting == null)
             {
                 setting = new ApplicationTemplate();
