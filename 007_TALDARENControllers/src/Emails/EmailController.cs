@@ -141,6 +141,7 @@ namespace TALDAREN.Controllers.Emails
                 EmailAttachment attch = new EmailAttachment() { FileName = attachment.Name };
 
                 Stream stream = attachment.ContentStream;
+                stream.Position = 0;
 
                 attch.FileSize = Convert.ToInt32(stream.Length / 1024);
                 attch.GUID = UploadFile(attachment.ContentStream);
