@@ -421,7 +421,7 @@ namespace TALDAREN.Controllers.Files
 
 			try
 			{
-                var reqFtp = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + server + "/"));
+                var reqFtp = (FtpWebRequest)WebRequest.Create(new UriBuilder("ftp://" + server + "/") { Port = port }.Uri);
 				reqFtp.UseBinary = true;
 				reqFtp.Credentials = new NetworkCredential(user, password);
 				reqFtp.Method = WebRequestMethods.Ftp.ListDirectory;
@@ -460,7 +460,7 @@ namespace TALDAREN.Controllers.Files
 
 			try
 			{
-                var reqFTP = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + server + "/" + filename));
+                var reqFTP = (FtpWebRequest)WebRequest.Create(new UriBuilder("ftp://" + server + "/" + filename) { Port = port }.Uri);
 				reqFTP.Method = WebRequestMethods.Ftp.GetFileSize;
 				reqFTP.UseBinary = true;
 				reqFTP.Credentials = new NetworkCredential(user, password);

@@ -430,6 +430,7 @@ namespace TALDAREN.Controllers.Files
                     var uriBuilder = new UriBuilder(server) {Port = port};
                     var client = new RestClient(uriBuilder.Uri.ToString());
                     var request = new RestRequest(controllerPath + "CopyFile", Method.GET);
+                    request.AddParameter("id", id);
                     var response = client.Execute<Guid>(request);
                     if (response.ResponseStatus == ResponseStatus.Completed)
                         retValue = response.Data;
