@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -7,23 +6,11 @@ using BELVOVEX.Tools.Infrastructure;
 using BELVOVEX.Tools.Security;
 using TALDAREN.Controllers.Configuration;
 using TALDAREN.DB;
-using TALDAREN.DB.MSSQL;
-using TALDAREN.DB.MySQL;
-using TALDAREN.DB.SQLServerCE;
 using TALDAREN.Model;
 using Xunit;
 
 namespace TALDAREN.Tests.TALDARENControllers
 {
-    /// <summary>
-    /// Minimal resolver for the tests, listing the three database definitions (the start program brings its own).
-    /// </summary>
-    public class TestDBResolver : IDBResolver
-    {
-        public IEnumerable<Type> GetDatabaseDefinitions() =>
-            new[] { typeof(MySQLDatabaseDefinition), typeof(MSSQLDatabaseDefinition), typeof(SQLServerCEDatabaseDefinition) };
-    }
-
     /// <summary>
     /// One MariaDB database with a unique name for the controllers' core, created by the model on first use (schema and
     /// seed) and dropped at the end. Its connection is the current one of Definitions.Config; files go to a folder
@@ -36,14 +23,14 @@ namespace TALDAREN.Tests.TALDARENControllers
 
         public CoreDatabase()
         {
-            Services.Register<IDBResolver>(new TestDBResolver());
+            Services.Register<IDBResolver>(new DBResolver());
             Folder = Path.Combine(Path.GetTempPath(), "taldaren-core-" + Guid.NewGuid().ToString("N"));
             Globals.SettingsFolder = Path.Combine(Folder, "settings");
             Directory.CreateDirectory(Path.Combine(Folder, "files"));
 
             Connection = new DatabaseConnection
             {
-                Name = ConnectionName,
+                Name = ConnectionName + "-" + Guid.NewGuid().ToString("N"),
                 DatabaseType = DatabaseType.MySQLServer,
                 Server = "127.0.0.1",
                 Port = 3306,
@@ -55,7 +42,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 LicenseServer = "http://127.0.0.1:" + ClosedPort() + "/",
             };
             Definitions.Config.Connections.Add(Connection);
-            Definitions.Config.SetCurrentConnection(ConnectionName);
+            Definitions.Config.SetCurrentConnection(Connection.Name);
 
             Manager = new ConnectionManager(Connection);
             using (var context = Manager.GetTALDARENContext())

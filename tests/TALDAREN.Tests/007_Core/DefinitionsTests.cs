@@ -35,10 +35,10 @@ namespace TALDAREN.Tests.TALDARENControllers
             using (var stream = File.OpenRead(Globals.TALDARENSettingsLoadPath))
             {
                 var config = (Config)new XmlSerializer(typeof(Config)).Deserialize(stream);
-                Assert.Contains(config.Connections, x => x.Name == CoreDatabase.ConnectionName && x.Database == db.Connection.Database);
+                Assert.Contains(config.Connections, x => x.Name == db.Connection.Name && x.Database == db.Connection.Database);
                 Assert.Null(config.GetCurrentConnection());
                 Assert.False(config.SetCurrentConnection("unknown"));
-                Assert.True(config.SetCurrentConnection(CoreDatabase.ConnectionName));
+                Assert.True(config.SetCurrentConnection(db.Connection.Name));
                 Assert.Equal(db.Connection.Database, config.GetCurrentConnection().Database);
             }
         }

@@ -1,0 +1,81 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using BELVOVEX.Tools.Infrastructure;
+using BELVOVEX.Tools.Security;
+using TALDAREN.Controllers.Configuration;
+using TALDAREN.DB;
+using TALDAREN.Model;
+using Xunit;
+
+namespace TALDAREN.Tests.Start
+{
+    public class StartTests : IClassFixture<LocalHosts>
+    {
+        private readonly LocalHosts hosts;
+
+        public StartTests(LocalHosts hosts)
+        {
+            this.hosts = hosts;
+        }
+
+        [Fact]
+        public void The_start_creates_and_seeds_the_database_and_ends_at_the_refused_licence()
+        {
+            var connection = new DatabaseConnection
+            {
+                Name = "start-test",
+                Server = "127.0.0.1",
+                Port = 3306,
+                User = "taldaren",
+                Password = new Encryption(EncryptionType.Rijndael).EncryptText("taldaren", "<ENCRYPTION_KEY>", "<ENCRYPTION_IV>"),
+                Database = "taldaren_test_start_" + Guid.NewGuid().ToString("N").Substring(0, 12),
+                LicenseServer = "http://127.0.0.1:" + hosts.LicenseServerPort + "/",
+            };
+            var file = Path.Combine(hosts.Root, "start-connection.xml");
+            Definitions.SaveDatabaseConnection(file, connection);
+
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TALDAREN.exe");
+            var arguments = $"\"{file}\" -company ACME -code 1234 -user {TALDARENInitializer.AdminUserName} -password {TALDARENInitializer.AdminPassword}";
+            var start = Type.GetType("Mono.Runtime") != null ? new ProcessStartInfo("mono", $"\"{exe}\" {arguments}") : new ProcessStartInfo(exe, arguments);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.EnvironmentVariables["HOME"] = hosts.Root;
+            string output;
+            int exitCode;
+            using (var process = Process.Start(start))
+            {
+                output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                exitCode = process.ExitCode;
+            }
+
+            try
+            {
+                Assert.Equal(Program.NoLicense, exitCode);
+                Assert.Contains($"Database {connection.Database} on 127.0.0.1 is open.", output);
+                Assert.Contains("This licence server stand-in grants no licences.", output);
+                Assert.EndsWith("No valid licence: the program ends." + Environment.NewLine, output);
+                Assert.DoesNotContain("Logged in", output);
+
+                Services.Register<IDBResolver>(new DBResolver());
+                using (var context = new ConnectionManager(connection).GetTALDARENContext())
+                {
+                    Assert.Equal(Enum.GetNames(typeof(ModuleType)).OrderBy(x => x), context.Modules.Select(x => x.Name).OrderBy(x => x).ToList());
+                    Assert.Equal(Enum.GetNames(typeof(Rights)).Length, context.SpecialRights.Count());
+                    var admin = context.Users.Single();
+                    Assert.Equal(TALDARENInitializer.AdminUserName, admin.UserName);
+                    Assert.True(admin.GeneralRoles.Single().IsAdmin);
+                    Assert.False(admin.Online);
+                    Assert.Null(context.ApplicationSettings.Single().License);
+                    context.Database.Delete();
+                }
+            }
+            finally
+            {
+                Console.Write(output);
+            }
+        }
+    }
+}
