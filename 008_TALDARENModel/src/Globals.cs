@@ -40,5 +40,8 @@ namespace TALDAREN.Model
         }
 
         public static bool TALDARENSettingsFileExists => File.Exists(TALDARENSettingsLoadPath);
+
+        /// <summary>The program's folder for temporary files (TALDAREN in the user's temp folder), created on use.</summary>
+        public static string TempPath => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "TALDAREN")).FullName;
     }
 }

@@ -27,6 +27,7 @@ namespace TALDAREN.Model
         public virtual DbSet<WBSItem> WBSItems { get; set; }
         public virtual DbSet<EmailList> EmailLists { get; set; }
         public virtual DbSet<EmailListItem> EmailListItems { get; set; }
+        public virtual DbSet<ProjectLetter> ProjectLetters { get; set; }
     }
 
     public partial class Project : IComparable<Project>
@@ -49,6 +50,8 @@ namespace TALDAREN.Model
         public virtual ICollection<ProjectCompany> ProjectCompanies { get; set; } = new HashSet<ProjectCompany>();
         public virtual ICollection<ProjectEmployee> ProjectEmployees { get; set; } = new HashSet<ProjectEmployee>();
         public virtual ICollection<WBSItem> WBSItems { get; set; } = new HashSet<WBSItem>();
+        /// <summary>The drawing number scheme, e.g. "#drawingkind#-#number3#".</summary>
+        public string DrawingNumberDefinition { get; set; }
 
         /// <summary>
         /// Projects sort by name (ordinal, ignoring case), then by ID.
@@ -163,6 +166,7 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public string Name { get; set; }
+        public string Symbol { get; set; }
         public int ProjectID { get; set; }
         public int? ParentID { get; set; }
         public virtual WBSItem Parent { get; set; }
@@ -196,5 +200,20 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public virtual EmailList List { get; set; }
+    }
+
+    /// <summary>
+    /// A letter template of a project (subject, opening and closing text).
+    /// </summary>
+    public partial class ProjectLetter
+    {
+        public int ID { get; set; }
+        public int ProjectID { get; set; }
+        public string Name { get; set; }
+        public string Subject { get; set; }
+        public string LetterStart { get; set; }
+        public string LetterEnd { get; set; }
+
+        public override string ToString() => Name;
     }
 }

@@ -567,6 +567,11 @@ namespace TALDAREN.Controllers.Drawings
 			item.FileSize = (int)(fileInfo.Length / 1024);
 			item.FileName = Path.GetFileName(fileName);
             item.FileDate = fileInfo.LastWriteTime;
+            FileData fileData = UploadFile(fileName);
+            item.GUID = fileData?.ID;
+            item.CRC = fileData?.CRC;
+            if (fileData != null)
+                UploadedFiles.Add(fileData.ID);
 
             AddHistoryItem(version.Drawing, TALDAREN.ResX.TALDAREN.DrawingFileAdded + " (" + item.FileName + ")");
 
@@ -1296,7 +1301,7 @@ namespace TALDAREN.Controllers.Drawings
 
 		public void ExportAllDrawings(string path, bool useNumberAsFileName)
 		{
-			ExportAllDrawings(path, useNumberAsFileName, GetDrawings());
+			ExportAllDrawings(path, false, GetDrawings());
 		}
 
 		public void ExportAllDrawings(string path, bool exportOldDrawings, IList<Drawing> drawings)
