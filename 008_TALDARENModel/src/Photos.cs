@@ -18,6 +18,7 @@ namespace TALDAREN.Model
         public int ProjectID { get; set; }
         public string Location { get; set; }
         public Guid? GUID { get; set; }
+        public double? CRC { get; set; }
     }
 
     public partial class PhotoResponsible
