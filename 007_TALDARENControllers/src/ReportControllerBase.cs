@@ -3,7 +3,6 @@ using TALDAREN.Controllers.Reports;
 using TALDAREN.Model;
 using TALDAREN.Model.Helpers;
 using BELVOVEX.Tools.General;
-using FastReport;
 using System;
 using System.Collections;
 using System.Collections.Generic;

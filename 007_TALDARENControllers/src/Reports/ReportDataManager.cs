@@ -10,9 +10,9 @@ using System.Linq;
 using System.Xml.Serialization;
 using BELVOVEX.Tools.General;
 using BELVOVEX.Tools;
+using SystemTools = BELVOVEX.Tools.SystemTools;
 using BELVOVEX.Log;
 using BELVOVEX.Log.Providers;
-using ES.WPF.Tools;
 using TALDAREN.Controllers.Configuration;
 using System.Drawing.Imaging;
 
