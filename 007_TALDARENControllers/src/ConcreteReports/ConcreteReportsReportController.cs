@@ -26,6 +26,8 @@ namespace TALDAREN.Controllers.ConcreteReports
         public ConcreteReportsReportController() : base(null) { }
 
 
+        public override ReportDataType[] ReportTypes => new[] { ReportDataType.ConcreteVerificationReport, ReportDataType.ConcreteVerificationReportsCollection, ReportDataType.DeliverySlipVerificationReportsCollection, ReportDataType.ConcreteTestVerificationReportsCollections };
+
         public override bool ProjectLogoRequired(ReportDataType dataType) => true;
 
         public override void RegisterData(Model.Report report, FastReport.Report fastReport)

@@ -59,6 +59,16 @@ namespace TALDAREN.Controllers.Deficiencies
         public override bool ProjectLogoRequired(ReportDataType dataType) => true;
 
         /// <summary>
+        /// Data types of the deficiency reports
+        /// </summary>
+        public override ReportDataType[] ReportTypes => new[] { ReportDataType.Deficiency, ReportDataType.FailedDeficiencies, ReportDataType.AllCausers, ReportDataType.AllFailedCausers };
+
+        /// <summary>
+        /// Only the deficiency report is about the current deficiency
+        /// </summary>
+        public override bool IsSingleItemDataType(ReportDataType dataType) => dataType == ReportDataType.Deficiency;
+
+        /// <summary>
         /// Register data for report
         /// </summary>
         public override void RegisterData(Report report, FastReport.Report fastReport)

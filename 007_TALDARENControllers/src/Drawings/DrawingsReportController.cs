@@ -33,6 +33,8 @@ public class DrawingsReportController : ReportControllerBase
 
     public override bool ProjectLogoRequired(ReportDataType dataType) => true;
 
+    public override bool IsSingleItemDataType(ReportDataType dataType) => dataType == ReportDataType.Item;
+
     public override void RegisterData(TALDAREN.Model.Report report, FastReport.Report fastReport)
     {
         if (report.GetReportDataType() == ReportDataType.Item)

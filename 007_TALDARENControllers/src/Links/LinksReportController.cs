@@ -3,10 +3,10 @@ using TALDAREN.Model;
 using BELVOVEX.WPF;
 using System;
 using System.Collections.Generic;
-using DTO = TALDAREN.Controllers.Reports.DTO;
 
 namespace TALDAREN.Controllers.Links
 {
+    using DTO = TALDAREN.Controllers.Reports.DTO;
     public class LinksReportController : ReportControllerBase
     {
         private readonly Link currentLink;

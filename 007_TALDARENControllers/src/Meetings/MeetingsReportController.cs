@@ -2,10 +2,10 @@ using TALDAREN.Controllers.Reports;
 using TALDAREN.Model;
 using BELVOVEX.WPF;
 using System.Collections.Generic;
-using DTO = TALDAREN.Controllers.Reports.DTO;
 
 namespace TALDAREN.Controllers.Meetings
 {
+    using DTO = TALDAREN.Controllers.Reports.DTO;
     public class MeetingsReportController : ReportControllerBase
     {
         private readonly Meeting currentMeeting;
@@ -39,7 +39,17 @@ namespace TALDAREN.Controllers.Meetings
         {
         }
 
+        public override ReportDataType[] ReportTypes => new[] { ReportDataType.Meeting, ReportDataType.Todo, ReportDataType.Letters };
+
         public override bool ProjectLogoRequired(ReportDataType dataType)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Each of its reports is about the current meeting
+        /// </summary>
+        public override bool IsSingleItemDataType(ReportDataType dataType)
         {
             return true;
         }

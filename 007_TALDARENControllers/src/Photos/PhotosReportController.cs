@@ -33,6 +33,11 @@ namespace TALDAREN.Controllers.Photos
             return true;
         }
 
+        public override bool IsSingleItemDataType(ReportDataType dataType)
+        {
+            return dataType == ReportDataType.Element;
+        }
+
         public override void RegisterData(Model.Report report, Report fastReport)
         {
             if (report.GetReportDataType() == ReportDataType.Element)

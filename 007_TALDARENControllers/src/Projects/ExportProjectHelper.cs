@@ -598,7 +598,7 @@ namespace TALDAREN.Controllers.Projects
                 DeficienciesReportController reportManager = new DeficienciesReportController(manager, null, null, deficiencies);
                 foreach (Report r in deficienciesReports)
                 {
-                    if (reportManager.IsSingleItemDataType(r.GetReportDataType()))
+                    if (!reportManager.IsSingleItemDataType(r.GetReportDataType()))
                     {
                         string rName = Path.GetFileNameWithoutExtension(r.Name).GetValidFileName() + ".pdf";
                         PrepareReport(r, path + "Reports\\" + rName, reportManager);
@@ -792,7 +792,7 @@ namespace TALDAREN.Controllers.Projects
                 DrawingsReportController reportManager = new DrawingsReportController(project, manager, null, drawings);
                 foreach (Report r in drawingsReports)
                 {
-                    if (reportManager.IsSingleItemDataType(r.GetReportDataType()))
+                    if (!reportManager.IsSingleItemDataType(r.GetReportDataType()))
                     {
                         string rName = Path.GetFileNameWithoutExtension(r.Name).GetValidFileName() + ".pdf";
                         PrepareReport(r, path + "Reports\\" + rName, reportManager);
@@ -1224,7 +1224,7 @@ namespace TALDAREN.Controllers.Projects
                 PhotosReportController reportManager = new PhotosReportController(manager, null, photos.ConvertAll(x => new PhotoModel(x, true)));
                 foreach (Report r in photosReports)
                 {
-                    if (reportManager.IsSingleItemDataType(r.GetReportDataType()))
+                    if (!reportManager.IsSingleItemDataType(r.GetReportDataType()))
                     {
                         string rName = Path.GetFileNameWithoutExtension(r.Name).GetValidFileName() + ".pdf";
                         PrepareReport(r, path + "Reports\\" + rName, reportManager);
@@ -1650,7 +1650,7 @@ namespace TALDAREN.Controllers.Projects
             return s;
         }
 
-        private class TALDARENItem
+        public class TALDARENItem
         {
             public Controllers.Reports.DTO.Project Project { get; set; }
             public List<Controllers.Reports.DTO.DailyReport> DailyReports { get; set; }

@@ -10,10 +10,10 @@ using ES.WPF;
 using FastReport;
 using System.Collections.Generic;
 using System.Linq;
-using DTO = TALDAREN.Controllers.Reports.DTO;
 
 namespace TALDAREN.Controllers.Projects
 {
+    using DTO = TALDAREN.Controllers.Reports.DTO;
     public class ProjectsReportController : ReportControllerBase
 	{
         private readonly Model.Project currentProject;
@@ -31,9 +31,16 @@ namespace TALDAREN.Controllers.Projects
         public ProjectsReportController()
             : base(null) { }
 
+		public override ReportDataType[] ReportTypes => new[] { ReportDataType.PROJECT, ReportDataType.ALL_PROJECTS_DETAILS, ReportDataType.COMPANY_DATA, ReportDataType.ALL_PROJECTS };
+
 		public override bool ProjectLogoRequired(ReportDataType dataType)
 		{
 			return dataType == ReportDataType.PROJECT;
+		}
+
+		public override bool IsSingleItemDataType(ReportDataType dataType)
+		{
+			return dataType != ReportDataType.ALL_PROJECTS;
 		}
 
 		public override void RegisterData(TALDAREN.Model.Report report, FastReport.Report fastReport)

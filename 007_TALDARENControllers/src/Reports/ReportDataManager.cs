@@ -149,8 +149,9 @@ namespace TALDAREN.Controllers.Reports
                     foreach (var item in definition.Translations)
                     {
                         // Add or update
-                        ReportTranslation translation = new ReportTranslation { Text = item.Value, Language = item.Language, Name = item.Key, Report = report };
-                        context.ReportTranslations.Add(translation);
+                        ReportTranslation translation = report.Translations.FirstOrDefault(x => x.Name == item.Key && x.Language == item.Language)
+                            ?? context.ReportTranslations.Add(new ReportTranslation { Language = item.Language, Name = item.Key, Report = report });
+                        translation.Text = item.Value;
                         context.UpdateEntityBeforeSaving(translation);
                     }
                 }

@@ -1,9 +1,9 @@
-using TALDAREN.Controllers.Base;
 using TALDAREN.Controllers.DTO;
 using TALDAREN.Controllers.Properties;
 using TALDAREN.Controllers.Projects;
 using TALDAREN.Model;
 using BELVOVEX.Tools;
+using SystemTools = BELVOVEX.Tools.SystemTools;
 using BELVOVEX.Tools.General;
 using ES.WPF.MVVM;
 using FastReport;
@@ -747,8 +747,7 @@ namespace TALDAREN.Controllers.Reports
                             }
                         }
 
-                        var versionInfo = AssemblyName.GetAssemblyName("taldaren2.exe");
-                        templateItem.Version = versionInfo.Version.ToString(3);
+                        templateItem.Version = Globals.ApplicationVersion.ToString(3);
                         templateList.Add(templateItem);
                         fastReport.RegisterData(templateList, "ReportTemplate");
                     }

@@ -1,7 +1,6 @@
 using TALDAREN.Controllers.Reports.DTO;
 using TALDAREN.Controllers.Reports;
 using TALDAREN.Model;
-using F = TALDAREN.Controllers.Reports.CustomFunctions;
 using TodoItem = TALDAREN.Model.TodoItem;
 
 using System.Collections.Generic;

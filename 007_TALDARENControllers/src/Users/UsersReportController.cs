@@ -1,7 +1,6 @@
 using TALDAREN.Controllers.Reports.DTO;
 using TALDAREN.Controllers.Reports;
 using TALDAREN.Model;
-using F = TALDAREN.Controllers.Reports.CustomFunctions;
 using User = TALDAREN.Model.User;
 
 using System.Collections.Generic;

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using TALDAREN.Controllers.Reports;
+using TALDAREN.Model;
+using Xunit;
+
+namespace TALDAREN.Tests.TALDARENControllers
+{
+    [Collection("Core")]
+    public class ReportDefinitionsTests
+    {
+        /// <summary>A .frx template: two texts to translate, one data field (not translated).</summary>
+        internal const string Template = "<?xml version=\"1.0\" encoding=\"utf-8\"?><Report ScriptLanguage=\"CSharp\"><Dictionary/>" +
+            "<ReportPage Name=\"Page1\"><ReportTitleBand Name=\"ReportTitle1\"><TextObject Name=\"Title\" Text=\"Links\"/>" +
+            "<TextObject Name=\"Url\" Text=\"[Link.URL]\"/></ReportTitleBand><DataBand Name=\"Data1\">" +
+            "<TextObject Name=\"Caption\" Text=\"Address\"/></DataBand></ReportPage></Report>";
+
+        private readonly CoreDatabase db;
+
+        public ReportDefinitionsTests(CoreDatabase db) => this.db = db;
+
+        [Fact]
+        public void BulkExportAndImportOfAFolderTree()
+        {
+            var folder = Path.Combine(db.Folder, "bulk-" + Guid.NewGuid().ToString("N"));
+            using (var context = db.NewContext())
+            {
+                var links = context.Modules.First(x => x.Name == "Links");
+                var drawings = context.Modules.First(x => x.Name == "Drawings");
+                var list = context.Reports.Add(new Report { Module = links, Name = "Links/all", ReportDataType = "All", Data = Template, Order = 2 });
+                list.Translations.Add(new ReportTranslation { Language = "fr", Name = "Title", Text = "Liens" });
+                var sheet = context.Reports.Add(new Report { Module = drawings, Name = "Sheet", ReportDataType = "Item", Data = Template });
+                var other = context.Reports.Add(new Report { Module = drawings, Name = "Not exported", ReportDataType = "Item", Data = Template });
+                context.SaveChanges();
+
+                var manager = new ReportDataManager(context);
+                Exception error = null;
+                manager.Error += (s, e) => error = e.ErrorException;
+                manager.ExportReports(folder, new[] { list.ID, sheet.ID });
+                Assert.Null(error);
+                // Module/DataType/valid file name, the report's GUID given on export
+                Assert.Equal(Template, File.ReadAllText(Path.Combine(folder, "Links", "All", "Links_all.frx")));
+                Assert.True(File.Exists(Path.Combine(folder, "Links", "All", "Links_all.xml")));
+                Assert.True(File.Exists(Path.Combine(folder, "Drawings", "Item", "Sheet.frx")));
+                Assert.False(Directory.Exists(Path.Combine(folder, "Drawings", "Item", "Not exported.frx")));
+                Assert.NotNull(list.GUID);
+
+                // a translation changed in the definition file: the import takes it over
+                var definition = Path.Combine(folder, "Links", "All", "Links_all.xml");
+                File.WriteAllText(definition, File.ReadAllText(definition).Replace("Liens", "Les liens"));
+                for (int i = 0; i < 2; i++)
+                {
+                    manager.ImportReports(folder);
+                    context.SaveChanges();
+                }
+
+                Assert.Null(error);
+                // first import: a locked copy with the same GUID; the second import updates it
+                var imported = context.Reports.Where(x => x.GUID == list.GUID && x.Locked).ToList();
+                Assert.Equal("Links/all", Assert.Single(imported).Name);
+                Assert.Equal(2, imported[0].Order);
+                Assert.Equal("Les liens", Assert.Single(imported[0].Translations).Text);
+                Assert.Single(context.Reports.Where(x => x.GUID == sheet.GUID && x.Locked));
+                Assert.Equal("Links", imported[0].Module.Name);
+                Assert.Equal("fr", context.ReportTranslations.Single(x => x.ReportID == list.ID).Language);
+            }
+        }
+    }
+}
