@@ -6,7 +6,6 @@ using System.IO;
 using System.Data.Entity;
 
 using TALDAREN.Model;
-using TALDAREN.Model.Service;
 using TALDAREN.ResX;
 using TALDAREN.Controllers.Configuration;
 

@@ -220,6 +220,18 @@ namespace TALDAREN.Controllers.Photos
                     dr.Photos.Add(newItem);
                 }
             }
+            var image = UploadImageFile(fileName, ProgramSettingsHelper.Settings.MaxImageSize);
+            if (image != null)
+            {
+                UploadedFiles.Add(image.ID);
+                newItem.GUID = image.ID;
+                newItem.CRC = image.CRC;
+                newItem.FileSize = image.FileSize;
+                newItem.Width = image.Width;
+                newItem.Height = image.Height;
+                newItem.HorizontalResolution = image.HorizontalResolution;
+                newItem.VerticalResolution = image.VerticalResolution;
+            }
             return newItem;
         }
         private void applyExifData(Photo newItem, string fileName)
