@@ -68,10 +68,10 @@ namespace TALDAREN.Controllers.DailyReports
                 .OrderBy(x => x.Day)
                 .Where(x => x.ProjectID == ProjectID);
 
-            if (predicate != null)
-                query = query.Where(x => predicate(x));
-
             var result = Executor.GetList(query);
+
+            if (predicate != null)
+                result = result.Where(predicate).ToList();
 
             return result;
         }
