@@ -204,7 +204,7 @@ namespace TALDAREN.Controllers.Deficiencies
         }
         public Deficiency GetDeficiencyByNumber(Int32 n)
         {
-            var query = context.Deficiencies.Where(i => i.Number.Value == n);
+            var query = context.Deficiencies.Where(i => i.ProjectID == projectID && i.Number.Value == n);
             return Executor.GetFirstOrDefault(query);
         }
         Int32 GetNextDeficiencyID()

@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using TALDAREN.Controllers.Deficiencies;
+using TALDAREN.Controllers.Files;
+using TALDAREN.Model;
+using TALDAREN.Tests.DailyReports;
+using TALDAREN.Tests.TALDARENControllers;
+using Xunit;
+
+namespace TALDAREN.Tests.Deficiencies
+{
+    [Collection("Core")]
+    public class DeficienciesControllerTests
+    {
+        private readonly CoreDatabase db;
+
+        public DeficienciesControllerTests(CoreDatabase db)
+        {
+            this.db = db;
+            using (var context = db.NewContext())
+            {
+                if (!context.DeficiencyStatuses.Any())
+                {
+                    context.DeficiencyStatuses.Add(new DeficiencyStatus { Name = "Done", Order = 2 });
+                    context.DeficiencyStatuses.Add(new DeficiencyStatus { Name = "Open", Order = 1 });
+                    context.DeficiencyTypes.Add(new DeficiencyType { Name = "Crack", Order = 1 });
+                    context.SaveChanges();
+                }
+            }
+        }
+
+        [Fact]
+        public void DeficienciesNumberedPerProjectWithHistoryCausersCopiesAndNewFromOld()
+        {
+            var site = new Site(db, "Tunnel");
+            var other = new Site(db, "Viaduct");
+            var file = Path.Combine(db.Folder, "crack.txt");
+            File.WriteAllText(file, "crack photo notes");
+            using (var c = new DeficienciesController(db.Manager, site.ProjectID, Site.UserName))
+            {
+                var errors = Site.Errors(c);
+                Assert.True(c.CanEdit() && c.CanPrint() && !c.CanEditAsClient());
+                Assert.Equal(new[] { "Open", "Done" }, c.GetDeficiencyStatuses().Select(x => x.Name));
+                var company = c.GetCompany(site.CompanyID);
+
+                var first = c.AddDeficiency();
+                first.Description = "Crack in wall";
+                first.DeficiencyType = c.GetDeficiencyTypes().First();
+                var causer = c.AddDeficiencyCauser(first, company);
+                causer.Deadline = new DateTime(2024, 7, 1);
+                var attachment = c.AddAttachment(first, file);
+                Assert.True(c.SaveChanges());
+                Assert.Equal(new object[] { 1, "Open", "Sam Site", "Sam Site", false },
+                    new object[] { first.Number, first.Status.Name, first.EnteredBy, first.StatusEnteredBy, first.EnteredByClient });
+                Assert.Equal("Open", c.GetDeficiencyCausers(first).Single().Status.Name);
+                Assert.Equal(causer.ID, c.GetDeficiencyCauser(first, company).ID);
+
+                c.AddDeficiencyHistoryItem(first, "Done", new DateTime(2024, 7, 1), "Injected");
+                Assert.True(c.SaveChanges());
+                var history = c.GetDeficiencyHistory(first);
+                Assert.Equal(new[] { TALDAREN.ResX.TALDAREN.DeficiencyCreated, "Done" }, history.Select(x => x.Status));
+                Assert.Equal(new[] { "Sam Site", "Site Builders", "Injected" }, new[] { history[1].Employee, history[1].Company, history[1].Comment });
+
+                // A copy has its own number and its own copy of the attachment's file.
+                var copy = c.CopyDeficiency(first);
+                Assert.True(c.SaveChanges());
+                Assert.Equal(2, copy.Number);
+                Assert.Equal(company.ID, c.GetDeficiencyCausers(copy).Single().CompanyID);
+                var copied = c.GetAttachments(copy).Single();
+                Assert.NotEqual(attachment.GUID, copied.GUID);
+                Assert.Equal("crack photo notes", System.Text.Encoding.UTF8.GetString(FileManagerFactory.Instance.FileManager.Download(copied.GUID.Value)));
+
+                // A new deficiency from an old one: new number, the old causers and texts, its own history.
+                var renewed = c.CreateNew(first);
+                Assert.True(c.SaveChanges());
+                Assert.Equal(3, renewed.Number);
+                Assert.Equal(new DateTime(2024, 7, 1), c.GetDeficiencyCausers(renewed).Single().Deadline);
+                Assert.Equal("Crack", c.GetDeficiency(renewed.ID).DeficiencyType.Name);
+                Assert.Single(c.GetDeficiencyHistory(renewed));
+
+                first.IsClosed = true;
+                Assert.True(c.SaveChanges());
+                Assert.Equal(new int?[] { 2, 3 }, c.GetOpenDeficiencies().Select(x => x.Number).OrderBy(x => x));
+                Assert.Equal(3, c.GetDeficiencies().Count);
+
+                c.DeleteDeficiency(copy);
+                Assert.True(c.SaveChanges());
+                Assert.Null(c.GetDeficiency(copy.ID));
+                Assert.Empty(errors);
+            }
+
+            // Numbers are per project, and so is the look-up by number (it used to find the number in any project).
+            using (var c = new DeficienciesController(db.Manager, other.ProjectID, Site.UserName))
+            {
+                var own = c.AddDeficiency();
+                Assert.True(c.SaveChanges());
+                Assert.Equal(1, own.Number);
+                Assert.Equal(own.ID, c.GetDeficiencyByNumber(1).ID);
+            }
+        }
+
+        [Fact]
+        public void OccasionsKeepAttendeesAndDistribution()
+        {
+            var site = new Site(db, "Lock");
+            using (var c = new DeficienciesController(db.Manager, site.ProjectID, Site.UserName))
+            {
+                var errors = Site.Errors(c);
+                var sam = c.GetEmployee(site.EmployeeID);
+                var late = c.AddOccasion();
+                late.Date = new DateTime(2024, 9, 2);
+                var early = c.AddOccasion();
+                early.Date = new DateTime(2024, 8, 1);
+                c.AddOccasionAttendee(early, sam);
+                c.AddOccasionDistributionItem(early, sam);
+                Assert.True(c.SaveChanges());
+
+                Assert.Equal(new[] { early.ID, late.ID }, c.GetOccasions().Select(x => x.ID));
+                Assert.False(early.EnteredByClient);
+                Assert.Equal("Sam Site", c.GetOccasionAttendees(early).Single().Employee.Name);
+                Assert.Equal("Sam Site", c.GetOccasionDistributionItems(early).Single().Employee.Name);
+
+                c.DeleteOccasion(early);
+                Assert.True(c.SaveChanges());
+                Assert.Equal(new[] { late.ID }, c.GetOccasions().Select(x => x.ID));
+                Assert.Empty(errors);
+            }
+            using (var context = db.NewContext())
+                Assert.False(context.DeficiencyOccasionAttendees.Any() || context.DeficiencyOccasionDistributionItems.Any());
+        }
+    }
+}
