@@ -186,7 +186,7 @@ namespace TALDAREN.Controllers.Photos
             {
                 newItem.PhotoTaken = photoTaken.Value;
             }
-            else
+            else if (newItem.PhotoTaken == null)
             {
                 try
                 {
