@@ -58,6 +58,12 @@ namespace TALDAREN.Tests.QC
                 Assert.All(failed, x => Assert.NotNull(x.DeficiencyID));
                 Assert.Equal(2, c.GetQCTemplates().Single(x => x.GUID == template.GUID).DeficienciesCreated);
                 c.AddToDeficiencies(failed, fromTemplates);
+
+                // Deleting the lists (their items' GUIDs name catalogue entries, which ConfigController's file clean-up
+                // would take for missing files in the shared test database).
+                c.GetQCLists().ForEach(c.DeleteQCList);
+                Assert.True(c.SaveChanges());
+                Assert.Empty(c.GetQCItems());
                 Assert.Empty(errors);
             }
             using (var context = db.NewContext())
@@ -113,6 +119,8 @@ namespace TALDAREN.Tests.QC
                 Assert.True(c.SaveChanges());
                 Assert.Equal(list.QCTrade.ID, again.QCTrade.ID);
                 Assert.Single(c.GetQCTrades(), x => x.GUID == concrete.ID);
+                c.GetQCLists().ForEach(c.DeleteQCList);
+                Assert.True(c.SaveChanges());
                 Assert.Empty(errors);
             }
         }
