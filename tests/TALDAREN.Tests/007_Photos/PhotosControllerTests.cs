@@ -122,74 +122,44 @@ namespace TALDAREN.Tests.Photos
 
         /// <summary>
         /// A small JPEG with an Exif segment: camera, artist, description, the time taken, exposure and the GPS position
-        /// 52° 31' 12" N, 13° 24' 36" E.
+        /// 52° 31' 12" N, 13° 24' 36" E. An IFD entry is (tag, type, count, value); longer values follow their IFD.
         /// </summary>
         private static byte[] ExifJpeg()
         {
-            var ifd0 = new List<Tuple<ushort, ushort, int, byte[]>>
-            {
-                Ascii(0x010E, "Quay at low tide"), Ascii(0x010F, "TestCam"), Ascii(0x0110, "TC-1"), Ascii(0x013B, "Sam Site"),
-                Long(0x8769, 0), Long(0x8825, 0),
-            };
-            var exif = new List<Tuple<ushort, ushort, int, byte[]>>
-            {
-                Rational(0x829A, 1, 250), Rational(0x829D, 28, 10), Tuple.Create((ushort)0x8827, (ushort)3, 1, BitConverter.GetBytes((ushort)200)),
-                Ascii(0x9003, "2023:06:15 10:30:00"), Rational(0x920A, 35, 1),
-            };
-            var gps = new List<Tuple<ushort, ushort, int, byte[]>>
-            {
-                Ascii(0x0001, "N"), Rational(0x0002, 52, 1, 31, 1, 12, 1), Ascii(0x0003, "E"), Rational(0x0004, 13, 1, 24, 1, 36, 1),
-            };
-            int exifOffset = 8 + Block(ifd0, 8).Length;
-            int gpsOffset = exifOffset + Block(exif, exifOffset).Length;
+            var ifd0 = new[] { Ascii(0x010E, "Quay at low tide"), Ascii(0x010F, "TestCam"), Ascii(0x0110, "TC-1"), Ascii(0x013B, "Sam Site"), Long(0x8769, 0), Long(0x8825, 0) };
+            var exif = new[] { Rational(0x829A, 1, 250), Rational(0x829D, 28, 10), ((ushort)0x8827, (ushort)3, 1, BitConverter.GetBytes((ushort)200)),
+                Ascii(0x9003, "2023:06:15 10:30:00"), Rational(0x920A, 35, 1) };
+            var gps = new[] { Ascii(0x0001, "N"), Rational(0x0002, 52, 1, 31, 1, 12, 1), Ascii(0x0003, "E"), Rational(0x0004, 13, 1, 24, 1, 36, 1) };
+            int exifOffset = 8 + Block(ifd0, 8).Length, gpsOffset = exifOffset + Block(exif, exifOffset).Length;
             ifd0[4] = Long(0x8769, exifOffset);
             ifd0[5] = Long(0x8825, gpsOffset);
             var tiff = new byte[] { 0x49, 0x49, 42, 0, 8, 0, 0, 0 }.Concat(Block(ifd0, 8)).Concat(Block(exif, exifOffset)).Concat(Block(gps, gpsOffset)).ToArray();
 
-            byte[] image;
+            var image = new MemoryStream();
             using (var bitmap = new Bitmap(16, 16))
-            using (var stream = new MemoryStream())
-            {
-                bitmap.Save(stream, ImageFormat.Jpeg);
-                image = stream.ToArray();
-            }
-            int length = 2 + 6 + tiff.Length;
-            var app1 = new byte[] { 0xFF, 0xE1, (byte)(length >> 8), (byte)length }.Concat(Encoding.ASCII.GetBytes("Exif\0\0")).Concat(tiff);
-            return image.Take(2).Concat(app1).Concat(image.Skip(2)).ToArray();
+                bitmap.Save(image, ImageFormat.Jpeg);
+            var app1 = new byte[] { 0xFF, 0xE1, (byte)((tiff.Length + 8) >> 8), (byte)(tiff.Length + 8) }.Concat(Encoding.ASCII.GetBytes("Exif\0\0")).Concat(tiff);
+            return image.ToArray().Take(2).Concat(app1).Concat(image.ToArray().Skip(2)).ToArray();
         }
 
-        private static Tuple<ushort, ushort, int, byte[]> Ascii(ushort tag, string text) =>
-            Tuple.Create(tag, (ushort)2, text.Length + 1, Encoding.ASCII.GetBytes(text + "\0"));
+        private static (ushort, ushort, int, byte[]) Ascii(ushort tag, string text) => (tag, 2, text.Length + 1, Encoding.ASCII.GetBytes(text + "\0"));
 
-        private static Tuple<ushort, ushort, int, byte[]> Long(ushort tag, int value) =>
-            Tuple.Create(tag, (ushort)4, 1, BitConverter.GetBytes(value));
+        private static (ushort, ushort, int, byte[]) Long(ushort tag, int value) => (tag, 4, 1, BitConverter.GetBytes(value));
 
-        private static Tuple<ushort, ushort, int, byte[]> Rational(ushort tag, params int[] parts) =>
-            Tuple.Create(tag, (ushort)5, parts.Length / 2, parts.SelectMany(BitConverter.GetBytes).ToArray());
+        private static (ushort, ushort, int, byte[]) Rational(ushort tag, params int[] parts) => (tag, 5, parts.Length / 2, parts.SelectMany(BitConverter.GetBytes).ToArray());
 
-        /// <summary>An IFD at offset with its entries (tag, type, count, value) and, after it, the values longer than 4 bytes.</summary>
-        private static byte[] Block(List<Tuple<ushort, ushort, int, byte[]>> entries, int offset)
+        private static byte[] Block((ushort Tag, ushort Type, int Count, byte[] Value)[] entries, int offset)
         {
-            var ifd = new List<byte>(BitConverter.GetBytes((ushort)entries.Count));
+            var ifd = new List<byte>(BitConverter.GetBytes((ushort)entries.Length));
             var data = new List<byte>();
-            int dataOffset = offset + 2 + entries.Count * 12 + 4;
             foreach (var entry in entries)
             {
-                ifd.AddRange(BitConverter.GetBytes(entry.Item1));
-                ifd.AddRange(BitConverter.GetBytes(entry.Item2));
-                ifd.AddRange(BitConverter.GetBytes(entry.Item3));
-                if (entry.Item4.Length <= 4)
-                    ifd.AddRange(entry.Item4.Concat(new byte[4 - entry.Item4.Length]));
-                else
-                {
-                    ifd.AddRange(BitConverter.GetBytes(dataOffset + data.Count));
-                    data.AddRange(entry.Item4);
-                    if (data.Count % 2 == 1)
-                        data.Add(0);
-                }
+                ifd.AddRange(BitConverter.GetBytes(entry.Tag).Concat(BitConverter.GetBytes(entry.Type)).Concat(BitConverter.GetBytes(entry.Count)));
+                ifd.AddRange(entry.Value.Length <= 4 ? entry.Value.Concat(new byte[4 - entry.Value.Length]) : BitConverter.GetBytes(offset + 6 + entries.Length * 12 + data.Count));
+                if (entry.Value.Length > 4)
+                    data.AddRange(entry.Value.Length % 2 == 0 ? entry.Value : entry.Value.Concat(new byte[1]));
             }
-            ifd.AddRange(BitConverter.GetBytes(0));
-            return ifd.Concat(data).ToArray();
+            return ifd.Concat(BitConverter.GetBytes(0)).Concat(data).ToArray();
         }
     }
 }
