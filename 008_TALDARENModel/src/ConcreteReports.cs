@@ -23,15 +23,6 @@ namespace TALDAREN.Model
         public virtual DbSet<ConcreteWater> ConcreteWaters { get; set; }
     }
 
-    /// <summary>
-    /// How a concrete is specified: by its properties, or as a concrete of prescribed composition with a certificate.
-    /// </summary>
-    public enum ConcreteSpecification
-    {
-        Specification,
-        Certification,
-    }
-
     public partial class Concrete
     {
         public int ID { get; set; }

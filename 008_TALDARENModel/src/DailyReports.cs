@@ -1,6 +1,6 @@
 /*
  * Daily reports: their workers, work items, machine operations, material deliveries, distortions, instructions,
- * meetings, photos and attachments; the machines of a project.
+ * meetings, photos and attachments.
  */
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace TALDAREN.Model
         public virtual DbSet<WorkItem> WorkItems { get; set; }
         public virtual DbSet<DailyReportAttachment> DailyReportAttachments { get; set; }
         public virtual DbSet<Worker> Workers { get; set; }
-        public virtual DbSet<Machine> Machines { get; set; }
         public virtual DbSet<MachineOperation> MachineOperations { get; set; }
         public virtual DbSet<MaterialDelivery> MaterialDeliveries { get; set; }
         public virtual DbSet<Distortion> Distortions { get; set; }
@@ -82,18 +81,6 @@ namespace TALDAREN.Model
         public int Helpers { get; set; }
         public int Machinists { get; set; }
         public int Others { get; set; }
-    }
-
-    /// <summary>
-    /// A machine of a project.
-    /// </summary>
-    public partial class Machine
-    {
-        public int ID { get; set; }
-        public int? ProjectID { get; set; }
-        public string Name { get; set; }
-
-        public override string ToString() => Name;
     }
 
     /// <summary>

@@ -129,24 +129,6 @@ namespace TALDAREN.Model
         public virtual Employee Employee { get; set; }
     }
 
-    public partial class DeficiencyStatus
-    {
-        public int ID { get; set; }
-        public string Name { get; set; }
-        public int Order { get; set; }
-
-        public override string ToString() => Name;
-    }
-
-    public partial class DeficiencyType
-    {
-        public int ID { get; set; }
-        public string Name { get; set; }
-        public int Order { get; set; }
-
-        public override string ToString() => Name;
-    }
-
     internal class DeficiencyOccasionConfiguration : EntityTypeConfiguration<DeficiencyOccasion>
     {
         public DeficiencyOccasionConfiguration()
@@ -154,5 +136,28 @@ namespace TALDAREN.Model
             HasMany(x => x.Attendees).WithRequired().HasForeignKey(x => x.OccasionID);
             HasMany(x => x.DistributionList).WithRequired().HasForeignKey(x => x.OccasionID);
         }
+    }
+
+    public partial class DeficiencyStatus
+    {
+        public int ID { get; set; }
+        public string NameDE { get; set; }
+        public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Deficiency> Deficiencies { get; set; } = new HashSet<Deficiency>();
+        public virtual ICollection<DeficiencyCauser> Causers { get; set; } = new HashSet<DeficiencyCauser>();
+
+        public override string ToString() => NameDE;
+    }
+
+    public partial class DeficiencyType
+    {
+        public int ID { get; set; }
+        public string NameDE { get; set; }
+        public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Deficiency> Deficiencies { get; set; } = new HashSet<Deficiency>();
+
+        public override string ToString() => NameDE;
     }
 }

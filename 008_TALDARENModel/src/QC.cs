@@ -57,6 +57,9 @@ namespace TALDAREN.Model
         public Guid? GUID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<QCList> QCLists { get; set; } = new HashSet<QCList>();
+        public virtual ICollection<QCTemplate> QCTemplates { get; set; } = new HashSet<QCTemplate>();
 
         public override string ToString() => NameDE;
     }
@@ -67,6 +70,9 @@ namespace TALDAREN.Model
         public Guid? GUID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<QCList> QCLists { get; set; } = new HashSet<QCList>();
+        public virtual ICollection<QCTemplate> QCTemplates { get; set; } = new HashSet<QCTemplate>();
 
         public override string ToString() => NameDE;
     }
@@ -87,6 +93,7 @@ namespace TALDAREN.Model
         public string SubmittedBy { get; set; }
         public DateTime? SubmittedOn { get; set; }
         public int Checked { get; set; }
+        public int ChecksFailed { get; set; }
         public int DeficienciesCreated { get; set; }
     }
 }

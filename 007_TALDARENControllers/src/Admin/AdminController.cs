@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using TALDAREN.Controllers.Configuration;
 using TALDAREN.Model;
+using Region = TALDAREN.Model.Region;
 using BELVOVEX.Tools.Drawing;
 
 namespace TALDAREN.Controllers.Admin
@@ -101,7 +102,7 @@ namespace TALDAREN.Controllers.Admin
         public ApplicationTemplate GetApplicationTemplate()
         {
             var query = from i in context.ApplicationTemplates select i;
-            ApplicationTemplate setting = Executor.GetFirstOrDefault(query);
+            ApplicationTemplate setting = context.ApplicationTemplates.Local.FirstOrDefault() ?? Executor.GetFirstOrDefault(query);
             if (setting == null)
             {
                 setting = new ApplicationTemplate();

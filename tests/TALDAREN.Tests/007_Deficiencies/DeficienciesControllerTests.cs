@@ -22,9 +22,9 @@ namespace TALDAREN.Tests.Deficiencies
             {
                 if (!context.DeficiencyStatuses.Any())
                 {
-                    context.DeficiencyStatuses.Add(new DeficiencyStatus { Name = "Done", Order = 2 });
-                    context.DeficiencyStatuses.Add(new DeficiencyStatus { Name = "Open", Order = 1 });
-                    context.DeficiencyTypes.Add(new DeficiencyType { Name = "Crack", Order = 1 });
+                    context.DeficiencyStatuses.Add(new DeficiencyStatus { NameDE = "Done", Order = 2 });
+                    context.DeficiencyStatuses.Add(new DeficiencyStatus { NameDE = "Open", Order = 1 });
+                    context.DeficiencyTypes.Add(new DeficiencyType { NameDE = "Crack", Order = 1 });
                     context.SaveChanges();
                 }
             }
@@ -41,7 +41,7 @@ namespace TALDAREN.Tests.Deficiencies
             {
                 var errors = Site.Errors(c);
                 Assert.True(c.CanEdit() && c.CanPrint() && !c.CanEditAsClient());
-                Assert.Equal(new[] { "Open", "Done" }, c.GetDeficiencyStatuses().Select(x => x.Name));
+                Assert.Equal(new[] { "Open", "Done" }, c.GetDeficiencyStatuses().Select(x => x.NameDE));
                 var company = c.GetCompany(site.CompanyID);
 
                 var first = c.AddDeficiency();
@@ -52,8 +52,8 @@ namespace TALDAREN.Tests.Deficiencies
                 var attachment = c.AddAttachment(first, file);
                 Assert.True(c.SaveChanges());
                 Assert.Equal(new object[] { 1, "Open", "Sam Site", "Sam Site", false },
-                    new object[] { first.Number, first.Status.Name, first.EnteredBy, first.StatusEnteredBy, first.EnteredByClient });
-                Assert.Equal("Open", c.GetDeficiencyCausers(first).Single().Status.Name);
+                    new object[] { first.Number, first.Status.NameDE, first.EnteredBy, first.StatusEnteredBy, first.EnteredByClient });
+                Assert.Equal("Open", c.GetDeficiencyCausers(first).Single().Status.NameDE);
                 Assert.Equal(causer.ID, c.GetDeficiencyCauser(first, company).ID);
 
                 c.AddDeficiencyHistoryItem(first, "Done", new DateTime(2024, 7, 1), "Injected");
@@ -76,7 +76,7 @@ namespace TALDAREN.Tests.Deficiencies
                 Assert.True(c.SaveChanges());
                 Assert.Equal(3, renewed.Number);
                 Assert.Equal(new DateTime(2024, 7, 1), c.GetDeficiencyCausers(renewed).Single().Deadline);
-                Assert.Equal("Crack", c.GetDeficiency(renewed.ID).DeficiencyType.Name);
+                Assert.Equal("Crack", c.GetDeficiency(renewed.ID).DeficiencyType.NameDE);
                 Assert.Single(c.GetDeficiencyHistory(renewed));
 
                 first.IsClosed = true;
