@@ -6,7 +6,6 @@ using System.IO;
 using System.Data.Entity;
 
 using TALDAREN.Model;
-using TALDAREN.Model.Service;
 using TALDAREN.ResX;
 using TALDAREN.Controllers.Configuration;
 
@@ -205,7 +204,7 @@ namespace TALDAREN.Controllers.Deficiencies
         }
         public Deficiency GetDeficiencyByNumber(Int32 n)
         {
-            var query = context.Deficiencies.Where(i => i.Number.Value == n);
+            var query = context.Deficiencies.Where(i => i.ProjectID == projectID && i.Number.Value == n);
             return Executor.GetFirstOrDefault(query);
         }
         Int32 GetNextDeficiencyID()

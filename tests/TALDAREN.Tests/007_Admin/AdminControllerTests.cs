@@ -112,7 +112,12 @@ namespace TALDAREN.Tests.TALDARENControllers
                     r.ProjectID = project.ID;
                 });
             CheckList(a => a.AddDeficiencyStatus(Name()), a => a.GetDeficiencyStatuses(), (a, x, r) => a.DeleteDeficiencyStatus(x, r),
-                c => c.DeficiencyCausers, (r, x) => r.Status = x, r => r.Status);
+                c => c.DeficiencyCausers, (r, x) => r.Status = x, r => r.Status, (c, r) =>
+                {
+                    // A causer belongs to a deficiency and a company (both required).
+                    r.Deficiency = new Deficiency { Project = new Project { Name = Name() } };
+                    r.Company = new Company { Name = Name() };
+                });
             CheckList(a => a.AddContractType(Name()), a => a.GetContractTypes(), (a, x, r) => a.DeleteContractType(x, r),
                 c => c.Opportunities, (r, x) => r.ContractType = x, r => r.ContractType);
             CheckList(a => a.AddContractStatus(Name()), a => a.GetContractStatuses(), (a, x, r) => a.DeleteContractStatus(x, r),
