@@ -172,4 +172,10 @@ namespace TALDAREN.Model
         public int Order { get; set; }
         public virtual MeetingTemplate MeetingTemplate { get; set; }
     }
+
+    public partial class Topic
+    {
+        /// <summary>The topic's number (its sort order) and name.</summary>
+        public string FullName => Sort + " " + Name;
+    }
 }

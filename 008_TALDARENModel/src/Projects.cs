@@ -309,4 +309,10 @@ namespace TALDAREN.Model
 
         public override string ToString() => Name;
     }
+
+    public partial class WBSItem
+    {
+        /// <summary>The names from the top item of the tree down to this one.</summary>
+        public string FullName => Parent == null ? Name : Parent.FullName + " / " + Name;
+    }
 }
