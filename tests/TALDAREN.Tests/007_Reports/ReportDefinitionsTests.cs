@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using TALDAREN.Controllers.Links;
 using TALDAREN.Controllers.Reports;
 using TALDAREN.Model;
 using Xunit;
@@ -19,6 +21,75 @@ namespace TALDAREN.Tests.TALDARENControllers
         private readonly CoreDatabase db;
 
         public ReportDefinitionsTests(CoreDatabase db) => this.db = db;
+
+        [Fact]
+        public void AddCopyTranslateExportImportAndDelete()
+        {
+            var file = Path.Combine(db.Folder, "single-" + Guid.NewGuid().ToString("N"), "Link list.frx");
+            var fr = CultureInfo.GetCultureInfo("fr");
+            int reportID;
+            using (var reports = new ReportsController(new LinksReportController(), "admin"))
+            {
+                Exception error = null;
+                reports.DataError += (s, e) => error = e.ErrorException;
+                Assert.True(reports.CanEdit() && reports.CanEditLockedReport());
+                var report = reports.AddReport(ModuleType.Links);
+                // a new template from the engine: a .frx without texts
+                Assert.Empty(reports.AddReportLanguage(report, fr));
+                report.Name = "Link list";
+                report.ReportDataType = ReportDataType.All.ToString();
+                report.Language = "en";
+                report.Data = Template;
+                var copy = reports.CopyReport(report);
+                Assert.True(reports.SaveChanges());
+                Assert.Equal("Link list (Copy)", copy.Name);
+                Assert.Equal(Template, copy.Data);
+                Assert.NotNull(copy.GUID);
+
+                // the texts that are no data fields get a translation each
+                var translations = reports.AddReportLanguage(report, fr);
+                Assert.Equal(new[] { "Title", "Caption" }, translations.Select(x => x.Key));
+                translations[0].Text = "Liens";
+                Assert.True(reports.SaveChanges());
+                Assert.Equal(new[] { "fr", "en" }, reports.GetReportLanguages(report, true));
+
+                // the template changed: a text gone, one new; the kept translation stays
+                report.Data = Template.Replace("Name=\"Caption\" Text=\"Address\"", "Name=\"Footer\" Text=\"Page\"");
+                var kept = reports.RefreshReportTranslation(report, fr);
+                Assert.Equal("Liens", Assert.Single(kept).Text);
+                Assert.True(reports.SaveChanges());
+                Assert.Equal(new[] { "Footer:Page", "Title:Liens" },
+                    reports.GetReport(report.ID).Translations.Select(x => x.Name + ":" + x.Text).OrderBy(x => x));
+
+                reports.ExportReport(file, report);
+                Assert.Equal(report.Data, File.ReadAllText(file));
+                var imported = reports.ImportReport(file, ModuleType.Drawings);
+                Assert.True(reports.SaveChanges());
+                Assert.NotEqual(report.ID, imported.ID);
+                Assert.Equal(new object[] { report.GUID, "Link list", "All", "Links", report.Data, false },
+                    new object[] { imported.GUID, imported.Name, imported.ReportDataType, imported.Module.Name, imported.Data, imported.Locked });
+                Assert.Equal(new[] { "Footer:Page", "Title:Liens" }, imported.Translations.Select(x => x.Name + ":" + x.Text).OrderBy(x => x));
+
+                reports.DeleteReportLanguage(imported, fr);
+                reports.DeleteReport(copy);
+                Assert.True(reports.SaveChanges());
+                Assert.Empty(reports.GetReportLanguages(imported, false));
+                var links = reports.GetReports(ModuleType.Links).Select(x => x.ID).ToList();
+                Assert.Contains(report.ID, links);
+                Assert.Contains(imported.ID, links);
+                Assert.DoesNotContain(copy.ID, links);
+
+                // a report with translations is deleted with them
+                reportID = report.ID;
+                reports.DeleteReport(report);
+                Assert.True(reports.SaveChanges());
+                Assert.Null(reports.GetReport(reportID));
+                Assert.Null(error);
+            }
+
+            using (var context = db.NewContext())
+                Assert.Empty(context.ReportTranslations.Where(x => x.ReportID == reportID));
+        }
 
         [Fact]
         public void BulkExportAndImportOfAFolderTree()
