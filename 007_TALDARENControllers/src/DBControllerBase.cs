@@ -109,7 +109,10 @@ namespace TALDAREN.Controllers
             }
             try
             {
-                Executor.SaveChanges(context);
+                if (!Executor.SaveChanges(context))
+                {
+                    return false;
+                }
             }
             catch (Exception ex)
             {

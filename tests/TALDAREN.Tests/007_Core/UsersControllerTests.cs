@@ -82,5 +82,19 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.Empty(bert.GetGeneralRoles(userID));
             }
         }
+
+        [Fact]
+        public void A_save_the_database_refuses_reports_failure_and_the_error()
+        {
+            using (var users = new UsersController(db.Manager, TALDARENInitializer.AdminUserName))
+            {
+                Exception error = null;
+                users.DataError += (sender, e) => error = e.ErrorException;
+                users.GetUser(TALDARENInitializer.AdminUserName).ProjectID = int.MaxValue;
+
+                Assert.False(users.SaveChanges());
+                Assert.NotNull(error);
+            }
+        }
     }
 }
