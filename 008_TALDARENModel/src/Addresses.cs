@@ -2,6 +2,7 @@
  * The address book: companies and employees, and their attachments.
  */
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 
@@ -14,6 +15,7 @@ namespace TALDAREN.Model
         public virtual DbSet<CertificateAttachment> CertificateAttachments { get; set; }
         public virtual DbSet<Employee> Employees { get; set; }
         public virtual DbSet<EmployeeCertificateAttachment> EmployeeCertificateAttachments { get; set; }
+        public virtual DbSet<CompanyCategory> CompanyCategories { get; set; }
     }
 
     public partial class Company
@@ -21,6 +23,8 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string Name { get; set; }
         public bool Deleted { get; set; }
+        public virtual CompanyCategory Category { get; set; }
+        public virtual ICollection<ProjectCompany> ProjectCompanies { get; set; } = new HashSet<ProjectCompany>();
 
         public override string ToString() => Name;
     }
@@ -37,6 +41,8 @@ namespace TALDAREN.Model
         public int? CompanyID { get; set; }
         public virtual Company Company { get; set; }
         public Guid? GUID { get; set; }
+        public bool Inactive { get; set; }
+        public string Email { get; set; }
 
         /// <summary>The display name: first name and last name.</summary>
         [NotMapped]
@@ -73,5 +79,11 @@ namespace TALDAREN.Model
         public DateTime? FileDate { get; set; }
         public int? FileSize { get; set; }
         public double? CRC { get; set; }
+    }
+
+    public partial class CompanyCategory
+    {
+        public int ID { get; set; }
+        public int Order { get; set; }
     }
 }

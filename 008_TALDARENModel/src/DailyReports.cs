@@ -2,6 +2,7 @@
  * Daily reports: their work items and attachments.
  */
 using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 
 namespace TALDAREN.Model
@@ -11,12 +12,24 @@ namespace TALDAREN.Model
         public virtual DbSet<DailyReport> DailyReports { get; set; }
         public virtual DbSet<WorkItem> WorkItems { get; set; }
         public virtual DbSet<DailyReportAttachment> DailyReportAttachments { get; set; }
+        public virtual DbSet<Machine> Machines { get; set; }
+        public virtual DbSet<MachineOperation> MachineOperations { get; set; }
+        public virtual DbSet<MaterialDelivery> MaterialDeliveries { get; set; }
+        public virtual DbSet<Worker> Workers { get; set; }
+        public virtual DbSet<Distortion> Distortions { get; set; }
+        public virtual DbSet<Instruction> Instructions { get; set; }
     }
 
     public partial class DailyReport
     {
         public int ID { get; set; }
         public int ProjectID { get; set; }
+        public virtual ICollection<WorkItem> WorkItems { get; set; } = new HashSet<WorkItem>();
+        public virtual ICollection<MachineOperation> MachineOperations { get; set; } = new HashSet<MachineOperation>();
+        public virtual ICollection<MaterialDelivery> MaterialDeliveries { get; set; } = new HashSet<MaterialDelivery>();
+        public virtual ICollection<Worker> Workers { get; set; } = new HashSet<Worker>();
+        public virtual ICollection<Distortion> Distortions { get; set; } = new HashSet<Distortion>();
+        public virtual ICollection<Instruction> Instructions { get; set; } = new HashSet<Instruction>();
     }
 
     public partial class WorkItem
@@ -24,11 +37,57 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string Location { get; set; }
         public virtual DailyReport DailyReport { get; set; }
+        public virtual WBSItem WBSItem { get; set; }
     }
 
     public partial class DailyReportAttachment : IGeneralFileAttachment
     {
         public int ID { get; set; }
         public Guid? GUID { get; set; }
+    }
+
+    /// <summary>
+    /// A machine of a project (or of every project when ProjectID is null).
+    /// </summary>
+    public partial class Machine
+    {
+        public int ID { get; set; }
+        public int? ProjectID { get; set; }
+        public string Name { get; set; }
+
+        /// <summary>A new machine with this machine's name, in no project.</summary>
+        public Machine Clone() => new Machine { Name = Name };
+
+        public override string ToString() => Name;
+    }
+
+    public partial class MachineOperation
+    {
+        public int ID { get; set; }
+        public virtual DailyReport DailyReport { get; set; }
+    }
+
+    public partial class MaterialDelivery
+    {
+        public int ID { get; set; }
+        public virtual DailyReport DailyReport { get; set; }
+    }
+
+    public partial class Worker
+    {
+        public int ID { get; set; }
+        public virtual DailyReport DailyReport { get; set; }
+    }
+
+    public partial class Distortion
+    {
+        public int ID { get; set; }
+        public int DailyReportID { get; set; }
+    }
+
+    public partial class Instruction
+    {
+        public int ID { get; set; }
+        public int DailyReportID { get; set; }
     }
 }

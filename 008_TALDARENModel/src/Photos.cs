@@ -17,5 +17,6 @@ namespace TALDAREN.Model
         public int ProjectID { get; set; }
         public string Location { get; set; }
         public Guid? GUID { get; set; }
+        public virtual WBSItem WBSItem { get; set; }
     }
 }

@@ -1,8 +1,10 @@
 /*
- * Projects with their regions, countries, participants, WBS items and e-mail lists.
+ * Projects with their regions, countries, participants, WBS items and e-mail lists; contracts, modifications,
+ * warranties, subcontracts, letters and report templates, and the monthly performance.
  */
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using System.Data.Entity.ModelConfiguration;
@@ -27,6 +29,14 @@ namespace TALDAREN.Model
         public virtual DbSet<WBSItem> WBSItems { get; set; }
         public virtual DbSet<EmailList> EmailLists { get; set; }
         public virtual DbSet<EmailListItem> EmailListItems { get; set; }
+        public virtual DbSet<ProjectStatus> ProjectStatuses { get; set; }
+        public virtual DbSet<ContractStatus> ContractStatuses { get; set; }
+        public virtual DbSet<Subcontract> Subcontracts { get; set; }
+        public virtual DbSet<PerformanceMonth> PerformanceMonths { get; set; }
+        public virtual DbSet<Performance> Performances { get; set; }
+        public virtual DbSet<ProjectLetter> ProjectLetters { get; set; }
+        public virtual DbSet<LetterTemplate> LetterTemplates { get; set; }
+        public virtual DbSet<ReportTemplate> ReportTemplates { get; set; }
     }
 
     public partial class Project : IComparable<Project>
@@ -48,7 +58,62 @@ namespace TALDAREN.Model
         public virtual ICollection<ProjectTechnicalPointOfContact> TechnicalPointsOfContact { get; set; } = new HashSet<ProjectTechnicalPointOfContact>();
         public virtual ICollection<ProjectCompany> ProjectCompanies { get; set; } = new HashSet<ProjectCompany>();
         public virtual ICollection<ProjectEmployee> ProjectEmployees { get; set; } = new HashSet<ProjectEmployee>();
-        public virtual ICollection<WBSItem> WBSItems { get; set; } = new HashSet<WBSItem>();
+        public virtual ObservableCollection<WBSItem> WBSItems { get; set; } = new ObservableCollection<WBSItem>();
+        public string ProjectNumber { get; set; }
+        public string SolicitationNumber { get; set; }
+        public string CostAccount { get; set; }
+        public string Description { get; set; }
+        public string Comments { get; set; }
+        public string Address1 { get; set; }
+        public string Address2 { get; set; }
+        public string Address3 { get; set; }
+        public string Street { get; set; }
+        public string Zip { get; set; }
+        public string Town { get; set; }
+        public string Phone { get; set; }
+        public string Fax { get; set; }
+        public bool IsNew { get; set; }
+        public bool IsJointVenture { get; set; }
+        public double PercentComplete { get; set; }
+        public decimal Amount { get; set; }
+        public decimal ModificationsAmount { get; set; }
+        public DateTime? AwardDate { get; set; }
+        public DateTime? ContractualStartDate { get; set; }
+        public DateTime? ContractualEndDate { get; set; }
+        public DateTime? ActualStartDate { get; set; }
+        public DateTime? ActualEndDate { get; set; }
+        public DateTime? TotalEndDate { get; set; }
+        public string ReasonDeleted { get; set; }
+        public DateTime? DateDeleted { get; set; }
+        public string UserDeleted { get; set; }
+        /// <summary>Captions of the project's lists (WBS, locations, drawing options).</summary>
+        public string WBSName { get; set; }
+        public string LocationName { get; set; }
+        public string DrawingKindsName { get; set; }
+        public string DrawingTypesName { get; set; }
+        public string DesignPhasesName { get; set; }
+        public string DesignStatesName { get; set; }
+        public string DrawingCustomAttributesName { get; set; }
+        public int? StatusID { get; set; }
+        public virtual ProjectStatus Status { get; set; }
+        public int? ProjectManagerID { get; set; }
+        public virtual Employee ProjectManager { get; set; }
+        public virtual ICollection<ProjectAttachment> Attachments { get; set; } = new HashSet<ProjectAttachment>();
+        public virtual ICollection<ProjectLetter> Letters { get; set; } = new HashSet<ProjectLetter>();
+        public virtual ICollection<ReportTemplate> ReportTemplates { get; set; } = new HashSet<ReportTemplate>();
+        public virtual ICollection<EmailList> EmailLists { get; set; } = new HashSet<EmailList>();
+        public virtual ICollection<Machine> Machines { get; set; } = new HashSet<Machine>();
+        public virtual ICollection<DailyReport> DailyReports { get; set; } = new HashSet<DailyReport>();
+        public virtual ICollection<Deficiency> Deficiencies { get; set; } = new HashSet<Deficiency>();
+        public virtual ICollection<Photo> Photos { get; set; } = new HashSet<Photo>();
+        public virtual ICollection<Drawing> Drawings { get; set; } = new HashSet<Drawing>();
+        public virtual ICollection<Designer> DrawingDesigners { get; set; } = new HashSet<Designer>();
+        public virtual ICollection<DrawingCustomAttribute> DrawingCustomAttributes { get; set; } = new HashSet<DrawingCustomAttribute>();
+        public virtual ICollection<DesignPhase> DesignPhases { get; set; } = new HashSet<DesignPhase>();
+        public virtual ICollection<DesignState> DesignStates { get; set; } = new HashSet<DesignState>();
+        public virtual ICollection<DrawingKind> DrawingKinds { get; set; } = new HashSet<DrawingKind>();
+        public virtual ICollection<DrawingType> DrawingTypes { get; set; } = new HashSet<DrawingType>();
+        public virtual ICollection<MeetingType> MeetingTypes { get; set; } = new HashSet<MeetingType>();
 
         /// <summary>
         /// Projects sort by name (ordinal, ignoring case), then by ID.
@@ -70,6 +135,9 @@ namespace TALDAREN.Model
         public string NameDE { get; set; }
         public int Order { get; set; }
 
+        [NotMapped]
+        public string Name => NameDE;
+
         /// <summary>
         /// Regions sort by Order, then by name.
         /// </summary>
@@ -87,21 +155,29 @@ namespace TALDAREN.Model
     public partial class Country
     {
         public int ID { get; set; }
+        public int Order { get; set; }
     }
 
     public partial class Currency
     {
         public int ID { get; set; }
+        public int ProjectID { get; set; }
+        public decimal Factor { get; set; }
     }
 
     public partial class Contract
     {
         public int ID { get; set; }
+        public string Number { get; set; }
+        public string Name { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
     }
 
     public partial class Modification
     {
         public int ID { get; set; }
+        public virtual Project Project { get; set; }
+        public virtual ICollection<ModificationAttachment> Attachments { get; set; } = new HashSet<ModificationAttachment>();
     }
 
     public partial class ModificationAttachment : IFileAttachment
@@ -112,11 +188,13 @@ namespace TALDAREN.Model
         public DateTime? FileDate { get; set; }
         public int? FileSize { get; set; }
         public double? CRC { get; set; }
+        public virtual Modification Modification { get; set; }
     }
 
     public partial class Warranty
     {
         public int ID { get; set; }
+        public virtual Project Project { get; set; }
     }
 
     public partial class ProjectAttachment : IFileAttachment
@@ -127,6 +205,8 @@ namespace TALDAREN.Model
         public DateTime? FileDate { get; set; }
         public int? FileSize { get; set; }
         public double? CRC { get; set; }
+        public string Description { get; set; }
+        public virtual Project Project { get; set; }
     }
 
     public partial class ProjectCompany
@@ -137,6 +217,9 @@ namespace TALDAREN.Model
         public int? CompanyID { get; set; }
         public virtual Company Company { get; set; }
         public bool Inactive { get; set; }
+        public bool IsExecutingCompany { get; set; }
+        public virtual CompanyCategory Category { get; set; }
+        public virtual ICollection<Subcontract> Subcontracts { get; set; } = new HashSet<Subcontract>();
     }
 
     public partial class ProjectEmployee
@@ -152,11 +235,19 @@ namespace TALDAREN.Model
     public partial class ProjectContractingPointOfContact
     {
         public int ID { get; set; }
+        public string Description { get; set; }
+        public virtual Project Project { get; set; }
+        public virtual Company Company { get; set; }
+        public virtual Employee Employee { get; set; }
     }
 
     public partial class ProjectTechnicalPointOfContact
     {
         public int ID { get; set; }
+        public string Description { get; set; }
+        public virtual Project Project { get; set; }
+        public virtual Company Company { get; set; }
+        public virtual Employee Employee { get; set; }
     }
 
     public partial class WBSItem
@@ -164,9 +255,18 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string Name { get; set; }
         public int ProjectID { get; set; }
+        public virtual Project Project { get; set; }
         public int? ParentID { get; set; }
         public virtual WBSItem Parent { get; set; }
-        public virtual ICollection<WBSItem> Children { get; set; } = new HashSet<WBSItem>();
+        public virtual ObservableCollection<WBSItem> Children { get; set; } = new ObservableCollection<WBSItem>();
+        public virtual ICollection<Deficiency> Deficiencies { get; set; } = new HashSet<Deficiency>();
+        public virtual ICollection<Drawing> Drawings { get; set; } = new HashSet<Drawing>();
+        public virtual ICollection<Photo> Photos { get; set; } = new HashSet<Photo>();
+        public virtual ICollection<QCItem> QCItems { get; set; } = new HashSet<QCItem>();
+        public virtual ICollection<WorkItem> WorkItems { get; set; } = new HashSet<WorkItem>();
+
+        /// <summary>A new item with this item's name, in no project and without children.</summary>
+        public WBSItem Clone() => new WBSItem { Name = Name };
 
         public override string ToString() => Name;
     }
@@ -189,6 +289,9 @@ namespace TALDAREN.Model
         public int? ProjectID { get; set; }
         public virtual ICollection<EmailListItem> Items { get; set; } = new HashSet<EmailListItem>();
 
+        /// <summary>A new list with this list's name, in no project.</summary>
+        public EmailList Clone() => new EmailList { Name = Name };
+
         public override string ToString() => Name;
     }
 
@@ -196,5 +299,121 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public virtual EmailList List { get; set; }
+    }
+
+    public partial class ProjectStatus
+    {
+        public int ID { get; set; }
+        public string NameDE { get; set; }
+        public int Order { get; set; }
+
+        [NotMapped]
+        public string Name => NameDE;
+
+        public override string ToString() => Name;
+    }
+
+    public partial class ContractStatus
+    {
+        public int ID { get; set; }
+        public int Order { get; set; }
+    }
+
+    public partial class Subcontract
+    {
+        public int ID { get; set; }
+        public virtual ProjectCompany ProjectCompany { get; set; }
+    }
+
+    /// <summary>
+    /// A month of the project performance overview, with one Performance row per project.
+    /// </summary>
+    public partial class PerformanceMonth
+    {
+        public int ID { get; set; }
+        public DateTime Month { get; set; }
+        public virtual ICollection<Performance> Performance { get; set; } = new HashSet<Performance>();
+    }
+
+    /// <summary>
+    /// The performance of a project in a month: a copy of the project's figures, the percentage complete and the
+    /// performance reached by the end of the previous month (LastPerformance).
+    /// </summary>
+    public partial class Performance
+    {
+        public int ID { get; set; }
+        public int MonthID { get; set; }
+        public virtual PerformanceMonth Month { get; set; }
+        public int? ProjectID { get; set; }
+        public string ProjectName { get; set; }
+        public string ProjectNumber { get; set; }
+        public string SolicitationNumber { get; set; }
+        public string CostAccount { get; set; }
+        public string Contract { get; set; }
+        public string Region { get; set; }
+        public string Status { get; set; }
+        public string ProjectManager { get; set; }
+        public int? ProjectManagerID { get; set; }
+        public DateTime? AwardDate { get; set; }
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
+        public decimal? ProjectAmount { get; set; }
+        public decimal? ModificationsAmount { get; set; }
+        public double PercentComplete { get; set; }
+        public decimal? LastPerformance { get; set; }
+        public string Comments { get; set; }
+        public bool Verified { get; set; }
+
+        /// <summary>The performance reached so far: the percentage complete of project and modifications amount.</summary>
+        [NotMapped]
+        public decimal PerformanceAmount => ((ProjectAmount ?? 0) + (ModificationsAmount ?? 0)) * (decimal)PercentComplete / 100;
+
+        /// <summary>The performance of this month: what was reached since the previous month.</summary>
+        [NotMapped]
+        public decimal CurrentPerformance => PerformanceAmount - (LastPerformance ?? 0);
+    }
+
+    public partial class ProjectLetter
+    {
+        public int ID { get; set; }
+        public int ProjectID { get; set; }
+        public string Name { get; set; }
+        public string Subject { get; set; }
+        public string LetterStart { get; set; }
+        public string LetterEnd { get; set; }
+
+        /// <summary>A new letter with this letter's texts, in no project.</summary>
+        public ProjectLetter Clone() => new ProjectLetter { Name = Name, Subject = Subject, LetterStart = LetterStart, LetterEnd = LetterEnd };
+
+        public override string ToString() => Name;
+    }
+
+    /// <summary>
+    /// A letter every new project can take over (ProjectOptionsController.CopyStandardLetters).
+    /// </summary>
+    public partial class LetterTemplate
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public string Subject { get; set; }
+        public string LetterStart { get; set; }
+        public string LetterEnd { get; set; }
+    }
+
+    /// <summary>
+    /// A project's images for its letters and reports.
+    /// </summary>
+    public partial class ReportTemplate
+    {
+        public int ID { get; set; }
+        public int? ProjectID { get; set; }
+        public virtual Project Project { get; set; }
+        public byte[] AddressImage { get; set; }
+        public byte[] LetterHeader { get; set; }
+        public byte[] LetterFooter { get; set; }
+        public byte[] ReportLogo { get; set; }
+
+        /// <summary>A new template with this template's images, in no project.</summary>
+        public ReportTemplate Clone() => new ReportTemplate { AddressImage = AddressImage, LetterHeader = LetterHeader, LetterFooter = LetterFooter, ReportLogo = ReportLogo };
     }
 }

@@ -24,5 +24,6 @@ namespace TALDAREN.Model
         public string Location { get; set; }
         public virtual QCList QCList { get; set; }
         public Guid? GUID { get; set; }
+        public virtual WBSItem WBSItem { get; set; }
     }
 }

@@ -1,7 +1,8 @@
 /*
  * Creates the schema when the database does not exist yet and seeds what any job needs to begin: one Module per
  * ModuleType, one SpecialRight per Rights value (Name = the enum's name) in its module, an administrator role holding
- * every right, and the user AdminUserName (password AdminPassword) in that role.
+ * every right, and the user AdminUserName (password AdminPassword) in that role; the time categories and the
+ * opportunity status the controllers address by ID.
  */
 using System;
 using System.Collections.Generic;
@@ -66,6 +67,19 @@ namespace TALDAREN.Model
                 PasswordHash = PasswordHelper.GetPasswordHash(AdminPassword),
             });
             user.GeneralRoles.Add(role);
+
+            context.SaveChanges();
+
+            // Rows the controllers address by ID (auto-increment from 1, so one save each keeps the order):
+            // TimeCategories.Work (1), holiday (2) and day off (5) in TimeController, OpportunityStatuses.Identified (1) in
+            // AcquisitionController.
+            var timeCategories = new[] { "Work", "Holiday", "Vacation", "Illness", "Day off" };
+            for (int i = 0; i < timeCategories.Length; i++)
+            {
+                context.TimeCategories.Add(new TimeCategory { NameDE = timeCategories[i], Order = i + 1 });
+                context.SaveChanges();
+            }
+            context.OpportunityStatuses.Add(new OpportunityStatus { NameDE = "Identified", Order = 1 });
             context.SaveChanges();
         }
     }

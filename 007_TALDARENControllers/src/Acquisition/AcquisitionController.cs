@@ -4,7 +4,6 @@ using System.Linq;
 using TALDAREN.Model;
 using System.Windows;
 using System.Data.Entity;
-using TALDAREN.Controllers.Attachments;
 using TALDAREN.Controllers.Configuration;
 using TALDAREN.DB;
 using TALDAREN.Controllers.Files;

@@ -82,7 +82,7 @@ namespace TALDAREN.Controllers.Time
                         timeDay.End = standard.End;
                         timeDay.Break = standard.Break;
                         timeDay.RequiredWork = standard.RequiredWork;
-                        if (SystemTools.Dates.IsHoliday(day))
+                        if (BELVOVEX.Tools.SystemTools.Dates.IsHoliday(day))
                         {
                             timeDay.CategoryID = 2;
                         }

@@ -102,6 +102,7 @@ namespace TALDAREN.Controllers.Todo
             context.TodoItems.Add(item);
 
             item.Creator = GetEmployee(User.EmployeeID.Value);
+            item.ProjectID = projectID;
             if (projectID != null)
                 item.ProjectName = GetProject(projectID.Value).Name;
 

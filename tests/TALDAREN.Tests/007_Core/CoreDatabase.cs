@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using BELVOVEX.Tools.Infrastructure;
 using BELVOVEX.Tools.Security;
+using TALDAREN.Controllers;
 using TALDAREN.Controllers.Configuration;
+using TALDAREN.Controllers.Files;
 using TALDAREN.DB;
 using TALDAREN.DB.MSSQL;
 using TALDAREN.DB.MySQL;
@@ -54,8 +57,13 @@ namespace TALDAREN.Tests.TALDARENControllers
                 DirectoryPath = Path.Combine(Folder, "files"),
                 LicenseServer = "http://127.0.0.1:" + ClosedPort() + "/",
             };
+            Definitions.Config.Connections.RemoveAll(x => x.Name == ConnectionName);
             Definitions.Config.Connections.Add(Connection);
             Definitions.Config.SetCurrentConnection(ConnectionName);
+
+            // A fixture is a fresh program run: the file manager of an earlier fixture (its folder dropped) is forgotten.
+            FileManagerFactory.Instance.Reset();
+            typeof(TALDARENController).GetField("fileManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             Manager = new ConnectionManager(Connection);
             using (var context = Manager.GetTALDARENContext())

@@ -15,7 +15,7 @@ using TALDAREN.Controllers.Meetings;
 using TALDAREN.Controllers.Photos;
 using TALDAREN.Controllers.QC;
 using System.Data.Entity;
-using TALDAREN.Controllers.TimeRecording;
+using TALDAREN.Controllers.Time;
 
 namespace TALDAREN.Controllers.Reports.DTO
 {

@@ -1,0 +1,50 @@
+/*
+ * To-do items with their statuses and priorities. An item made from another module keeps the module's name
+ * (ModuleType) and the source item's ID.
+ */
+using System;
+using System.Data.Entity;
+
+namespace TALDAREN.Model
+{
+    public partial class TALDARENContext
+    {
+        public virtual DbSet<TodoItem> TodoItems { get; set; }
+        public virtual DbSet<TodoStatus> TodoStatuses { get; set; }
+        public virtual DbSet<TodoPriority> TodoPriorities { get; set; }
+    }
+
+    public partial class TodoItem
+    {
+        public int ID { get; set; }
+        public string Description { get; set; }
+        public string Comments { get; set; }
+        public DateTime DateCreated { get; set; }
+        public DateTime? DueDate { get; set; }
+        public bool Reminder { get; set; }
+        public int? CreatorID { get; set; }
+        public virtual Employee Creator { get; set; }
+        public int? ResponsibleID { get; set; }
+        public virtual Employee Responsible { get; set; }
+        public int? ProjectID { get; set; }
+        public string ProjectName { get; set; }
+        public string Module { get; set; }
+        public int? ItemSourceID { get; set; }
+        public int? StatusID { get; set; }
+        public virtual TodoStatus Status { get; set; }
+        public int? PriorityID { get; set; }
+        public virtual TodoPriority Priority { get; set; }
+    }
+
+    public partial class TodoStatus
+    {
+        public int ID { get; set; }
+        public int Order { get; set; }
+    }
+
+    public partial class TodoPriority
+    {
+        public int ID { get; set; }
+        public int Order { get; set; }
+    }
+}
