@@ -148,6 +148,8 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
 
         public override string ToString() => NameDE;
     }
@@ -163,19 +165,33 @@ namespace TALDAREN.Model
     public partial class BuildingType
     {
         public int ID { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
         public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+
+        public override string ToString() => NameDE;
     }
 
     public partial class ContractType
     {
         public int ID { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+
+        public override string ToString() => NameDE;
     }
 
     public partial class TenderType
     {
         public int ID { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+
+        public override string ToString() => NameDE;
     }
 }

@@ -30,12 +30,12 @@ namespace TALDAREN.Model
         public virtual DbSet<EmailList> EmailLists { get; set; }
         public virtual DbSet<EmailListItem> EmailListItems { get; set; }
         public virtual DbSet<ProjectStatus> ProjectStatuses { get; set; }
+        public virtual DbSet<Machine> Machines { get; set; }
         public virtual DbSet<ContractStatus> ContractStatuses { get; set; }
         public virtual DbSet<Subcontract> Subcontracts { get; set; }
         public virtual DbSet<PerformanceMonth> PerformanceMonths { get; set; }
         public virtual DbSet<Performance> Performances { get; set; }
         public virtual DbSet<ProjectLetter> ProjectLetters { get; set; }
-        public virtual DbSet<LetterTemplate> LetterTemplates { get; set; }
         public virtual DbSet<ReportTemplate> ReportTemplates { get; set; }
     }
 
@@ -114,6 +114,12 @@ namespace TALDAREN.Model
         public virtual ICollection<DrawingKind> DrawingKinds { get; set; } = new HashSet<DrawingKind>();
         public virtual ICollection<DrawingType> DrawingTypes { get; set; } = new HashSet<DrawingType>();
         public virtual ICollection<MeetingType> MeetingTypes { get; set; } = new HashSet<MeetingType>();
+        public virtual ICollection<VisibleProject> VisibleProjects { get; set; } = new HashSet<VisibleProject>();
+        public virtual ICollection<DeficiencyOccasion> DeficiencyOccasions { get; set; } = new HashSet<DeficiencyOccasion>();
+        public virtual ICollection<QCList> QCLists { get; set; } = new HashSet<QCList>();
+        public virtual ICollection<SendingItem> SendingItems { get; set; } = new HashSet<SendingItem>();
+        /// <summary>The drawing number scheme, e.g. "#drawingkind#-#number3#".</summary>
+        public string DrawingNumberDefinition { get; set; }
 
         /// <summary>
         /// Projects sort by name (ordinal, ignoring case), then by ID.
@@ -134,6 +140,10 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+        public virtual ICollection<Role> Roles { get; set; } = new HashSet<Role>();
 
         [NotMapped]
         public string Name => NameDE;
@@ -155,7 +165,16 @@ namespace TALDAREN.Model
     public partial class Country
     {
         public int ID { get; set; }
+        public string Name { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
+        public virtual ICollection<Company> Companies { get; set; } = new HashSet<Company>();
+        public virtual ICollection<Employee> Employees { get; set; } = new HashSet<Employee>();
+        public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+
+        public override string ToString() => NameDE;
     }
 
     public partial class Currency
@@ -254,6 +273,7 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public string Name { get; set; }
+        public string Symbol { get; set; }
         public int ProjectID { get; set; }
         public virtual Project Project { get; set; }
         public int? ParentID { get; set; }
@@ -287,6 +307,7 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string Name { get; set; }
         public int? ProjectID { get; set; }
+        public virtual Project Project { get; set; }
         public virtual ICollection<EmailListItem> Items { get; set; } = new HashSet<EmailListItem>();
 
         /// <summary>A new list with this list's name, in no project.</summary>
@@ -306,22 +327,30 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Project> Projects { get; set; } = new HashSet<Project>();
 
         [NotMapped]
         public string Name => NameDE;
 
-        public override string ToString() => Name;
+        public override string ToString() => NameDE;
     }
 
     public partial class ContractStatus
     {
         public int ID { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<Subcontract> Subcontracts { get; set; } = new HashSet<Subcontract>();
+
+        public override string ToString() => NameDE;
     }
 
     public partial class Subcontract
     {
         public int ID { get; set; }
+        public virtual ContractStatus ContractStatus { get; set; }
         public virtual ProjectCompany ProjectCompany { get; set; }
     }
 
@@ -373,6 +402,21 @@ namespace TALDAREN.Model
         public decimal CurrentPerformance => PerformanceAmount - (LastPerformance ?? 0);
     }
 
+    /// <summary>
+    /// A machine of a project, or a global one when ProjectID is null.
+    /// </summary>
+    public partial class Machine
+    {
+        public int ID { get; set; }
+        public string Name { get; set; }
+        public int? ProjectID { get; set; }
+
+        /// <summary>A new machine with this machine's name, in no project.</summary>
+        public Machine Clone() => new Machine { Name = Name };
+
+        public override string ToString() => Name;
+    }
+
     public partial class ProjectLetter
     {
         public int ID { get; set; }
@@ -386,18 +430,6 @@ namespace TALDAREN.Model
         public ProjectLetter Clone() => new ProjectLetter { Name = Name, Subject = Subject, LetterStart = LetterStart, LetterEnd = LetterEnd };
 
         public override string ToString() => Name;
-    }
-
-    /// <summary>
-    /// A letter every new project can take over (ProjectOptionsController.CopyStandardLetters).
-    /// </summary>
-    public partial class LetterTemplate
-    {
-        public int ID { get; set; }
-        public string Name { get; set; }
-        public string Subject { get; set; }
-        public string LetterStart { get; set; }
-        public string LetterEnd { get; set; }
     }
 
     /// <summary>

@@ -63,6 +63,9 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<TimeDay> Days { get; set; } = new HashSet<TimeDay>();
+        public virtual ICollection<TimeStandard> StandardTimes { get; set; } = new HashSet<TimeStandard>();
 
         public override string ToString() => NameDE;
     }

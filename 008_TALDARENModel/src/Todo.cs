@@ -2,6 +2,7 @@
  * To-do items with their statuses and priorities. An item made from another module keeps the module's name
  * (ModuleType) and the source item's ID.
  */
+using System.Collections.Generic;
 using System;
 using System.Data.Entity;
 
@@ -39,12 +40,22 @@ namespace TALDAREN.Model
     public partial class TodoStatus
     {
         public int ID { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<TodoItem> TodoItems { get; set; } = new HashSet<TodoItem>();
+
+        public override string ToString() => NameDE;
     }
 
     public partial class TodoPriority
     {
         public int ID { get; set; }
+        public string NameDE { get; set; }
         public int Order { get; set; }
+        public bool Locked { get; set; }
+        public virtual ICollection<TodoItem> TodoItems { get; set; } = new HashSet<TodoItem>();
+
+        public override string ToString() => NameDE;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -10,23 +9,11 @@ using TALDAREN.Controllers;
 using TALDAREN.Controllers.Configuration;
 using TALDAREN.Controllers.Files;
 using TALDAREN.DB;
-using TALDAREN.DB.MSSQL;
-using TALDAREN.DB.MySQL;
-using TALDAREN.DB.SQLServerCE;
 using TALDAREN.Model;
 using Xunit;
 
 namespace TALDAREN.Tests.TALDARENControllers
 {
-    /// <summary>
-    /// Minimal resolver for the tests, listing the three database definitions (the start program brings its own).
-    /// </summary>
-    public class TestDBResolver : IDBResolver
-    {
-        public IEnumerable<Type> GetDatabaseDefinitions() =>
-            new[] { typeof(MySQLDatabaseDefinition), typeof(MSSQLDatabaseDefinition), typeof(SQLServerCEDatabaseDefinition) };
-    }
-
     /// <summary>
     /// One MariaDB database with a unique name for the controllers' core, created by the model on first use (schema and
     /// seed) and dropped at the end. Its connection is the current one of Definitions.Config; files go to a folder
@@ -39,14 +26,14 @@ namespace TALDAREN.Tests.TALDARENControllers
 
         public CoreDatabase()
         {
-            Services.Register<IDBResolver>(new TestDBResolver());
+            Services.Register<IDBResolver>(new DBResolver());
             Folder = Path.Combine(Path.GetTempPath(), "taldaren-core-" + Guid.NewGuid().ToString("N"));
             Globals.SettingsFolder = Path.Combine(Folder, "settings");
             Directory.CreateDirectory(Path.Combine(Folder, "files"));
 
             Connection = new DatabaseConnection
             {
-                Name = ConnectionName,
+                Name = ConnectionName + "-" + Guid.NewGuid().ToString("N"),
                 DatabaseType = DatabaseType.MySQLServer,
                 Server = "127.0.0.1",
                 Port = 3306,
@@ -59,7 +46,7 @@ namespace TALDAREN.Tests.TALDARENControllers
             };
             Definitions.Config.Connections.RemoveAll(x => x.Name == ConnectionName);
             Definitions.Config.Connections.Add(Connection);
-            Definitions.Config.SetCurrentConnection(ConnectionName);
+            Definitions.Config.SetCurrentConnection(Connection.Name);
 
             // A fixture is a fresh program run: the file manager of an earlier fixture (its folder dropped) is forgotten.
             FileManagerFactory.Instance.Reset();
