@@ -64,25 +64,25 @@ namespace TALDAREN.Controllers.Projects
                 }
 
                 //Deficiencies
-                while (item.Deficiencies.Any())
+                foreach (var x in item.Deficiencies.ToList())
                 {
-                    item.Deficiencies.First().WBSItem = replacement;
+                    x.WBSItem = replacement;
                 }
-                while (item.Drawings.Any())
+                foreach (var x in item.Drawings.ToList())
                 {
-                    item.Drawings.First().WBSItem = replacement;
+                    x.WBSItem = replacement;
                 }
-                while (item.Photos.Any())
+                foreach (var x in item.Photos.ToList())
                 {
-                    item.Photos.First().WBSItem = replacement;
+                    x.WBSItem = replacement;
                 }
-                while (item.QCItems.Any())
+                foreach (var x in item.QCItems.ToList())
                 {
-                    item.QCItems.First().WBSItem = replacement;
+                    x.WBSItem = replacement;
                 }
-                while (item.WorkItems.Any())
+                foreach (var x in item.WorkItems.ToList())
                 {
-                    item.WorkItems.First().WBSItem = replacement;
+                    x.WBSItem = replacement;
                 }
             }
             DeleteTree(item);
@@ -261,7 +261,7 @@ namespace TALDAREN.Controllers.Projects
                 //WBS
                 fromProject.WBSName = toProject.WBSName;
                 fromProject.LocationName = toProject.LocationName;
-                CopyWBSItems(fromProject, toProject.WBSItems, fromProject.WBSItems);
+                CopyWBSItems(fromProject, new System.Collections.ObjectModel.ObservableCollection<WBSItem>(toProject.WBSItems.Where(x => x.ParentID == null)), fromProject.WBSItems);
 
                 foreach (var item in toProject.Letters)
                 {
