@@ -51,6 +51,9 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public string Name { get; set; }
+        public string Subject { get; set; }
+        public string LetterStart { get; set; }
+        public string LetterEnd { get; set; }
 
         public override string ToString() => Name;
     }

@@ -1,7 +1,9 @@
 /*
- * To-do items with their statuses and priorities.
+ * To-do items with their statuses and priorities. An item made from another module keeps the module's name
+ * (ModuleType) and the source item's ID.
  */
 using System.Collections.Generic;
+using System;
 using System.Data.Entity;
 
 namespace TALDAREN.Model
@@ -16,7 +18,22 @@ namespace TALDAREN.Model
     public partial class TodoItem
     {
         public int ID { get; set; }
+        public string Description { get; set; }
+        public string Comments { get; set; }
+        public DateTime DateCreated { get; set; }
+        public DateTime? DueDate { get; set; }
+        public bool Reminder { get; set; }
+        public int? CreatorID { get; set; }
+        public virtual Employee Creator { get; set; }
+        public int? ResponsibleID { get; set; }
+        public virtual Employee Responsible { get; set; }
+        public int? ProjectID { get; set; }
+        public string ProjectName { get; set; }
+        public string Module { get; set; }
+        public int? ItemSourceID { get; set; }
+        public int? StatusID { get; set; }
         public virtual TodoStatus Status { get; set; }
+        public int? PriorityID { get; set; }
         public virtual TodoPriority Priority { get; set; }
     }
 
