@@ -213,6 +213,9 @@ namespace TALDAREN.Model
         public string Symbol { get; set; }
         public int Order { get; set; }
 
+        /// <summary>A new item with this item's name, symbol and order, in no project.</summary>
+        public DesignPhase Clone() => new DesignPhase { Name = Name, Symbol = Symbol, Order = Order };
+
         public override string ToString() => Name;
     }
 
@@ -223,6 +226,9 @@ namespace TALDAREN.Model
         public string Name { get; set; }
         public string Symbol { get; set; }
         public int Order { get; set; }
+
+        /// <summary>A new item with this item's name, symbol and order, in no project.</summary>
+        public DesignState Clone() => new DesignState { Name = Name, Symbol = Symbol, Order = Order };
 
         public override string ToString() => Name;
     }
@@ -235,6 +241,9 @@ namespace TALDAREN.Model
         public string Symbol { get; set; }
         public int Order { get; set; }
 
+        /// <summary>A new item with this item's name, symbol and order, in no project.</summary>
+        public DrawingKind Clone() => new DrawingKind { Name = Name, Symbol = Symbol, Order = Order };
+
         public override string ToString() => Name;
     }
 
@@ -246,6 +255,9 @@ namespace TALDAREN.Model
         public string Symbol { get; set; }
         public int Order { get; set; }
 
+        /// <summary>A new item with this item's name, symbol and order, in no project.</summary>
+        public DrawingType Clone() => new DrawingType { Name = Name, Symbol = Symbol, Order = Order };
+
         public override string ToString() => Name;
     }
 
@@ -256,6 +268,9 @@ namespace TALDAREN.Model
         public string Name { get; set; }
         public string Symbol { get; set; }
         public int Order { get; set; }
+
+        /// <summary>A new item with this item's name, symbol and order, in no project.</summary>
+        public DrawingCustomAttribute Clone() => new DrawingCustomAttribute { Name = Name, Symbol = Symbol, Order = Order };
 
         public override string ToString() => Name;
     }

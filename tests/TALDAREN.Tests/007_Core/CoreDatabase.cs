@@ -2,9 +2,12 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using BELVOVEX.Tools.Infrastructure;
 using BELVOVEX.Tools.Security;
+using TALDAREN.Controllers;
 using TALDAREN.Controllers.Configuration;
+using TALDAREN.Controllers.Files;
 using TALDAREN.DB;
 using TALDAREN.Model;
 using Xunit;
@@ -43,6 +46,10 @@ namespace TALDAREN.Tests.TALDARENControllers
             };
             Definitions.Config.Connections.Add(Connection);
             Definitions.Config.SetCurrentConnection(Connection.Name);
+
+            // A fixture is a fresh program run: the file manager of an earlier fixture (its folder dropped) is forgotten.
+            FileManagerFactory.Instance.Reset();
+            typeof(TALDARENController).GetField("fileManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
             Manager = new ConnectionManager(Connection);
             using (var context = Manager.GetTALDARENContext())
