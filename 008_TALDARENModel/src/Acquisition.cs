@@ -3,6 +3,7 @@
  * their lookup lists (statuses, building, contract and tender types).
  */
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Data.Entity;
 
@@ -193,5 +194,22 @@ namespace TALDAREN.Model
         public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
 
         public override string ToString() => NameDE;
+    }
+
+    public partial class SubmissionResult
+    {
+        /// <summary>This result is the own company's offer.</summary>
+        public bool MyOffer { get; set; }
+
+        /// <summary>The amount less the discount (percent).</summary>
+        public double Total => (Amount ?? 0) * (100 - Discount) / 100;
+
+        /// <summary>The total in percent of the lowest total of the opportunity's results.</summary>
+        public double PercentOfFirst => PercentOf(Opportunity?.SubmissionResults.Where(x => x.Amount.HasValue).Min(x => (double?)x.Total));
+
+        /// <summary>The total in percent of the own offer's total.</summary>
+        public double PercentOfMyOffer => PercentOf(Opportunity?.SubmissionResults.FirstOrDefault(x => x.MyOffer)?.Total);
+
+        private double PercentOf(double? total) => total > 0 ? Total * 100 / total.Value : 0;
     }
 }

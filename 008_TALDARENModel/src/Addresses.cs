@@ -224,4 +224,35 @@ namespace TALDAREN.Model
 
         public override string ToString() => NameDE;
     }
+
+    public partial class Company
+    {
+        public double? Evaluation { get; set; }
+        public bool IsDebarred { get; set; }
+        public bool IsFavored { get; set; }
+    }
+
+    public partial class Certificate
+    {
+        public string Description { get; set; }
+        public bool IsSubmitted { get; set; }
+        public DateTime? Issued { get; set; }
+        public bool Unlimited { get; set; }
+        public DateTime? ValidUntil { get; set; }
+
+        /// <summary>Unlimited, or valid until today or later.</summary>
+        public bool IsValid => Unlimited || ValidUntil >= DateTime.Today;
+    }
+
+    public partial class Employee
+    {
+        public string SpeedDial { get; set; }
+    }
+
+    public partial class EmployeeCertificate
+    {
+        public string Description { get; set; }
+        public DateTime? Issued { get; set; }
+        public bool Unlimited { get; set; }
+    }
 }

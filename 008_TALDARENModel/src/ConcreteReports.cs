@@ -45,7 +45,7 @@ namespace TALDAREN.Model
         public string PerformanceClass { get; set; }
         public string MonitoringClass { get; set; }
         public int? MaxGrainSize { get; set; }
-        public int? TestAge { get; set; }
+        public string TestAge { get; set; }
         public string CementKind { get; set; }
         public string AggregateKind { get; set; }
         public string Additives { get; set; }
@@ -89,7 +89,7 @@ namespace TALDAREN.Model
         public DateTime? DeliveryDate { get; set; }
         public DateTime? UnloadingStarted { get; set; }
         public DateTime? UnloadingFinished { get; set; }
-        public double DeliverySlipQuantity { get; set; }
+        public double? DeliverySlipQuantity { get; set; }
         public double? ConcreteTemperature { get; set; }
         public string ConcreteType { get; set; }
         /// <summary>The name of a ConcreteSpecification value.</summary>
@@ -175,5 +175,87 @@ namespace TALDAREN.Model
     public partial class ProjectCompany
     {
         public string Responsibility { get; set; }
+    }
+
+    public partial class Concrete
+    {
+        /// <summary>The concrete's number on the site.</summary>
+        public string ConcreteNumberSite { get; set; }
+    }
+
+    public partial class ConcretePlacement
+    {
+        public string Location { get; set; }
+        public string ExposureClass { get; set; }
+        public string MoistureClass { get; set; }
+        public DateTime? PlacementStart { get; set; }
+        public DateTime? PlacementEnd { get; set; }
+        /// <summary>Placed quantity in m³.</summary>
+        public double Quantity { get; set; }
+        public double? OrderQuantity { get; set; }
+        public virtual WBSItem WBSItem { get; set; }
+    }
+
+    public partial class ConcreteDeliverySlip
+    {
+        public string OrderNumber { get; set; }
+        public string ConcreteFactory { get; set; }
+        public string CertificationBody { get; set; }
+        public string Usage { get; set; }
+        public string UsagePeriod { get; set; }
+        public string TruckNumber { get; set; }
+        public string TruckLicensePlate { get; set; }
+        public string TruckDriver { get; set; }
+        public double? Distance { get; set; }
+        public DateTime? Loading { get; set; }
+        public DateTime? DepartureAtPlant { get; set; }
+        public DateTime? ArrivalAtSite { get; set; }
+        /// <summary>Minutes.</summary>
+        public double? Delay { get; set; }
+        public double? DeliveredQuantity { get; set; }
+        public double? RemainingQuantity { get; set; }
+        public double? MaxWaterCementRatio { get; set; }
+        public string AddedWaterPlanned { get; set; }
+        public string AddedWaterExtra { get; set; }
+        public bool AddedLater { get; set; }
+        public string AddedAdmixtureType { get; set; }
+        public string AddedAdmixtureDescription { get; set; }
+        public string AddedAdmixtureDosing { get; set; }
+        public double? AddedAdmixtureQuantity { get; set; }
+        public double? AddedAdmixtureMax { get; set; }
+        public DateTime? AddedAdmixtureTime { get; set; }
+        public string AddedAdmixtureLocation { get; set; }
+        public string AddedAdmixtureResponsible { get; set; }
+    }
+
+    public partial class ConcreteAdditive
+    {
+        public string Info { get; set; }
+        public string Producer { get; set; }
+        public double? Quantity { get; set; }
+    }
+
+    public partial class ConcreteAdmixture
+    {
+        public string Info { get; set; }
+        public string Producer { get; set; }
+        public double? Quantity { get; set; }
+    }
+
+    public partial class ConcreteAggregate
+    {
+        public string Info { get; set; }
+        public double? Quantity { get; set; }
+    }
+
+    public partial class ConcreteCement
+    {
+        public string Info { get; set; }
+        public double? Quantity { get; set; }
+    }
+
+    public partial class ConcreteWater
+    {
+        public double? Quantity { get; set; }
     }
 }

@@ -3,6 +3,7 @@
  * meetings, photos and attachments.
  */
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Data.Entity;
 
@@ -135,5 +136,49 @@ namespace TALDAREN.Model
         public string Location { get; set; }
         public string Time { get; set; }
         public string Comments { get; set; }
+    }
+
+    public partial class DailyReport
+    {
+        public virtual Project Project { get; set; }
+        public string Weather { get; set; }
+        public bool WeatherCausedDelay { get; set; }
+        /// <summary>°C.</summary>
+        public int? TemperatureMin { get; set; }
+        public int? TemperatureMax { get; set; }
+        /// <summary>mm.</summary>
+        public int? Precipitation { get; set; }
+        /// <summary>km/h.</summary>
+        public int? WindSpeed { get; set; }
+
+        /// <summary>All workers of all companies on the site that day.</summary>
+        public int TotalWorkers => Workers.Sum(x => x.TotalWorkers);
+    }
+
+    public partial class Worker
+    {
+        public int TotalWorkers => SiteManagers + Supervisors + Foremen + Craftsmen + Workers + Helpers + Machinists + Others;
+    }
+
+    public partial class MaterialDelivery
+    {
+        public string Comment { get; set; }
+    }
+
+    public partial class Distortion
+    {
+        public string Activity { get; set; }
+        public string Delay { get; set; }
+        public string Description { get; set; }
+    }
+
+    public partial class Instruction
+    {
+        public string Description { get; set; }
+    }
+
+    public partial class DailyReportMeeting
+    {
+        public virtual DailyReport DailyReport { get; set; }
     }
 }

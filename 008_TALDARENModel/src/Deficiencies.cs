@@ -160,4 +160,14 @@ namespace TALDAREN.Model
 
         public override string ToString() => NameDE;
     }
+
+    public partial class DeficiencyType
+    {
+        public string Name => NameDE;
+    }
+
+    public partial class DeficiencyStatus
+    {
+        public string Name => NameDE;
+    }
 }

@@ -306,4 +306,18 @@ namespace TALDAREN.Model
         public string Symbol { get; set; }
         public int Order { get; set; }
     }
+
+    public partial class Drawing
+    {
+        public virtual Project Project { get; set; }
+        public virtual DesignPhase DesignPhase { get; set; }
+        public virtual DesignState DesignState { get; set; }
+        /// <summary>When the drawing came in.</summary>
+        public DateTime? Received { get; set; }
+    }
+
+    public abstract partial class SendingItem
+    {
+        public DateTime? ResponseNeeded { get; set; }
+    }
 }

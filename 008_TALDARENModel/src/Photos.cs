@@ -62,4 +62,15 @@ namespace TALDAREN.Model
         public int CompanyID { get; set; }
         public virtual Company Company { get; set; }
     }
+
+    public partial class Photo
+    {
+        public virtual Project Project { get; set; }
+        public int? BitDepth { get; set; }
+    }
+
+    public partial class PhotoResponsible
+    {
+        public string Comment { get; set; }
+    }
 }

@@ -3,6 +3,7 @@
  * warranties, subcontracts, letters and report templates, and the monthly performance.
  */
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations.Schema;
@@ -181,7 +182,7 @@ namespace TALDAREN.Model
     {
         public int ID { get; set; }
         public int ProjectID { get; set; }
-        public decimal Factor { get; set; }
+        public double Factor { get; set; }
     }
 
     public partial class Contract
@@ -453,5 +454,112 @@ namespace TALDAREN.Model
 
         /// <summary>A new template with this template's images, in no project.</summary>
         public ReportTemplate Clone() => new ReportTemplate { AddressImage = AddressImage, LetterHeader = LetterHeader, LetterFooter = LetterFooter, ReportLogo = ReportLogo };
+    }
+
+    public partial class Project
+    {
+        public decimal PositiveModificationsAmount { get; set; }
+        public decimal NegativeModificationsAmount { get; set; }
+        public decimal? RemainingAmount { get; set; }
+        public int? ClientID { get; set; }
+        public virtual Company Client { get; set; }
+
+        /// <summary>The amount with the modifications.</summary>
+        public decimal TotalAmount => Amount + ModificationsAmount;
+
+        /// <summary>The calendar days granted by commissioned modifications.</summary>
+        public int TimeExtension => Modifications.Where(x => x.IsCommissioned).Sum(x => x.TimeExtension ?? 0);
+
+        /// <summary>The contractual performance time in calendar days with the time extension.</summary>
+        public int? CurrentPerformanceTime => ContractualStartDate.HasValue && ContractualEndDate.HasValue
+            ? (ContractualEndDate.Value - ContractualStartDate.Value).Days + 1 + TimeExtension : (int?)null;
+
+        public DateTime? WarrantyStart => Warranty.Min(x => x.StartDate);
+        public DateTime? WarrantyEnd => Warranty.Max(x => x.EndDate);
+
+        /// <summary>Amounts from the modifications: commissioned ones count.</summary>
+        public decimal CalculatedAmount => Amount;
+        public decimal CalculatedPositiveModificationsAmount => Modifications.Where(x => x.IsCommissioned && x.Amount > 0).Sum(x => x.Amount ?? 0);
+        public decimal CalculatedNegativeModificationsAmount => Modifications.Where(x => x.IsCommissioned && x.Amount < 0).Sum(x => x.Amount ?? 0);
+        public decimal CalculatedModificationsAmount => CalculatedPositiveModificationsAmount + CalculatedNegativeModificationsAmount;
+        public decimal CalculatedTotalAmount => CalculatedAmount + CalculatedModificationsAmount;
+    }
+
+    public partial class Modification
+    {
+        public string Number { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public decimal? Amount { get; set; }
+        /// <summary>Calendar days.</summary>
+        public int? TimeExtension { get; set; }
+        /// <summary>Percent.</summary>
+        public double? Probability { get; set; }
+        public bool IsCommissioned { get; set; }
+        public bool IsDisputable { get; set; }
+        public DateTime? Identified { get; set; }
+        public DateTime? Announced { get; set; }
+        public DateTime? Submitted { get; set; }
+        public DateTime? ModificationDate { get; set; }
+        public DateTime? Start { get; set; }
+        public DateTime? End { get; set; }
+    }
+
+    public partial class Warranty
+    {
+        public string Description { get; set; }
+        public DateTime? StartDate { get; set; }
+        public DateTime? EndDate { get; set; }
+        public double? Years { get; set; }
+    }
+
+    public partial class Contract
+    {
+        public string Description { get; set; }
+        public DateTime? Date { get; set; }
+        public bool IsFrameContract { get; set; }
+    }
+
+    public partial class ContractStatus
+    {
+        public string Name => NameDE;
+    }
+
+    public partial class Currency
+    {
+        public string Name { get; set; }
+        public bool IsStandard { get; set; }
+    }
+
+    public partial class ProjectCompany
+    {
+        public decimal Amount { get; set; }
+        public string Comments { get; set; }
+        public int? Evaluation { get; set; }
+        public string EvaluationComment { get; set; }
+    }
+
+    public partial class ProjectEmployee
+    {
+        public string Responsibility { get; set; }
+        /// <summary>The project's main point of contact in the employee's company.</summary>
+        public bool IsMainPOC { get; set; }
+    }
+
+    public partial class Subcontract
+    {
+        public string Description { get; set; }
+        public decimal? Amount { get; set; }
+        public DateTime? ContractDate { get; set; }
+        public string Comments { get; set; }
+    }
+
+    public partial class Performance
+    {
+        public double LastPercentComplete { get; set; }
+        public decimal RemainingAmount { get; set; }
+
+        /// <summary>The project's amount with its modifications.</summary>
+        public decimal? TotalAmount => ProjectAmount + ModificationsAmount;
     }
 }

@@ -96,4 +96,20 @@ namespace TALDAREN.Model
         public int ChecksFailed { get; set; }
         public int DeficienciesCreated { get; set; }
     }
+
+    public partial class QCPhase
+    {
+        public string Name => NameDE;
+    }
+
+    public partial class QCTrade
+    {
+        public string Name => NameDE;
+    }
+
+    public partial class QCItem
+    {
+        /// <summary>The check's result: passed, failed or not checked yet (null).</summary>
+        public bool? CheckOK { get; set; }
+    }
 }

@@ -199,12 +199,30 @@ namespace TALDAREN.Model.Helpers
 
         public static ModuleType GetModuleType(Module module)
         {
-            return (ModuleType)Enum.Parse(typeof(ModuleType), module.Name);
+            return GetModuleType(module.Name);
+        }
+
+        public static ModuleType GetModuleType(string moduleName)
+        {
+            return (ModuleType)Enum.Parse(typeof(ModuleType), moduleName);
         }
 
         public static string GetName(ModuleType moduleType)
         {
             return moduleType.ToString();
+        }
+    }
+}
+
+namespace TALDAREN.Model.Helpers
+{
+    public static class RightsHelper
+    {
+        /// <summary>The right's name, its words apart ("EditReports" gives "Edit reports").</summary>
+        public static string GetDescription(Rights right)
+        {
+            var name = System.Text.RegularExpressions.Regex.Replace(right.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
+            return name.Substring(0, 1) + name.Substring(1).ToLowerInvariant();
         }
     }
 }

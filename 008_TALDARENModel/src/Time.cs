@@ -78,4 +78,30 @@ namespace TALDAREN.Model
     {
         Work = 1,
     }
+
+    public partial class TimeDay
+    {
+        public virtual Employee Employee { get; set; }
+        public string Comment { get; set; }
+
+        /// <summary>The time worked: from start to end less the break.</summary>
+        public TimeSpan Total => End.HasValue && Start.HasValue ? End.Value - Start.Value - (Break ?? TimeSpan.Zero) : TimeSpan.Zero;
+
+        /// <summary>The time worked beyond the required work.</summary>
+        public TimeSpan Overtime => Total - (RequiredWork ?? TimeSpan.Zero);
+    }
+
+    public partial class TimeCategory
+    {
+        public string Name => NameDE;
+    }
+
+    public partial class TimePerformance
+    {
+        public TimeSpan Start { get; set; }
+        public TimeSpan End { get; set; }
+        public string Comment { get; set; }
+
+        public TimeSpan Duration => End - Start;
+    }
 }

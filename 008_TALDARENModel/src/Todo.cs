@@ -58,4 +58,17 @@ namespace TALDAREN.Model
 
         public override string ToString() => NameDE;
     }
+
+    public partial class TodoItem
+    {
+        public bool IsNew { get; set; }
+        public bool IsFinished { get; set; }
+        public int PercentComplete { get; set; }
+
+        /// <summary>Days from today to the due date (negative when past), null without a due date.</summary>
+        public int? DueInDays => DueDate.HasValue ? (int?)(DueDate.Value.Date - DateTime.Today).Days : null;
+
+        /// <summary>Not finished and past its due date.</summary>
+        public bool OverDue => !IsFinished && DueInDays < 0;
+    }
 }

@@ -105,4 +105,9 @@ namespace TALDAREN.Model
         public string Framework { get; set; }
         public string Version { get; set; }
     }
+
+    public partial class Role
+    {
+        public string Description { get; set; }
+    }
 }

@@ -3,6 +3,8 @@ using TALDAREN.ResX;
 using TALDAREN.Model;
 using Report = TALDAREN.Model.Report;
 using ProjectLetter = TALDAREN.Model.ProjectLetter;
+using Deficiency = TALDAREN.Model.Deficiency;
+using Company = TALDAREN.Model.Company;
 using TALDAREN.Controllers.Reports;
 using TALDAREN.Controllers.Reports.DTO;
 

@@ -5,6 +5,7 @@ using TALDAREN.Controllers.Reports.DTO;
 using TALDAREN.Model;
 using ES.WPF;
 using Deficiency = TALDAREN.Model.Deficiency;
+using Company = TALDAREN.Model.Company;
 using Report = TALDAREN.Model.Report;
 
 namespace TALDAREN.Controllers.Deficiencies

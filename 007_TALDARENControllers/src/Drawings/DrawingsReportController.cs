@@ -2,6 +2,7 @@ using TALDAREN.Controllers.Reports;
 using TALDAREN.Controllers.Reports.DTO;
 using TALDAREN.Model;
 using Drawing = TALDAREN.Model.Drawing;
+using Project = TALDAREN.Model.Project;
 using ES.WPF;
 using System;
 using System.Collections.Generic;

@@ -3,6 +3,7 @@ using TALDAREN.Controllers.Reports.DTO;
 using TALDAREN.Model;
 using FastReport;
 using System.Collections.Generic;
+using Performance = TALDAREN.Model.Performance;
 
 namespace TALDAREN.Controllers.Projects
 {

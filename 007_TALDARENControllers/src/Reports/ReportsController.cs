@@ -25,6 +25,8 @@ using TALDAREN.Controllers.General;
 using TALDAREN.Controllers.Reports.DTO;
 using BELVOVEX.Tools.Text;
 using Report = TALDAREN.Model.Report;
+using ProjectCompany = TALDAREN.Model.ProjectCompany;
+using Language = FastReport.Language;
 
 namespace TALDAREN.Controllers.Reports
 {

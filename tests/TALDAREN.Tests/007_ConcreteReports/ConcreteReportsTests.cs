@@ -24,7 +24,7 @@ namespace TALDAREN.Tests.ConcreteReports
             using (var context = db.NewContext())
             {
                 var supplier = context.Companies.Add(new Company { Name = "Readymix", Category = new CompanyCategory() });
-                var concrete = context.Concretes.Add(new Concrete { Company = supplier, Number = "RM-25", StrengthClass = "C25/30", ChlorideClass = "Cl 0,40", MaxGrainSize = 16, TestAge = 28 });
+                var concrete = context.Concretes.Add(new Concrete { Company = supplier, Number = "RM-25", StrengthClass = "C25/30", ChlorideClass = "Cl 0,40", MaxGrainSize = 16, TestAge = "28" });
                 context.SaveChanges();
                 registered = concrete.ID;
             }
@@ -67,7 +67,7 @@ namespace TALDAREN.Tests.ConcreteReports
                     var concrete = context.Concretes.Add(new Concrete
                     {
                         ProjectID = site.ProjectID, CompanyID = site.CompanyID, Number = "T-30", ConcreteKind = "C30/37", ConsistencyClass = "F3",
-                        ChlorideClass = "cl 0,20", MaxGrainSize = 16, TestAge = 28, CementKind = "CEM II/A-LL 42,5 R", Additives = "Fly ash",
+                        ChlorideClass = "cl 0,20", MaxGrainSize = 16, TestAge = "28", CementKind = "CEM II/A-LL 42,5 R", Additives = "Fly ash",
                     });
                     context.SaveChanges();
                     concreteID = concrete.ID;

@@ -43,7 +43,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 project.WBSItems.Add(new WBSItem { Name = "Portal" });
                 Assert.NotNull(pc.AddAttachment(project, file));
                 Assert.NotNull(pc.AddAttachment(pc.AddModification(project), file));
-                pc.AddProjectCurrency(project).Factor = 1.25m;
+                pc.AddProjectCurrency(project).Factor = 1.25;
                 pc.AddWarranty(project);
                 var company = pc.GetCompany(companyID);
                 var worker = pc.GetEmployee(workerID);
@@ -64,7 +64,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 Assert.Contains(pc.GetContracts(), x => x.Number == "C-1");
                 var modification = pc.GetModifications(project).Single();
                 Assert.Equal("contract.txt", pc.GetAttachments(modification).Single().FileName);
-                Assert.Equal(1.25m, pc.GetProjectCurrencies(project).Single().Factor);
+                Assert.Equal(1.25, pc.GetProjectCurrencies(project).Single().Factor);
                 Assert.Single(pc.GetWarranties(project));
                 Assert.Empty(pc.GetWarranties(null));
                 var contracting = pc.GetContractingPOCs(project).Single();
@@ -83,7 +83,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 Assert.Equal("Tunnel (" + TALDAREN.ResX.TALDAREN.Copy + ")", copy.Name);
                 Assert.Equal("Main contract", copy.Contract.Name);
                 Assert.Equal(new[] { "Portal" }, copy.WBSItems.Select(x => x.Name));
-                Assert.Equal(1.25m, copy.Currencies.Single().Factor);
+                Assert.Equal(1.25, copy.Currencies.Single().Factor);
                 Assert.Equal("Contracts", copy.ContractingPointsOfContact.Single().Description);
                 Assert.Equal("Site", copy.TechnicalPointsOfContact.Single().Description);
                 // The attachment's file is copied, not shared.

@@ -8,7 +8,7 @@ namespace TALDAREN.Controllers.Reports.DTO
         /// <summary>
         /// ProjectID
         /// </summary>
-        public int ProjectID { get; set; }
+        public int? ProjectID { get; set; }
         /// <summary>
         /// Project
         /// </summary>
