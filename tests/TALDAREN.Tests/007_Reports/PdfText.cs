@@ -30,9 +30,10 @@ namespace TALDAREN.Tests.TALDARENControllers
                     glyphs[g] = (char)(text + g - first);
             }
 
-            return streams.SelectMany(s => Regex.Matches(s, "<([0-9A-F]*)> Tj").Cast<Match>())
-                .Select(m => new string(Enumerable.Range(0, m.Groups[1].Length / 4)
-                    .Select(i => glyphs[Hex(m.Groups[1].Value.Substring(i * 4, 4))]).ToArray()))
+            // long strings are written over several lines
+            return streams.SelectMany(s => Regex.Matches(s, @"<([0-9A-F\s]*)> Tj").Cast<Match>())
+                .Select(m => Regex.Replace(m.Groups[1].Value, @"\s", ""))
+                .Select(codes => new string(Enumerable.Range(0, codes.Length / 4).Select(i => glyphs[Hex(codes.Substring(i * 4, 4))]).ToArray()))
                 .ToList();
         }
 
