@@ -225,11 +225,14 @@ namespace TALDAREN.Model
         public override string ToString() => NameDE;
     }
 
-    public partial class Company
+    public partial class Company : IComparable<Company>
     {
         public double? Evaluation { get; set; }
         public bool IsDebarred { get; set; }
         public bool IsFavored { get; set; }
+
+        /// <summary>Companies sort by name.</summary>
+        public int CompareTo(Company other) => string.Compare(Name, other?.Name, StringComparison.CurrentCultureIgnoreCase);
     }
 
     public partial class Certificate
@@ -244,9 +247,16 @@ namespace TALDAREN.Model
         public bool IsValid => Unlimited || ValidUntil >= DateTime.Today;
     }
 
-    public partial class Employee
+    public partial class Employee : IComparable<Employee>
     {
         public string SpeedDial { get; set; }
+
+        /// <summary>Employees sort by last and first name.</summary>
+        public int CompareTo(Employee other)
+        {
+            int result = string.Compare(LastName, other?.LastName, StringComparison.CurrentCultureIgnoreCase);
+            return result != 0 ? result : string.Compare(FirstName, other?.FirstName, StringComparison.CurrentCultureIgnoreCase);
+        }
     }
 
     public partial class EmployeeCertificate
