@@ -51,12 +51,12 @@ namespace TALDAREN.Tests.TALDARENControllers
                 if (!context.ApplicationSettings.Any())
                     context.ApplicationSettings.Add(new ApplicationSetting { CompanyName = "Builder Ltd." });
                 var project = context.Projects.Add(new Project { Name = "Reported" });
-                var acme = context.Companies.Add(new Company { Name = "Acme" });
+                var acme = context.Companies.Add(new Company { Name = "Acme (reports)" });
                 project.ProjectCompanies.Add(new ProjectCompany { Company = acme, Responsibility = "Shell" });
                 project.ReportTemplates.Add(new ReportTemplate { ReportLogo = new byte[] { 4 } });
                 project.Letters.Add(new ProjectLetter { Name = "Reminder" });
-                context.Links.Add(new Link { Description = "Prices", URL = "http://prices.example", Date = DateTime.Today });
-                context.Links.Add(new Link { Description = "Hidden", URL = "http://hidden.example", Date = DateTime.Today });
+                context.Links.Add(new Link { Description = "Prices", URL = "http://reports.example/prices", Date = DateTime.Today });
+                context.Links.Add(new Link { Description = "Hidden", URL = "http://reports.example/hidden", Date = DateTime.Today });
                 context.SaveChanges();
                 projectID = project.ID;
                 var drawing = context.Drawings.Add(new Drawing { ProjectID = projectID, Number = "A-100", Description = "Ground floor" });
@@ -70,8 +70,8 @@ namespace TALDAREN.Tests.TALDARENControllers
                 day.Workers.Add(new Worker { Company = acme, Foremen = 1, Workers = 4 });
                 var deficiency = context.Deficiencies.Add(new Deficiency { ProjectID = projectID, Number = 1, Description = "Crack" });
                 deficiency.Causers.Add(new DeficiencyCauser { Company = acme });
-                context.TodoItems.Add(new TodoItem { Description = "Order steel", DateCreated = DateTime.Today });
-                context.Opportunities.Add(new Opportunity { Name = "Bridge" });
+                context.TodoItems.Add(new TodoItem { Description = "Order steel (reports)", DateCreated = DateTime.Today });
+                context.Opportunities.Add(new Opportunity { Name = "Bridge (reports)" });
                 var concrete = context.Concretes.Add(new Concrete { Company = acme, Number = "C-1", StrengthClass = "C30/37" });
                 context.ConcretePlacements.Add(new ConcretePlacement { ProjectID = projectID, PlacementDate = DateTime.Today, Concrete = concrete, Quantity = 12 });
                 context.QCLists.Add(new QCList { ProjectID = projectID, Name = "Walls" });
@@ -83,12 +83,12 @@ namespace TALDAREN.Tests.TALDARENControllers
             void Case(Func<ReportControllerBase> controller, ModuleType module, ReportDataType type, params string[] sources) =>
                 cases.Add(Tuple.Create(controller, module, type, sources));
             Case(() => new LinksReportController(new LinksController(db.Manager, "admin"), null,
-                    new LinksController(db.Manager, "admin").GetLinks().Where(x => x.URL.EndsWith(".example")).ToList(), new NameFilter()),
+                    new LinksController(db.Manager, "admin").GetLinks().Where(x => x.URL.StartsWith("http://reports.example/")).ToList(), new NameFilter()),
                 ModuleType.Links, ReportDataType.All, "ApplicationSettings (1 rows)", "Link (1 rows)");
             Case(() =>
             {
                 var c = new AddressesController(db.Manager, "admin");
-                return new AddressesReportController(c, null, c.GetCompanies().Where(x => x.Name == "Acme").ToList());
+                return new AddressesReportController(c, null, c.GetCompanies().Where(x => x.Name == "Acme (reports)").ToList());
             }, ModuleType.AddressBook, ReportDataType.All, "Company (1 rows)");
             Case(() => new UsersReportController(new UsersController(db.Manager, "admin").GetUsers()), ModuleType.UserPermissions,
                 ReportDataType.EXCEL_TABLE, "User (");
@@ -119,7 +119,7 @@ namespace TALDAREN.Tests.TALDARENControllers
             Case(() =>
             {
                 var c = new AcquisitionController(db.Manager, "admin");
-                return new AcquisitionReportController(c, null, c.GetOpportunities().Where(x => x.Name == "Bridge").ToList());
+                return new AcquisitionReportController(c, null, c.GetOpportunities().Where(x => x.Name == "Bridge (reports)").ToList());
             }, ModuleType.Acquisition, ReportDataType.Overview, "Opportunity (1 rows)");
             Case(() => new TimeReportController(new TimeController(db.Manager, "admin"),
                     new List<TimeDay> { new TimeDay { Day = DateTime.Today, Start = TimeSpan.FromHours(7), End = TimeSpan.FromHours(16), Break = TimeSpan.FromHours(1) } }),
@@ -127,7 +127,7 @@ namespace TALDAREN.Tests.TALDARENControllers
             Case(() =>
             {
                 var c = new TodoController(db.Manager, "admin");
-                return new TodoReportController(c, null, c.GetTodoItems().Where(x => x.Description == "Order steel").ToList());
+                return new TodoReportController(c, null, c.GetTodoItems().Where(x => x.Description == "Order steel (reports)").ToList());
             }, ModuleType.ToDo, ReportDataType.EXCEL_TABLE, "TodoItem (1 rows)");
             Case(() =>
             {
