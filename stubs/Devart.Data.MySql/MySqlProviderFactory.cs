@@ -13,6 +13,7 @@ namespace Devart.Data.MySql
         static MySqlProviderFactory()
         {
             MariaDBCharacterSetFix.Apply();
+            EntityBooleanFix.Apply();
         }
 
         public override DbConnection CreateConnection()

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Linq;
 using TALDAREN.Controllers.DailyReports;
@@ -121,6 +122,12 @@ namespace TALDAREN.Tests.DailyReports
                 c.AddPhotoToDailyReport(report, c.GetPhoto(photoID));
                 Assert.True(c.SaveChanges());
                 Assert.Equal("a.jpg", c.GetPhotos(report).Single().FileName);
+                using (var fresh = new DailyReportsController(db.Manager, site.ProjectID, Site.UserName))
+                {
+                    var freshErrors = Site.Errors(fresh);
+                    fresh.LoadDailyReportDetails(new List<DailyReport> { fresh.GetDailyReport(report.ID) });
+                    Assert.Empty(freshErrors);
+                }
                 c.RemovePhotoFromDailyReport(report, c.GetPhoto(photoID));
                 Assert.True(c.SaveChanges());
                 Assert.Empty(c.GetPhotos(report));
