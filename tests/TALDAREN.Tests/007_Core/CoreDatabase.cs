@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using BELVOVEX.Tools.Infrastructure;
 using BELVOVEX.Tools.Security;
@@ -42,7 +40,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Database = "taldaren_test_core_" + Guid.NewGuid().ToString("N").Substring(0, 12),
                 FileServerType = FileServerType.Directory,
                 DirectoryPath = Path.Combine(Folder, "files"),
-                LicenseServer = "http://127.0.0.1:" + ClosedPort() + "/",
+                LicenseServer = "http://127.0.0.1:" + LocalHosts.FreePort() + "/",
             };
             Definitions.Config.Connections.Add(Connection);
             Definitions.Config.SetCurrentConnection(Connection.Name);
@@ -63,15 +61,6 @@ namespace TALDAREN.Tests.TALDARENControllers
         public ConnectionManager Manager { get; }
 
         public TALDARENContext NewContext() => Manager.GetTALDARENContext();
-
-        private static int ClosedPort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
 
         public void Dispose()
         {
