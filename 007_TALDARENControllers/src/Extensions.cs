@@ -41,6 +41,7 @@ namespace TALDAREN.Controllers
                         var property = dbEntityEntry.Property(originalValueName);
                         property.CurrentValue = property.OriginalValue;
                     }
+                    dbEntityEntry.State = EntityState.Unchanged;
                     break;
             }
         }

@@ -125,6 +125,7 @@ namespace TALDAREN.Controllers
 
         public override void RevertChanges()
         {
+            base.RevertChanges();
             if(UploadedFiles.Count > 0)
             {
                 foreach(Guid fileID in UploadedFiles)

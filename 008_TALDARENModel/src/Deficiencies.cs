@@ -87,7 +87,7 @@ namespace TALDAREN.Model
     }
 
     /// <summary>
-    /// A step in a deficiency's history, kept as text (who, which company, which status).
+    /// A step in a deficiency's history, kept as text (who, which company, which status); deleted with its deficiency.
     /// </summary>
     public partial class DeficiencyHistoryItem
     {
@@ -127,6 +127,14 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public int OccasionID { get; set; }
         public virtual Employee Employee { get; set; }
+    }
+
+    internal class DeficiencyConfiguration : EntityTypeConfiguration<Deficiency>
+    {
+        public DeficiencyConfiguration()
+        {
+            HasMany(x => x.History).WithRequired(x => x.Deficiency).WillCascadeOnDelete(true);
+        }
     }
 
     internal class DeficiencyOccasionConfiguration : EntityTypeConfiguration<DeficiencyOccasion>

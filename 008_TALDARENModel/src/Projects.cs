@@ -166,7 +166,6 @@ namespace TALDAREN.Model
     public partial class Country
     {
         public int ID { get; set; }
-        public string Name { get; set; }
         public string NameDE { get; set; }
         public int Order { get; set; }
         public bool Locked { get; set; }
@@ -174,6 +173,9 @@ namespace TALDAREN.Model
         public virtual ICollection<Company> Companies { get; set; } = new HashSet<Company>();
         public virtual ICollection<Employee> Employees { get; set; } = new HashSet<Employee>();
         public virtual ICollection<Opportunity> Opportunities { get; set; } = new HashSet<Opportunity>();
+
+        [NotMapped]
+        public string Name => NameDE;
 
         public override string ToString() => NameDE;
     }
@@ -317,10 +319,21 @@ namespace TALDAREN.Model
         public override string ToString() => Name;
     }
 
+    /// <summary>
+    /// An entry of an e-mail list, deleted with its list.
+    /// </summary>
     public partial class EmailListItem
     {
         public int ID { get; set; }
         public virtual EmailList List { get; set; }
+    }
+
+    internal class EmailListConfiguration : EntityTypeConfiguration<EmailList>
+    {
+        public EmailListConfiguration()
+        {
+            HasMany(x => x.Items).WithRequired(x => x.List).WillCascadeOnDelete(true);
+        }
     }
 
     public partial class ProjectStatus

@@ -20,7 +20,7 @@ namespace TALDAREN.Model
         public int ID { get; set; }
         public string Description { get; set; }
         public string Comments { get; set; }
-        public DateTime DateCreated { get; set; }
+        public DateTime DateCreated { get; set; } = DateTime.Now;
         public DateTime? DueDate { get; set; }
         public bool Reminder { get; set; }
         public int? CreatorID { get; set; }

@@ -5,7 +5,8 @@
  *
  *   TALDAREN.exe [connection file] [-company NAME -code CODE] [-user NAME -password PASSWORD]
  *
- * Without a connection file the profiles come from Globals' settings path and the first one is used.
+ * Without a connection file the profiles come from Globals' settings path and the first one is used; a given file's
+ * connection is used even where a saved profile has its name, and a file that cannot be read ends the program.
  */
 using System;
 using System.Collections.Generic;
@@ -38,8 +39,9 @@ namespace TALDAREN
             }
             catch (Exception ex)
             {
-                LogBook.Instance.Add(new ExceptionLogProvider(ex));
-                Console.WriteLine(ex.Message);
+                // The innermost exception says the cause (for MariaDB e.g. "Access denied for user ...").
+                LogBook.Instance.Add(new ExceptionLogProvider(ex.GetBaseException()));
+                Console.WriteLine(ex.GetBaseException().Message);
                 return NoConnection;
             }
             finally
@@ -63,16 +65,17 @@ namespace TALDAREN
             Services.Register<IDBResolver>(new DBResolver());
             Definitions.Message += (sender, e) => Console.WriteLine(e.Message);
             var config = Definitions.Config;
-            if (connectionFile != null)
+            var connection = connectionFile != null ? Definitions.LoadDatabaseConnection(connectionFile) : config.Connections.FirstOrDefault();
+            if (connectionFile != null && connection != null)
             {
-                var loaded = Definitions.LoadDatabaseConnection(connectionFile);
-                if (loaded != null)
-                    config.Connections.Add(loaded);
+                // First in the list, so that the current connection by this name is the file's, not a saved profile's.
+                config.Connections.Insert(0, connection);
             }
-            var connection = connectionFile != null ? config.Connections.LastOrDefault() : config.Connections.FirstOrDefault();
             if (connection == null || !config.SetCurrentConnection(connection.Name))
             {
-                Console.WriteLine("No database connection: give a connection file or save one in " + Globals.TALDARENSettingsSavePath + ".");
+                Console.WriteLine(connectionFile != null
+                    ? "The connection file " + connectionFile + " cannot be read."
+                    : "No database connection: give a connection file or save one in " + Globals.TALDARENSettingsSavePath + ".");
                 return NoConnection;
             }
 
@@ -90,7 +93,7 @@ namespace TALDAREN
             {
                 license = licenseController.ActivateLicense(new SyncLicenseDTO { Company = options["company"], Code = options["code"], Version = $"TALDAREN {Globals.ApplicationVersion.ToString(3)}" });
             }
-            if (license == null || !license.IsActive)
+            if (license == null || !(license.IsActive && license.IsValid))
             {
                 Console.WriteLine("No valid licence: the program ends.");
                 return NoLicense;

@@ -8,6 +8,6 @@ namespace BELVOVEX.Log.Decorators
 {
     public class TimeStampDecorator : DelegateBasedDecorator
     {
-        public TimeStampDecorator(ILogger logger) : base(logger, (s) => "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm.fff") + "] " + s) { }
+        public TimeStampDecorator(ILogger logger) : base(logger, (s) => "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "] " + s) { }
     }
 }

@@ -1169,6 +1169,7 @@ namespace TALDAREN.Controllers.Admin
 
         public void DeleteEmailList(EmailList item)
         {
+            item.Items.ToList().ForEach(x => DeleteEmailListItem(x));
             DeleteItem(item, context.EmailLists);
         }
 

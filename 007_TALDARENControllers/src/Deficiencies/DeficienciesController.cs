@@ -229,6 +229,7 @@ namespace TALDAREN.Controllers.Deficiencies
                 DeleteAttachment(attachment);
             }
             item.Causers.ToList().ForEach(x => DeleteDeficiencyCauser(x));
+            item.History.ToList().ForEach(x => DeleteItem(x, context.DeficiencyHistoryItems));
             DeleteItem(item, context.Deficiencies);
         }
         public void RefreshDeficiency(Deficiency item)

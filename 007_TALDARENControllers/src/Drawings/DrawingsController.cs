@@ -239,7 +239,7 @@ namespace TALDAREN.Controllers.Drawings
                     df_copy.FileSize = df.FileSize;
                     if (df.GUID.HasValue)
                         df_copy.GUID = CopyFile(df.GUID.Value);
-                    AddHistoryItem(drawingVersion.Drawing, TALDAREN.ResX.TALDAREN.DrawingFileAdded + " (" + df_copy.FileName + ")");
+                    AddHistoryItem(drawing_copy, TALDAREN.ResX.TALDAREN.DrawingFileAdded + " (" + df_copy.FileName + ")");
                 }
 
 			}
@@ -1301,7 +1301,7 @@ namespace TALDAREN.Controllers.Drawings
 
 		public void ExportAllDrawings(string path, bool useNumberAsFileName)
 		{
-			ExportAllDrawings(path, false, GetDrawings());
+			ExportAllDrawings(path, useNumberAsFileName, GetDrawings());
 		}
 
 		public void ExportAllDrawings(string path, bool exportOldDrawings, IList<Drawing> drawings)

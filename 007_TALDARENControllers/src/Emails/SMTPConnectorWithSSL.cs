@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Text;
@@ -9,12 +10,15 @@ namespace TALDAREN.Controllers.Emails
     #region The Smtp Connector Class Declaration
 
     /// <summary>
-	/// Implements the methods needed for the SMTP connector over SSL (the connection is encrypted from the start)
+	/// Implements the methods needed for the SMTP connector over SSL as SmtpClient sends with it: the greeting, EHLO and
+	/// STARTTLS in plain text, the rest encrypted. The server's certificate is checked as SmtpClient checks it (through
+	/// ServicePointManager's callback where one is set).
 	/// </summary>
 	internal class SMTPConnectorWithSSL : SmtpConnectorBase
 	{
 		TcpClient _client;
 		SslStream _stream;
+		int _greeting;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="SMTPConnectorWithSSL"/> class.
@@ -24,11 +28,52 @@ namespace TALDAREN.Controllers.Emails
 		public SMTPConnectorWithSSL(string smtpServerAddress, int port)
 			: base(smtpServerAddress, port)
 		{
-			// connect to the specified host on specified port and authenticate the server
+			// connect to the specified host on specified port, start TLS and authenticate the server;
+			// the greeting is kept as the first response
 			_client = new TcpClient(smtpServerAddress, port);
-			_stream = new SslStream(_client.GetStream(), false);
+			var plain = _client.GetStream();
+			plain.ReadTimeout = 2000;
+			_greeting = ReadPlainResponse(plain);
+			if (_greeting != 220)
+				return;
+			SendPlainData(plain, "EHLO " + Dns.GetHostName() + EOF);
+			ReadPlainResponse(plain);
+			SendPlainData(plain, "STARTTLS" + EOF);
+			if (ReadPlainResponse(plain) != 220)
+				throw new IOException("The server " + smtpServerAddress + " does not start TLS.");
+			_stream = new SslStream(plain, false, (sender, certificate, chain, errors) =>
+				ServicePointManager.ServerCertificateValidationCallback?.Invoke(sender, certificate, chain, errors) ?? errors == SslPolicyErrors.None);
 			_stream.ReadTimeout = 2000;
 			_stream.AuthenticateAsClient(smtpServerAddress);
+		}
+
+		/// <summary>
+		/// Reads a response in plain text up to its last line (the one without '-' after the code) and gives its code.
+		/// </summary>
+		static int ReadPlainResponse(NetworkStream stream)
+		{
+			var response = new StringBuilder();
+			var receiveBuffer = new byte[1024];
+			while (true)
+			{
+				int received = stream.Read(receiveBuffer, 0, receiveBuffer.Length);
+				if (received == 0)
+					throw new IOException("The connection was closed.");
+				response.Append(Encoding.ASCII.GetString(receiveBuffer, 0, received));
+				string text = response.ToString();
+				if (!text.EndsWith(EOF, StringComparison.Ordinal))
+					continue;
+				string[] lines = text.Substring(0, text.Length - EOF.Length).Split(new[] { EOF }, StringSplitOptions.None);
+				string last = lines[lines.Length - 1];
+				if (last.Length < 4 || last[3] != '-')
+					return Convert.ToInt32(last.Substring(0, 3));
+			}
+		}
+
+		static void SendPlainData(NetworkStream stream, string data)
+		{
+			byte[] sendData = Encoding.ASCII.GetBytes(data);
+			stream.Write(sendData, 0, sendData.Length);
 		}
 
         ~SMTPConnectorWithSSL()
@@ -55,6 +100,13 @@ namespace TALDAREN.Controllers.Emails
 		/// <returns>True if the expected response is received, false otherwise.</returns>
 		public override bool CheckResponse(int expectedCode)
 		{
+			if (_greeting != 0)
+			{
+				bool greeted = _greeting == expectedCode;
+				_greeting = 0;
+				return greeted;
+			}
+
 			// wait ~2 seconds for a response (ReadTimeout)
 			var receiveBuffer = new byte[1024];
 			int received;

@@ -348,9 +348,9 @@ namespace TALDAREN.Controllers.Files
                 webRequest.Method = "DELETE";
                 webRequest.ContentType = "application/x-www-form-urlencoded";
 
-                var response = (HttpWebResponse)webRequest.GetResponse();
-                if (response.StatusCode == HttpStatusCode.OK)
-                    return true;
+                using (var response = (HttpWebResponse)webRequest.GetResponse())
+                    if (response.StatusCode == HttpStatusCode.OK)
+                        return true;
             }
 			catch (Exception ex)
 			{

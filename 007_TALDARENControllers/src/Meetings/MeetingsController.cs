@@ -64,9 +64,12 @@ namespace TALDAREN.Controllers.Meetings
                 .Include(x => x.Attendees.Select(y => y.Employee))
                 .Include(x => x.DistributionList.Select(y => y.Employee))
                 .Include(x => x.Topics.Select(y => y.Items.Select(z => z.History)))
-                .Include(x => x.Topics.Select(y => y.Items.Select(z => z.Responsibles)))
                 .Where(x => x.ID == item.ID);
             Executor.GetList(query);
+            // The items' responsibles in a query of their own, by the items' topics: MySql.Data.Entity cannot join them
+            // beside the history, and joined to the topics it takes a topic's ID for an item's or an employee's.
+            var topics = item.Topics.Select(x => x.ID).ToList();
+            Executor.GetList(context.MeetingItemsBase.Include(x => x.Responsibles).Where(x => topics.Contains(x.TopicID)));
         }
 
         #endregion

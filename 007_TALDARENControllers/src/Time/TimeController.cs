@@ -88,7 +88,7 @@ namespace TALDAREN.Controllers.Time
                         }
                         else
                         {
-                            timeDay.Category = standard.Category;
+                            timeDay.CategoryID = standard.CategoryID;
                         }
                     }
 

@@ -112,6 +112,13 @@ namespace TALDAREN.Tests.BELVOVEXTools
                 combo.Color = Color.Teal;
                 Assert.Equal(Color.Teal, combo.Color);
                 Assert.DoesNotContain(Color.FromKnownColor(KnownColor.Control), combo.Items.Cast<Color>());
+
+                // Painting another entry of the list leaves the chosen colour.
+                using (var bitmap = new Bitmap(240, 18))
+                using (var graphics = Graphics.FromImage(bitmap))
+                    typeof(ComboBox).GetMethod("OnDrawItem", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(combo, new object[] { new DrawItemEventArgs(graphics, combo.Font, new Rectangle(0, 0, 240, 18), 0, DrawItemState.None) });
+                Assert.Equal(Color.Teal, combo.Color);
             }
 
             var value = EditCell(new ColorComboBoxColumn(), c => ((IDataGridViewEditingControl)c).EditingControlFormattedValue = "Red");

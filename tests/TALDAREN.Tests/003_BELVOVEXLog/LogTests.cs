@@ -36,7 +36,7 @@ namespace TALDAREN.Tests.BELVOVEXLog
 
             var lines = File.ReadAllLines(fileName);
             Assert.Equal(2, lines.Length);
-            Assert.Matches(@"^\[\d{4}-\d\d-\d\d \d\d:\d\d\.\d{3}\] saved$", lines[0]);
+            Assert.Matches(@"^\[\d{4}-\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}\] saved$", lines[0]);
             Assert.EndsWith("] failed", lines[1]);
 
             LogBook.Instance.LogDetail = LogDetail.None;

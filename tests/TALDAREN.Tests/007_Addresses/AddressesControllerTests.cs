@@ -228,16 +228,20 @@ namespace TALDAREN.Tests.TALDARENControllers
 
         /// <summary>
         /// ExportVCard asks for the file through WPF's SaveFileDialog (not run here), then writes the card
-        /// VCardHelper fills; that filling is reached directly and the card written through 001's VCard.
+        /// VCardHelper fills; that filling is reached directly and the card written through 001's VCard. The country is
+        /// one the administration adds (by its name only).
         /// </summary>
         [Fact]
         public void VCard_FilledFromEmployeeAndCompany()
         {
+            Country germany;
+            using (var admin = new TALDAREN.Controllers.Admin.AdminController(db.Manager, "admin"))
+                germany = admin.AddCountry("Germany");
             var employee = new Employee
             {
                 FirstName = "Anna", LastName = "Alpha", Title = "Dr.", Position = "Engineer", Birthday = new DateTime(1980, 2, 3),
                 Phone = "111", Mobile = "222", Email = "anna@example.com",
-                Company = new Company { Name = "Alpha Bau", Street = "Main Street 1", Zip = "12345", Town = "Berlin", Country = new Country { Name = "Germany" } },
+                Company = new Company { Name = "Alpha Bau", Street = "Main Street 1", Zip = "12345", Town = "Berlin", Country = germany },
             };
             var fill = typeof(VCardHelper).GetMethod("CreateVCard", BindingFlags.NonPublic | BindingFlags.Static);
             var card = (VCard)fill.Invoke(null, new object[] { employee });

@@ -100,6 +100,35 @@ namespace TALDAREN.Tests.Deficiencies
             }
         }
 
+        /// <summary>
+        /// The seeded administrator records deficiencies as an employee; an edit reverted is not saved; a deficiency is
+        /// deleted with its history.
+        /// </summary>
+        [Fact]
+        public void AsAdmin_EditRevertedAndDeficiencyDeletedWithItsHistory()
+        {
+            var site = new Site(db, "Pier");
+            using (var c = new DeficienciesController(db.Manager, site.ProjectID, TALDARENInitializer.AdminUserName))
+            {
+                var errors = Site.Errors(c);
+                var deficiency = c.AddDeficiency();
+                c.AddDeficiencyCauser(deficiency, c.GetCompany(site.CompanyID));
+                c.AddDeficiencyHistoryItem(deficiency, "Open", new DateTime(2024, 7, 1), "Seen");
+                Assert.True(c.SaveChanges());
+                Assert.Equal(TALDARENInitializer.AdminRoleName, c.GetDeficiencyHistory(deficiency)[1].Employee);
+
+                deficiency.Comments = "edited";
+                c.RevertChanges();
+                Assert.False(c.HasChanges());
+                Assert.Null(deficiency.Comments);
+
+                c.DeleteDeficiency(deficiency);
+                Assert.True(c.SaveChanges(), string.Join("\n", errors));
+                Assert.Null(c.GetDeficiency(deficiency.ID));
+                Assert.Empty(errors);
+            }
+        }
+
         [Fact]
         public void OccasionsKeepAttendeesAndDistribution()
         {

@@ -136,9 +136,11 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.Contains(ResX.TALDAREN.DrawingFileAdded + " (plan-a.pdf)", history);
                 Assert.Contains(string.Format(ResX.TALDAREN.FileDownloaded, "plan-a.pdf"), history);
 
-                // A copy takes the current version with its own copy of the file.
+                // A copy takes the current version with its own copy of the file, noted in the copy's history.
                 var copy = c.CopyDrawing(drawing);
                 Save(c);
+                Assert.Single(c.GetHistory(drawing), x => x.Action == ResX.TALDAREN.DrawingFileAdded + " (plan-a.pdf)");
+                Assert.Contains(ResX.TALDAREN.DrawingFileAdded + " (plan-a.pdf)", c.GetHistory(copy).Select(x => x.Action));
                 var copiedFile = copy.CurrentVersion.Files.Single();
                 Assert.Equal(new[] { "BA" }, copy.Versions.Select(x => x.Index));
                 Assert.Equal("walls moved", copy.CurrentVersion.Changes.Single().Description);
@@ -302,11 +304,11 @@ namespace TALDAREN.Tests.TALDARENControllers
                 c.AddDrawingFile(current, NewFile("new.pdf", "new"));
                 Save(c);
 
-                c.ExportAllDrawings(export, true);
+                c.ExportAllDrawings(export, false);
                 Assert.Equal("new", File.ReadAllText(Path.Combine(export, "Architecture", "Execution", "new.pdf")));
                 Assert.Single(Directory.GetFiles(export, "*", SearchOption.AllDirectories));
 
-                c.ExportAllDrawings(exportAll, true, c.GetDrawings());
+                c.ExportAllDrawings(exportAll, true);
                 Assert.Equal("old", File.ReadAllText(Path.Combine(exportAll, "Architecture", "old.pdf")));
                 Assert.True(File.Exists(Path.Combine(exportAll, "Architecture", "Execution", "new.pdf")));
                 Assert.Empty(errors);

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using BELVOVEX.Tools.Net;
 using BELVOVEX.Tools.Security;
@@ -35,18 +37,20 @@ namespace TALDAREN.Tests.TALDARENControllers
                 context.SaveChanges();
                 projectID = project.ID;
             }
-            int localID;
+            int localID, globalID;
             using (var emails = new EmailController(db.Manager, "admin"))
             {
                 Assert.True(emails.CanEditEmailLists());
                 var global = emails.AddEmailList();
                 global.Name = "Everyone " + Guid.NewGuid();
+                emails.AddEmailListItem(global);
                 var local = emails.AddEmailList(projectID);
                 local.Name = "Site " + Guid.NewGuid();
                 var item = emails.AddEmailListItem(local);
                 emails.AddEmailListItem(local);
                 Assert.True(emails.SaveChanges());
                 localID = local.ID;
+                globalID = global.ID;
 
                 Assert.Contains(global, emails.GetEmailLists());
                 Assert.DoesNotContain(local, emails.GetEmailLists());
@@ -60,10 +64,17 @@ namespace TALDAREN.Tests.TALDARENControllers
                 emails.DeleteEmailList(local);
                 Assert.True(emails.SaveChanges());
             }
+            // The administration deletes a global list with its items.
+            using (var admin = new TALDAREN.Controllers.Admin.AdminController(db.Manager, "admin"))
+            {
+                admin.DeleteEmailList(admin.GetEmailLists().Single(x => x.ID == globalID));
+                Assert.True(admin.SaveChanges());
+            }
             using (var context = db.NewContext())
             {
                 Assert.Null(context.EmailLists.Find(localID));
-                Assert.False(context.EmailListItems.Any(x => x.List.ID == localID));
+                Assert.Null(context.EmailLists.Find(globalID));
+                Assert.False(context.EmailListItems.Any(x => x.List.ID == localID || x.List.ID == globalID));
             }
         }
 
@@ -109,7 +120,7 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.Contains("report.txt", mail);
             Assert.Contains(Convert.ToBase64String(content), mail);
 
-            // The sink offers no AUTH, so the credentials are not confirmed; over SSL the plain sink fails the handshake.
+            // The sink offers no AUTH, so the credentials are not confirmed; over SSL the plain sink does not start TLS.
             Assert.False(manager.CheckConnection());
             Assert.Empty(errors);
             db.Connection.SMTPEncryption = MailEncryptionProtocol.SSL;
@@ -139,6 +150,40 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.True(emails.SaveChanges());
                 Assert.Null(emails.SaveAttachment(stored));
                 Assert.DoesNotContain(emails.GetEmails(), x => x.ID == emailID);
+            }
+        }
+
+        /// <summary>
+        /// Over SSL the mail goes out by STARTTLS, and the credential check goes the same way (the server's self-signed
+        /// certificate trusted through ServicePointManager, as SmtpClient trusts it).
+        /// </summary>
+        [Fact]
+        public void OverSsl_MailSentAndCredentialsCheckedByStartTls()
+        {
+            var connection = new DatabaseConnection
+            {
+                SMTPServer = "127.0.0.1", SMTPPort = hosts.SmtpTlsPort, SMTPUser = LocalHosts.SmtpUser, SMTPEncryption = MailEncryptionProtocol.TLS,
+                SMTPPassword = new Encryption(EncryptionType.Rijndael).EncryptText(LocalHosts.SmtpPassword, "SALT_PLACEHOLDER", "INIT_VECTOR_PLACEHOLDER"),
+            };
+            var certificate = new X509Certificate(Path.Combine(hosts.SmtpTlsFolder, "cert.pem")).GetCertHashString();
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => c.GetCertHashString() == certificate;
+            try
+            {
+                var manager = new SMTPManager(connection);
+                var errors = new List<string>();
+                manager.Error += (s, e) => errors.Add(e.GetException().ToString());
+                Assert.True(manager.SendMail(new EmailConfig { From = "admin@example.com", To = new[] { "site@example.com" }, Subject = "Over TLS", Body = "." }),
+                    string.Join(Environment.NewLine, errors));
+                Assert.Contains("Subject: Over TLS", File.ReadAllText(Directory.GetFiles(Path.Combine(hosts.SmtpTlsFolder, "mail", "new")).Single()));
+
+                Assert.True(manager.CheckConnection(), string.Join(Environment.NewLine, errors));
+                connection.SMTPPassword = new Encryption(EncryptionType.Rijndael).EncryptText("wrong", "SALT_PLACEHOLDER", "INIT_VECTOR_PLACEHOLDER");
+                Assert.False(manager.CheckConnection());
+                Assert.Empty(errors);
+            }
+            finally
+            {
+                ServicePointManager.ServerCertificateValidationCallback = null;
             }
         }
     }

@@ -50,7 +50,8 @@ namespace TALDAREN.Tests.TALDARENControllers
             return FileManagerFactory.Instance.FileManager;
         }
 
-        /// <summary>Upload, download (bytes and to a file), copy, list and delete through the manager.</summary>
+        /// <summary>Upload, download (bytes and to a file), copy, list and delete (each request answered after two
+        /// deletes) through the manager.</summary>
         private void UploadDownloadCopyDelete(IFileManager manager)
         {
             var errors = new List<string>();
@@ -74,6 +75,8 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.True(manager.Delete(id));
             Assert.DoesNotContain(id.ToString(), manager.GetFileList());
             Assert.Equal(bytes, manager.Download(copy));
+            Assert.True(manager.Delete(copy));
+            Assert.DoesNotContain(copy.ToString(), manager.GetFileList());
             Assert.Empty(errors);
         }
 

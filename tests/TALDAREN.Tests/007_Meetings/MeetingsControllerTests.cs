@@ -54,6 +54,7 @@ namespace TALDAREN.Tests.TALDARENControllers
 
             using (var c = new MeetingsController(db.Manager, projectID, "admin"))
             {
+                var errors = TALDAREN.Tests.DailyReports.Site.Errors(c);
                 var types = c.GetMeetingTypes();
                 Assert.Equal(new[] { "Jour fixe", "Site meeting" }, types.Select(x => x.Name));
                 Assert.Empty(c.GetMeetings(types[0]));
@@ -67,6 +68,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 var details = meeting.Topics.Single().Items.Single();
                 Assert.Equal("ordered", details.History.Single().Text);
                 Assert.Equal("Anna Site", details.Responsibles.Single().Name);
+                Assert.Empty(errors);
             }
 
             using (var c = new MeetingsController(projectID, "admin"))

@@ -10,7 +10,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
 {
     /// <summary>
     /// The projects, acquisition, time and to-do tests share one database (CoreDatabase) in which the user admin is
-    /// the employee Ann Admin.
+    /// the seeded employee Administrator.
     /// </summary>
     [CollectionDefinition("Modules")]
     public class ModulesCollection : ICollectionFixture<CoreDatabase>
@@ -19,19 +19,11 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
 
     public static class Modules
     {
-        /// <summary>The ID of the admin's employee, made on first call.</summary>
+        /// <summary>The ID of the admin's employee, seeded with the user.</summary>
         public static int AdminEmployee(CoreDatabase db)
         {
             using (var context = db.NewContext())
-            {
-                var admin = context.Users.Single(x => x.UserName == TALDARENInitializer.AdminUserName);
-                if (admin.EmployeeID == null)
-                {
-                    admin.Employee = new Employee { FirstName = "Ann", LastName = "Admin", Email = "ann@example.test" };
-                    context.SaveChanges();
-                }
-                return admin.EmployeeID.Value;
-            }
+                return context.Users.Single(x => x.UserName == TALDARENInitializer.AdminUserName).EmployeeID.Value;
         }
 
         public static int AddProject(CoreDatabase db, string name)

@@ -105,7 +105,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
             {
                 var copy = context.Projects.Find(copyID);
                 Assert.True(copy.Deleted);
-                Assert.Equal(new[] { "Duplicate", "Ann Admin" }, new[] { copy.ReasonDeleted, copy.UserDeleted });
+                Assert.Equal(new[] { "Duplicate", "Administrator" }, new[] { copy.ReasonDeleted, copy.UserDeleted });
                 Assert.NotNull(copy.DateDeleted);
                 Assert.Null(context.Users.Single(x => x.UserName == TALDARENInitializer.AdminUserName).ProjectID);
             }
@@ -129,7 +129,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 // The first month takes every live project.
                 var january = pc.AddPerformanceMonth(2023, 1);
                 var first = january.Performance.Single(x => x.ProjectID == projectID);
-                Assert.Equal(new object[] { "Dam", "D-1", "Ann Admin", 0d }, new object[] { first.ProjectName, first.CostAccount, first.ProjectManager, first.PercentComplete });
+                Assert.Equal(new object[] { "Dam", "D-1", "Administrator", 0d }, new object[] { first.ProjectName, first.CostAccount, first.ProjectManager, first.PercentComplete });
                 first.PercentComplete = 40;
                 Modules.Save(pc);
 

@@ -70,7 +70,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 day.Workers.Add(new Worker { Company = acme, Foremen = 1, Workers = 4 });
                 var deficiency = context.Deficiencies.Add(new Deficiency { ProjectID = projectID, Number = 1, Description = "Crack" });
                 deficiency.Causers.Add(new DeficiencyCauser { Company = acme });
-                context.TodoItems.Add(new TodoItem { Description = "Order steel (reports)", DateCreated = DateTime.Today });
+                context.TodoItems.Add(new TodoItem { Description = "Order steel (reports)", CreatorID = context.Users.Single(x => x.UserName == "admin").EmployeeID });
                 context.Opportunities.Add(new Opportunity { Name = "Bridge (reports)" });
                 var concrete = context.Concretes.Add(new Concrete { Company = acme, Number = "C-1", StrengthClass = "C30/37" });
                 context.ConcretePlacements.Add(new ConcretePlacement { ProjectID = projectID, PlacementDate = DateTime.Today, Concrete = concrete, Quantity = 12 });

@@ -16,7 +16,6 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
         [Fact]
         public void MonthFromTheStandards_MarksHolidays_AndKeepsComingGoingAndPerformances()
         {
-            Modules.AdminEmployee(db);
             int projectID = Modules.AddProject(db, "Sluice");
             using (var context = db.NewContext())
             {
@@ -27,16 +26,16 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
             using (var controller = new TimeController(db.Manager, TALDARENInitializer.AdminUserName))
             {
                 Assert.True(controller.CanEdit() && controller.CanPrint() && controller.CanEditAsAdmin());
-                // The standard week is made on first use (Monday to Thursday 8:00-17:00, Friday to 14:30).
-                Assert.Equal(7, controller.GetTimeStandards().Count);
-                // May 2024: the 1st (Wednesday) is Labour Day, the 4th a Saturday.
+                // The first month makes the standard week (Monday to Thursday 8:00-17:00, Friday to 14:30), whose
+                // categories the days take. May 2024: the 1st (Wednesday) is Labour Day, the 4th a Saturday.
                 var days = controller.GetDays(5, 2024);
+                Assert.Equal(7, controller.GetTimeStandards().Count);
                 Assert.Equal(31, days.Count);
                 Assert.Equal(2, days[0].CategoryID);
-                Assert.Equal((int)TimeCategories.Work, days[1].Category.ID);
+                Assert.Equal((int)TimeCategories.Work, days[1].CategoryID);
                 Assert.Equal(new TimeSpan(17, 0, 0), days[1].End);
                 Assert.Equal(new TimeSpan(14, 30, 0), days[2].End);
-                Assert.Equal(5, days[3].Category.ID);
+                Assert.Equal(5, days[3].CategoryID);
                 Assert.Equal(new TimeSpan(0, 30, 0), days[1].Break);
 
                 var performance = controller.AddPerformance(days[1], controller.GetProject(projectID));
@@ -56,7 +55,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 // The month is read back, not made again.
                 var days = controller.GetDays(5, 2024);
                 Assert.Equal(31, days.Count);
-                Assert.Equal(2, days[0].CategoryID);
+                Assert.Equal(new int?[] { 2, 1, 1, 5 }, days.Take(4).Select(x => x.CategoryID));
                 Assert.Contains(new DateTime(2024, 5, 1), controller.GetAllMonths());
 
                 var performance = controller.GetPerformances(days[1]).Single();

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using TALDAREN.Controllers.Todo;
 using TALDAREN.Model;
@@ -60,6 +61,7 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 Assert.Equal(1, item.Status.Order);
                 Assert.Equal(7, item.Priority.Order);
                 Assert.Equal(employee, item.Creator.ID);
+                Assert.InRange(item.DateCreated, DateTime.Now.AddMinutes(-5), DateTime.Now);
 
                 controller.DeleteTodoItem(item);
                 Modules.Save(controller);

@@ -113,10 +113,10 @@ namespace BELVOVEX.Tools.Windows.Forms
                 return;
 
             //get the color from the combo box
-            c = (Color)Items[e.Index];
+            Color color = (Color)Items[e.Index];
 
             //draw the box with the appropriate color
-            formGraphics.FillRectangle(new SolidBrush(c), (e.Bounds.X + margin),
+            formGraphics.FillRectangle(new SolidBrush(color), (e.Bounds.X + margin),
                     (e.Bounds.Y + margin), (e.Bounds.Width / boxWidth) - (2 * margin), (e.Bounds.Height) - (2 * margin));
             // With a row 240 wide and 18 high, margin 2 and boxWidth 3, the swatch starts 2 px in
             // and is 240/3 - 4 = 76 wide and 14 high. It is filled, then outlined in black with
@@ -125,7 +125,7 @@ namespace BELVOVEX.Tools.Windows.Forms
                    (e.Bounds.Y + margin), (e.Bounds.Width / boxWidth) - (2 * margin), (e.Bounds.Height) - (2 * margin));
 
             //write the color name
-            formGraphics.DrawString(c.Name, e.Font, new SolidBrush(this.ForeColor), e.Bounds.Width / boxWidth + 5 * margin, e.Bounds.Y);
+            formGraphics.DrawString(color.Name, e.Font, new SolidBrush(this.ForeColor), e.Bounds.Width / boxWidth + 5 * margin, e.Bounds.Y);
         }
     }
 }
