@@ -40,8 +40,9 @@ namespace TALDAREN
             catch (Exception ex)
             {
                 // The innermost exception says the cause (for MariaDB e.g. "Access denied for user ...").
-                LogBook.Instance.Add(new ExceptionLogProvider(ex.GetBaseException()));
-                Console.WriteLine(ex.GetBaseException().Message);
+                var cause = ex.GetBaseException();
+                LogBook.Instance.Add(new ExceptionLogProvider(cause));
+                Console.WriteLine(cause.Message);
                 return NoConnection;
             }
             finally

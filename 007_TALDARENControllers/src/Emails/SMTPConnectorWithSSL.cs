@@ -17,7 +17,7 @@ namespace TALDAREN.Controllers.Emails
 	internal class SMTPConnectorWithSSL : SmtpConnectorBase
 	{
 		TcpClient _client;
-		SslStream _stream;
+		Stream _stream;
 		int _greeting;
 
 		/// <summary>
@@ -31,32 +31,32 @@ namespace TALDAREN.Controllers.Emails
 			// connect to the specified host on specified port, start TLS and authenticate the server;
 			// the greeting is kept as the first response
 			_client = new TcpClient(smtpServerAddress, port);
-			var plain = _client.GetStream();
-			plain.ReadTimeout = 2000;
-			_greeting = ReadPlainResponse(plain);
+			_stream = _client.GetStream();
+			_stream.ReadTimeout = 2000;
+			_greeting = ReadPlainResponse();
 			if (_greeting != 220)
 				return;
-			SendPlainData(plain, "EHLO " + Dns.GetHostName() + EOF);
-			ReadPlainResponse(plain);
-			SendPlainData(plain, "STARTTLS" + EOF);
-			if (ReadPlainResponse(plain) != 220)
+			SendData("EHLO " + Dns.GetHostName() + EOF);
+			ReadPlainResponse();
+			SendData("STARTTLS" + EOF);
+			if (ReadPlainResponse() != 220)
 				throw new IOException("The server " + smtpServerAddress + " does not start TLS.");
-			_stream = new SslStream(plain, false, (sender, certificate, chain, errors) =>
+			var sslStream = new SslStream(_stream, false, (sender, certificate, chain, errors) =>
 				ServicePointManager.ServerCertificateValidationCallback?.Invoke(sender, certificate, chain, errors) ?? errors == SslPolicyErrors.None);
-			_stream.ReadTimeout = 2000;
-			_stream.AuthenticateAsClient(smtpServerAddress);
+			sslStream.AuthenticateAsClient(smtpServerAddress);
+			_stream = sslStream;
 		}
 
 		/// <summary>
 		/// Reads a response in plain text up to its last line (the one without '-' after the code) and gives its code.
 		/// </summary>
-		static int ReadPlainResponse(NetworkStream stream)
+		int ReadPlainResponse()
 		{
 			var response = new StringBuilder();
 			var receiveBuffer = new byte[1024];
 			while (true)
 			{
-				int received = stream.Read(receiveBuffer, 0, receiveBuffer.Length);
+				int received = _stream.Read(receiveBuffer, 0, receiveBuffer.Length);
 				if (received == 0)
 					throw new IOException("The connection was closed.");
 				response.Append(Encoding.ASCII.GetString(receiveBuffer, 0, received));
@@ -68,12 +68,6 @@ namespace TALDAREN.Controllers.Emails
 				if (last.Length < 4 || last[3] != '-')
 					return Convert.ToInt32(last.Substring(0, 3));
 			}
-		}
-
-		static void SendPlainData(NetworkStream stream, string data)
-		{
-			byte[] sendData = Encoding.ASCII.GetBytes(data);
-			stream.Write(sendData, 0, sendData.Length);
 		}
 
         ~SMTPConnectorWithSSL()
