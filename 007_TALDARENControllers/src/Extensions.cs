@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using System.Data.Entity.Infrastructure;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;
 using TALDAREN.Model;
@@ -22,6 +23,11 @@ namespace TALDAREN.Controllers
             context.ChangeTracker.DetectChanges();
             foreach (var entity in context.ChangeTracker.Entries())
                 context.RevertChanges(entity.Entity);
+            var stateManager = context.GetObjectContext().ObjectStateManager;
+            foreach (var relationship in stateManager.GetObjectStateEntries(EntityState.Added).Where(x => x.IsRelationship).ToList())
+                relationship.ChangeState(EntityState.Detached);
+            foreach (var relationship in stateManager.GetObjectStateEntries(EntityState.Deleted).Where(x => x.IsRelationship).ToList())
+                relationship.ChangeState(EntityState.Unchanged);
         }
 
         public static void RevertChanges<T>(this DbContext context, T entity) where T : class

@@ -103,6 +103,8 @@ namespace TALDAREN.Controllers
             DeleteFiles();
 
             var result = base.SaveChanges();
+            if (result)
+                uploadedFiles = null;
 
             OnSaved();
             return result;
@@ -126,6 +128,7 @@ namespace TALDAREN.Controllers
         public override void RevertChanges()
         {
             base.RevertChanges();
+            filesToDelete = null;
             if(UploadedFiles.Count > 0)
             {
                 foreach(Guid fileID in UploadedFiles)

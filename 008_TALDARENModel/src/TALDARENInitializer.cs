@@ -2,8 +2,8 @@
  * Creates the schema when the database does not exist yet and seeds what any job needs to begin: one Module per
  * ModuleType, one SpecialRight per Rights value (Name = the enum's name) in its module, an administrator role holding
  * every right, and the user AdminUserName (password AdminPassword) in that role, the employee AdminRoleName (the
- * controllers record the working user's employee); the time categories and the opportunity status the controllers
- * address by ID.
+ * controllers record the working user's employee) in the company AdminRoleName; the time categories and the
+ * opportunity status the controllers address by ID.
  */
 using System;
 using System.Collections.Generic;
@@ -66,7 +66,7 @@ namespace TALDAREN.Model
                 UserName = AdminUserName,
                 FullName = AdminRoleName,
                 PasswordHash = PasswordHelper.GetPasswordHash(AdminPassword),
-                Employee = new Employee { LastName = AdminRoleName },
+                Employee = new Employee { LastName = AdminRoleName, Company = new Company { Name = AdminRoleName } },
             });
             user.GeneralRoles.Add(role);
 

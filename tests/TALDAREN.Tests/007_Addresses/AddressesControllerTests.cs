@@ -254,5 +254,21 @@ namespace TALDAREN.Tests.TALDARENControllers
                 "TEL;Office:111", "TEL;Cell:222", "EMAIL;INTERNET:anna@example.com", "ADR;Work:;;Main Street 1;Berlin;;12345;Germany", "END:VCARD",
             }, File.ReadAllLines(file));
         }
+
+        /// <summary>
+        /// The seeded administrator belongs to the company seeded with him: the list over all companies shows him with
+        /// it, and his card is filled.
+        /// </summary>
+        [Fact]
+        public void VCard_OfSeededAdministratorFilledWithHisCompany()
+        {
+            using (var addresses = new AddressesController(db.Manager, clerk))
+            {
+                var admin = addresses.GetEmployees(true).Single(x => x.LastName == TALDARENInitializer.AdminRoleName);
+                Assert.Equal(TALDARENInitializer.AdminRoleName, admin.Company.Name);
+                var fill = typeof(VCardHelper).GetMethod("CreateVCard", BindingFlags.NonPublic | BindingFlags.Static);
+                Assert.Equal(TALDARENInitializer.AdminRoleName, ((VCard)fill.Invoke(null, new object[] { admin })).Organization);
+            }
+        }
     }
 }

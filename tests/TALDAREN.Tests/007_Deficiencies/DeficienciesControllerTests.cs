@@ -122,10 +122,47 @@ namespace TALDAREN.Tests.Deficiencies
                 Assert.False(c.HasChanges());
                 Assert.Null(deficiency.Comments);
 
+                // A reference changed and reverted, and a deletion reverted, are not saved.
+                deficiency.Status = c.GetDeficiencyStatuses().Single(x => x.NameDE == "Done");
+                c.RevertChanges();
+                Assert.False(c.HasChanges());
+                Assert.Equal("Open", deficiency.Status.NameDE);
+                c.DeleteDeficiency(deficiency);
+                c.RevertChanges();
+                deficiency.Comments = "kept";
+                Assert.True(c.SaveChanges(), string.Join("\n", errors));
+                Assert.Equal(new object[] { "kept", "Open", 2 }, new object[] { c.GetDeficiency(deficiency.ID).Comments,
+                    c.GetDeficiency(deficiency.ID).Status.NameDE, c.GetDeficiencyHistory(deficiency).Count });
+
                 c.DeleteDeficiency(deficiency);
                 Assert.True(c.SaveChanges(), string.Join("\n", errors));
                 Assert.Null(c.GetDeficiency(deficiency.ID));
                 Assert.Empty(errors);
+            }
+        }
+
+        /// <summary>
+        /// A revert deletes only the files uploaded since the last save, and keeps the files of deletions it undoes.
+        /// </summary>
+        [Fact]
+        public void AttachmentFilesKeptWhenLaterChangesReverted()
+        {
+            var site = new Site(db, "Quay");
+            var file = Path.Combine(db.Folder, "quay.txt");
+            File.WriteAllText(file, "quay notes");
+            using (var c = new DeficienciesController(db.Manager, site.ProjectID, Site.UserName))
+            {
+                var deficiency = c.AddDeficiency();
+                var attachment = c.AddAttachment(deficiency, file);
+                Assert.True(c.SaveChanges());
+                deficiency.Comments = "edited";
+                c.RevertChanges();
+                c.DeleteAttachment(attachment);
+                c.RevertChanges();
+                deficiency.Comments = "saved";
+                Assert.True(c.SaveChanges());
+                Assert.Equal(attachment.ID, c.GetAttachments(deficiency).Single().ID);
+                Assert.Equal("quay notes", System.Text.Encoding.UTF8.GetString(FileManagerFactory.Instance.FileManager.Download(attachment.GUID.Value)));
             }
         }
 
