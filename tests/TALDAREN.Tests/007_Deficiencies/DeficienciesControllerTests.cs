@@ -131,8 +131,8 @@ namespace TALDAREN.Tests.Deficiencies
                 c.RevertChanges();
                 deficiency.Comments = "kept";
                 Assert.True(c.SaveChanges(), string.Join("\n", errors));
-                Assert.Equal(new object[] { "kept", "Open", 2 }, new object[] { c.GetDeficiency(deficiency.ID).Comments,
-                    c.GetDeficiency(deficiency.ID).Status.NameDE, c.GetDeficiencyHistory(deficiency).Count });
+                var saved = c.GetDeficiency(deficiency.ID);
+                Assert.Equal(new object[] { "kept", "Open", 2 }, new object[] { saved.Comments, saved.Status.NameDE, c.GetDeficiencyHistory(deficiency).Count });
 
                 c.DeleteDeficiency(deficiency);
                 Assert.True(c.SaveChanges(), string.Join("\n", errors));
