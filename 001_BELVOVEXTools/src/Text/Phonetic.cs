@@ -3,7 +3,7 @@
  * GetPhonetic lowercases the text and folds ph and umlauts. It then pads the text with # and
  * slides a three-character window over it: the middle character is the letter being coded and the
  * right one is its lookahead. ConvertFirstLetter codes the first letter and ConvertLetter codes
- * the rest. Each sets the shared field inc to 1 or 2 to tell the loop how far to move. Finally,
+ * the rest. Each sets the thread's field inc to 1 or 2 to tell the loop how far to move. Finally,
  * zeros are removed except at the very start, and runs of equal digits are collapsed.
  */
 using System;
@@ -14,9 +14,10 @@ namespace BELVOVEX.Tools.Text
     {
         /// <summary>
         /// Step to the next window, written by every convert call: 2 when a letter pair was coded
-        /// together so its second letter is skipped, otherwise 1.
+        /// together so its second letter is skipped, otherwise 1. Each thread has its own.
         /// </summary>
-        private static int inc = 1;
+        [ThreadStatic]
+        private static int inc;
 
         /// <summary>
         /// Two null or blank strings are equal, because both code to an empty string.
@@ -180,6 +181,7 @@ namespace BELVOVEX.Tools.Text
             }
             catch
             {
+                inc = 1;
                 return "?";
             }
         }
@@ -393,6 +395,7 @@ namespace BELVOVEX.Tools.Text
                         // Any other character, such as punctuation or an accented letter not
                         // folded earlier, gives ?, which stays in the key.
                         default:
+                            inc = 1;
                             return "?";
                     }
             }

@@ -27,7 +27,8 @@ namespace BELVOVEX.Tools.Text
                 s = "{\\rtf1" + Environment.NewLine + s;
             }
 
-            if (!s.EndsWith("}"))
+            // The text's braces are escaped by now: a trailing \} is the text's, and the group still needs its own.
+            if (!s.EndsWith("}") || s.EndsWith("\\}"))
             {
                 s = s + Environment.NewLine + "}";
             }

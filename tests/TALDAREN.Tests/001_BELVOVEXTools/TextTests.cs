@@ -1,4 +1,6 @@
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using BELVOVEX.Tools.Text;
 using Xunit;
 
@@ -13,6 +15,21 @@ namespace TALDAREN.Tests.BELVOVEXTools
             Assert.True(Phonetic.IsEqual("Müller", "Mueller"));
             Assert.False(Phonetic.IsEqual("Müller", "Schmidt"));
             Assert.True(Phonetic.Contains("Hans Philipp Meyer", "filip"));
+            // After a pair coded together (tz) a hyphen is coded, and so is the letter after it.
+            Assert.True(Phonetic.Contains("Schütz-Meier", "Meier"));
+            Assert.False(Phonetic.IsEqual("Schütz-Meier", "Schütz-Beier"));
+        }
+
+        [Fact]
+        public void PhoneticCodesAlikeOnSeveralThreads()
+        {
+            int wrong = 0;
+            Parallel.For(0, 20000, i =>
+            {
+                if (!Phonetic.IsEqual(i % 2 == 0 ? "Fritz Schulz" : "Anna Meier", i % 2 == 0 ? "Fritz Schultz" : "Ana Mayer"))
+                    Interlocked.Increment(ref wrong);
+            });
+            Assert.Equal(0, wrong);
         }
 
         [Fact]
@@ -22,6 +39,7 @@ namespace TALDAREN.Tests.BELVOVEXTools
             Assert.StartsWith("{\\rtf1", rtf);
             Assert.EndsWith("}", rtf);
             Assert.Contains(@"Gr\'f6\'dfe \{a\\b\}", rtf);
+            Assert.EndsWith(@"\}" + System.Environment.NewLine + "}", rtf);
         }
 
         [Fact]
