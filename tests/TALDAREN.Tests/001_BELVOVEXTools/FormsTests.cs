@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -44,6 +46,15 @@ namespace TALDAREN.Tests.BELVOVEXTools
             }
         }
 
+        /// <summary>Paints the entry at index the way the list does.</summary>
+        private static void DrawItem(ComboBox combo, int index)
+        {
+            using (var bitmap = new Bitmap(240, 18))
+            using (var graphics = Graphics.FromImage(bitmap))
+                typeof(ComboBox).GetMethod("OnDrawItem", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(combo, new object[] { new DrawItemEventArgs(graphics, combo.Font, new Rectangle(0, 0, 240, 18), index, DrawItemState.None) });
+        }
+
         [Fact]
         public void DateTextBoxFormatsValueAndTakesTheCalendarDate()
         {
@@ -55,6 +66,9 @@ namespace TALDAREN.Tests.BELVOVEXTools
                 Assert.Equal("", box.Value);
 
                 var button = (Button)typeof(DateTextBox).GetField("button", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                var textBox = (TextBox)typeof(DateTextBox).GetField("textBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                textBox.Text = "kein Datum";   // typed: the calendar opens at today
+                DateTime opened = DateTime.MinValue;
                 Assert.NotNull(button.Image);
                 box.CustomFormat = "yyyy-MM-dd";
                 bool changed = false;
@@ -66,12 +80,14 @@ namespace TALDAREN.Tests.BELVOVEXTools
                     if (dialog == null)
                         return;
                     timer.Stop();
+                    opened = dialog.monthCalendar.SelectionStart;
                     dialog.monthCalendar.SetDate(new DateTime(2025, 6, 9));
                     dialog.buttonOK.PerformClick();
                 };
                 timer.Start();
                 button.PerformClick();
                 timer.Dispose();
+                Assert.Equal(DateTime.Today, opened);
                 Assert.True(changed);
                 Assert.Equal("2025-06-09", box.Value);
             }
@@ -114,10 +130,7 @@ namespace TALDAREN.Tests.BELVOVEXTools
                 Assert.DoesNotContain(Color.FromKnownColor(KnownColor.Control), combo.Items.Cast<Color>());
 
                 // Painting another entry of the list leaves the chosen colour.
-                using (var bitmap = new Bitmap(240, 18))
-                using (var graphics = Graphics.FromImage(bitmap))
-                    typeof(ComboBox).GetMethod("OnDrawItem", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(combo, new object[] { new DrawItemEventArgs(graphics, combo.Font, new Rectangle(0, 0, 240, 18), 0, DrawItemState.None) });
+                DrawItem(combo, 0);
                 Assert.Equal(Color.Teal, combo.Color);
             }
 
@@ -128,7 +141,7 @@ namespace TALDAREN.Tests.BELVOVEXTools
         [Fact]
         public void DoubleComboBoxTakesASecondMemberAndEditsAGridCell()
         {
-            var people = new BindingSource { DataSource = new[] { new Person { Id = 1, Name = "Anna", Town = "Berlin" }, new Person { Id = 2, Name = "Ben", Town = "Bonn" } } };
+            var people = new BindingSource { DataSource = new[] { new Person { Id = 1, Name = "Anna", Town = "Berlin" }, new Person { Id = 2, Name = "Ben", Town = "Bonn" }, new Person { Id = 3, Name = "Cem" } } };
             using (var form = new Form())
             {
                 var combo = new DoubleComboBox { DataSource = people, DisplayMember = "Name", DisplayMember2 = "Town" };
@@ -137,6 +150,20 @@ namespace TALDAREN.Tests.BELVOVEXTools
                 Assert.Equal("Town", combo.DisplayMember2);
                 combo.SelectedIndex = 1;
                 Assert.Same(people[1], combo.SelectedItem);
+                DrawItem(combo, 2);   // no town
+
+                // Before a DataSource the name is kept; with a table or a list it takes the column's or property's name.
+                var byTable = new DoubleComboBox { DisplayMember2 = "Town" };
+                Assert.Equal("Town", byTable.DisplayMember2);
+                form.Controls.Add(byTable);
+                byTable.DisplayMember2 = "";
+                byTable.DataSource = Towns();
+                byTable.DisplayMember = "Name";
+                DrawItem(byTable, 0);
+                byTable.DisplayMember2 = "town";
+                Assert.Equal("Town", byTable.DisplayMember2);
+                var byList = new DoubleComboBox { DataSource = new List<Person> { new Person { Name = "Cem" } }, DisplayMember2 = "town" };
+                Assert.Equal("Town", byList.DisplayMember2);
             }
 
             var column = new DoubleComboBoxColumn { DataSource = people, DisplayMember = "Name", ValueMember = "Id", DisplayMember2 = "Town", DividerOffset = -5 };
@@ -144,13 +171,32 @@ namespace TALDAREN.Tests.BELVOVEXTools
             var value = EditCell(column, c =>
             {
                 var combo = (ComboBox)c;
+                var displayMember2 = c.GetType().GetProperty("DisplayMember2");
+                displayMember2.SetValue(c, "Town");
+                Assert.Equal("Town", displayMember2.GetValue(c));
+                displayMember2.SetValue(c, "");
+                combo.DataSource = Towns();
+                combo.DisplayMember = "Name";
+                DrawItem(combo, 0);
+                displayMember2.SetValue(c, "town");
+                Assert.Equal("Town", displayMember2.GetValue(c));
                 combo.DataSource = people;
                 combo.DisplayMember = "Name";
                 combo.ValueMember = "Id";
                 combo.SelectedIndex = 1;
                 Assert.Equal(2, combo.SelectedValue);
+                DrawItem(combo, 2);
             });
             Assert.Equal("Ben", value);   // Mono's combo cell keeps the text; .NET's maps it to ValueMember
+        }
+
+        private static DataTable Towns()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Name");
+            table.Columns.Add("Town");
+            table.Rows.Add("Anna", "Berlin");
+            return table;
         }
 
         [Fact]
@@ -158,7 +204,16 @@ namespace TALDAREN.Tests.BELVOVEXTools
         {
             var column = new MaskedTextBoxColumn { Mask = "00000", ValidatingType = "System.Int32" };
             Assert.Equal(42, EditCell(column, c => ((IDataGridViewEditingControl)c).EditingControlFormattedValue = "42"));
-            Assert.Equal(0, EditCell((DataGridViewColumn)column.Clone(), c => c.Text = "x"));
+            bool left = false, changedOnLeave = false;
+            Assert.Equal(0, EditCell((DataGridViewColumn)column.Clone(), c =>
+            {
+                c.Text = "x";
+                c.Leave += (s, e) => left = true;
+                c.TextChanged += (s, e) => changedOnLeave = true;
+                typeof(Control).GetMethod("OnLeave", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+            }));
+            Assert.True(left);
+            Assert.False(changedOnLeave);
         }
 
         [Fact]
@@ -173,6 +228,8 @@ namespace TALDAREN.Tests.BELVOVEXTools
                 box.Rtf = @"{\rtf1\ansi fett}";
                 Assert.Equal("fett", box.Text.Trim());
                 Assert.True(raised >= 2);
+                box.Rtf = null;   // an empty bound field
+                Assert.Equal("", box.Text);
             }
         }
     }

@@ -137,12 +137,12 @@ namespace BELVOVEX.Tools.Windows.Forms
                 frm.BackColor = BackColor;
                 frm.buttonOK.FlatStyle = button.FlatStyle;
 
-                // The dialog starts at today unless the text box holds non-blank text, which is
-                // parsed in its place.
+                // The dialog starts at today unless the text box holds a date, which is parsed in
+                // its place.
                 DateTime t = DateTime.Today;
 
-                if (!string.IsNullOrWhiteSpace(textBox.Text))
-                    DateTime.TryParse(textBox.Text, out t);
+                if (!string.IsNullOrWhiteSpace(textBox.Text) && !DateTime.TryParse(textBox.Text, out t))
+                    t = DateTime.Today;
 
                 frm.monthCalendar.SetDate(t);
 

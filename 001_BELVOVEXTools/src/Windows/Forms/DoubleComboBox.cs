@@ -43,14 +43,14 @@ namespace BELVOVEX.Tools.Windows.Forms
             set
             {
                 // The name is looked up case-insensitively among the properties of the data
-                // source's type. With a BindingSource the name is stored as given. Otherwise a
-                // matching property stores its exact name, so "code" becomes "Code"; no match
-                // leaves the previous value.
-                Type Members = DataSource.GetType();
-                PropertyDescriptorCollection props = TypeDescriptor.GetProperties(Members);
+                // source's items (a table's columns). With no data source or a BindingSource the
+                // name is stored as given. Otherwise a matching property stores its exact name, so
+                // "code" becomes "Code"; no match leaves the previous value.
+                Type Members = DataSource?.GetType();
+                PropertyDescriptorCollection props = ListBindingHelper.GetListItemProperties(DataSource);
                 PropertyDescriptor findMatch = props.Find(value, true);
 
-                if (Members == typeof(BindingSource))
+                if (Members == null || Members == typeof(BindingSource))
                     displayMember2 = value;
                 else
                 if (findMatch != null)
@@ -99,24 +99,25 @@ namespace BELVOVEX.Tools.Windows.Forms
                 string s1 = "", s2 = "";
                 Type itemType = item.GetType();
                 // Exact DataRowView items are read by column name; other items are read by
-                // reflection, where a missing property leaves that column blank.
+                // reflection, where a missing property or a null value leaves that column blank, as
+                // does an empty member name.
                 if (itemType == typeof(DataRowView))
                 {
                     DataRow row = (item as DataRowView).Row;
-                    if (DisplayMember != null) s1 = row[DisplayMember].ToString();
-                    if (DisplayMember2 != null) s2 = row[DisplayMember2].ToString();
+                    if (!string.IsNullOrEmpty(DisplayMember)) s1 = row[DisplayMember].ToString();
+                    if (!string.IsNullOrEmpty(DisplayMember2)) s2 = row[DisplayMember2].ToString();
                 }
                 else
                 {
                     if (DisplayMember != null)
                     {
                         PropertyInfo prop = itemType.GetProperty(DisplayMember);
-                        if (prop != null) s1 = prop.GetValue(item, null).ToString();
+                        if (prop != null) s1 = prop.GetValue(item, null)?.ToString();
                     }
                     if (DisplayMember2 != null)
                     {
                         PropertyInfo prop = itemType.GetProperty(DisplayMember2);
-                        if (prop != null) s2 = prop.GetValue(item, null).ToString();
+                        if (prop != null) s2 = prop.GetValue(item, null)?.ToString();
                     }
                 }
                 // Focus applies to both halves, so the row highlights as one.

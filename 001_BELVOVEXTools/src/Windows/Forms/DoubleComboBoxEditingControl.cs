@@ -39,14 +39,15 @@ namespace BELVOVEX.Tools.Windows.Forms
             set
             {
                 // The name is matched case-insensitively against the properties of the data
-                // source's type. With a BindingSource the name is stored as given. Otherwise a
-                // match is stored with the property's own casing, so "name" becomes "Name" when
-                // the type has a Name property. With no match the previous value stays.
-                Type Members = DataSource.GetType();
-                PropertyDescriptorCollection props = TypeDescriptor.GetProperties(Members);
+                // source's items (a table's columns). With no data source or a BindingSource the
+                // name is stored as given. Otherwise a match is stored with the property's own
+                // casing, so "name" becomes "Name" when the items have a Name property. With no
+                // match the previous value stays.
+                Type Members = DataSource?.GetType();
+                PropertyDescriptorCollection props = ListBindingHelper.GetListItemProperties(DataSource);
                 PropertyDescriptor findMatch = props.Find(value, true);
 
-                if (Members == typeof(BindingSource))
+                if (Members == null || Members == typeof(BindingSource))
                     displayMember2 = value;
                 else
                 if (findMatch != null)
@@ -96,24 +97,25 @@ namespace BELVOVEX.Tools.Windows.Forms
                 string s1 = "", s2 = "";
                 Type itemType = item.GetType();
                 // Only an exact DataRowView is read by column name. Any other item is read through
-                // its public property of that name, and a missing property leaves the text empty.
+                // its public property of that name, and a missing property or a null value leaves
+                // the text empty, as does an empty member name.
                 if (itemType == typeof(DataRowView))
                 {
                     DataRow row = (item as DataRowView).Row;
-                    if (DisplayMember != null) s1 = row[DisplayMember].ToString();
-                    if (DisplayMember2 != null) s2 = row[DisplayMember2].ToString();
+                    if (!string.IsNullOrEmpty(DisplayMember)) s1 = row[DisplayMember].ToString();
+                    if (!string.IsNullOrEmpty(DisplayMember2)) s2 = row[DisplayMember2].ToString();
                 }
                 else
                 {
                     if (DisplayMember != null)
                     {
                         PropertyInfo prop = itemType.GetProperty(DisplayMember);
-                        if (prop != null) s1 = prop.GetValue(item, null).ToString();
+                        if (prop != null) s1 = prop.GetValue(item, null)?.ToString();
                     }
                     if (DisplayMember2 != null)
                     {
                         PropertyInfo prop = itemType.GetProperty(DisplayMember2);
-                        if (prop != null) s2 = prop.GetValue(item, null).ToString();
+                        if (prop != null) s2 = prop.GetValue(item, null)?.ToString();
                     }
                 }
                 // Both columns use the same focus state, so the whole row highlights together.

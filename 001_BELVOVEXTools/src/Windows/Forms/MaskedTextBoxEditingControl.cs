@@ -133,7 +133,7 @@ namespace BELVOVEX.Tools.Windows.Forms
 
         protected override void OnLeave(EventArgs e)
         {
-            base.OnTextChanged(e);
+            base.OnLeave(e);
             // Notify the DataGridView that the contents of the cell
             // have changed.
             EditingControlValueChanged = true;

@@ -34,9 +34,9 @@ namespace BELVOVEX.Tools.Windows.Forms
             {
                 if (value != base.Rtf)
                 {
-                    // Values not starting with "{\rtf" in any letter case are taken as plain text.
-                    // An unchanged value is ignored and raises no event.
-                    if (!value.ToLower().StartsWith("{\\rtf"))
+                    // Null and values not starting with "{\rtf" in any letter case are taken as plain
+                    // text. An unchanged value is ignored and raises no event.
+                    if (value == null || !value.ToLower().StartsWith("{\\rtf"))
                     {
                         Text = value;
                     }
