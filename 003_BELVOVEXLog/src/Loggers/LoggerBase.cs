@@ -1,6 +1,6 @@
 /*
  * A base for outputs that only need to write single lines. Both Add overloads go through
- * ProtectedAdd, and the first Dispose runs Flush and then Clear.
+ * ProtectedAdd, and the first Dispose runs Flush, so what was logged stays.
  */
 using System;
 
@@ -59,7 +59,6 @@ namespace BELVOVEX.Log.Loggers
             if (disposing)
             {
                 Flush();
-                Clear();
             }
 
             _disposed = true;

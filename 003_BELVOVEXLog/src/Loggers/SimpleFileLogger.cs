@@ -2,7 +2,7 @@
  * Buffers lines in memory and writes them to a file only when Flush runs, appending them and then
  * emptying the buffer. The constructor makes sure the file's folder exists and, if asked, deletes
  * an existing file. Clear empties the file itself, not the buffer, so pending lines still reach
- * the file on the next Flush. Flush and Clear share a lock, and file errors are swallowed
+ * the file on the next Flush. Adding, Flush and Clear share a lock, and file errors are swallowed
  * throughout.
  */
 using System;
@@ -27,9 +27,10 @@ namespace BELVOVEX.Log.Loggers
         {
             FileName = fileName;
 
-            // GetDirectoryName takes the folder part of the path, for example C:\logs from
-            // C:\logs\app.log. A failure to create that folder is caught.
-            var di = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(FileName));
+            // GetDirectoryName takes the folder part of the full path, for example C:\logs from
+            // C:\logs\app.log, or the current folder for app.log. A failure to create that folder
+            // is caught.
+            var di = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(FileName)));
             if (!di.Exists)
             {
                 try
@@ -59,7 +60,10 @@ namespace BELVOVEX.Log.Loggers
 
         protected override void ProtectedAdd(string message)
         {
-            _messages.Add(message);
+            lock (locker)
+            {
+                _messages.Add(message);
+            }
 
         }
 

@@ -43,6 +43,48 @@ namespace TALDAREN.Tests.BELVOVEXLog
             LogBook.Instance.Add("failed again", LogDetail.Error);
             logger.Flush();
             Assert.Equal(2, File.ReadAllLines(fileName).Length);
+
+            // Disposing writes what is pending and keeps what was written.
+            logger.Add("closed");
+            logger.Dispose();
+            lines = File.ReadAllLines(fileName);
+            Assert.Equal(3, lines.Length);
+            Assert.EndsWith("] closed", lines[2]);
+        }
+
+        [Fact]
+        public void A_file_name_without_a_folder_is_taken_in_the_current_folder()
+        {
+            string name = Path.GetFileName(fileName);
+            try
+            {
+                var logger = new SimpleFileLogger(name, true);
+                logger.Add("saved");
+                logger.Flush();
+                Assert.Equal(new[] { "saved" }, File.ReadAllLines(name));
+            }
+            finally
+            {
+                File.Delete(name);
+            }
+        }
+
+        [Fact]
+        public void Lines_logged_while_another_thread_flushes_are_written_once()
+        {
+            var logger = new SimpleFileLogger(fileName, true);
+            var adding = System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < 200000; i++)
+                    logger.Add(i.ToString());
+            });
+            while (!adding.IsCompleted)
+                logger.Flush();
+            logger.Flush();
+
+            var lines = File.ReadAllLines(fileName);
+            Assert.Equal(200000, lines.Length);
+            Assert.Equal(200000, new HashSet<string>(lines).Count);
         }
 
         [Fact]
