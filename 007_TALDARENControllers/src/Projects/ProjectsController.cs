@@ -44,7 +44,7 @@ namespace TALDAREN.Controllers.Projects
                 return false;
             }
 
-            return true;
+            return HasRight(Rights.ProjectsEdit);
         }
 
 

@@ -90,11 +90,20 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 Assert.NotEqual(project.Attachments.Single().GUID, copy.Attachments.Single().GUID);
             }
 
+            // A project without a region is edited with a projects edit right, not without one.
             using (var context = db.NewContext())
             {
+                context.Users.Add(new User { UserName = "onlooker" });
+                var editor = context.Users.Add(new User { UserName = "editor" });
+                var right = Rights.ProjectsEdit.ToString();
+                editor.GeneralRoles.Add(new Role { Name = "Project editors", Rights = { context.SpecialRights.Single(x => x.Name == right) } });
                 context.Users.Single(x => x.UserName == TALDARENInitializer.AdminUserName).ProjectID = copyID;
                 context.SaveChanges();
             }
+            using (var pc = new ProjectsController(db.Manager, "onlooker"))
+                Assert.False(pc.CanEditItem(projectID));
+            using (var pc = new ProjectsController(db.Manager, "editor"))
+                Assert.True(pc.CanEditItem(projectID));
             using (var pc = new ProjectsController(db.Manager, TALDARENInitializer.AdminUserName))
             {
                 Assert.Equal(copyID, pc.GetMyProject().ID);
