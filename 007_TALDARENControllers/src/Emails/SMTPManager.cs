@@ -119,16 +119,9 @@ namespace TALDAREN.Controllers.Emails
                     client.Port = connection.SMTPPort;
                     if (connection.SMTPEncryption != MailEncryptionProtocol.None)
                     {
+                        // SSL and TLS alike: the client starts TLS with the protocols the system allows (none is forced
+                        // on the whole process).
                         client.EnableSsl = true;
-
-                        if (connection.SMTPEncryption == MailEncryptionProtocol.SSL)
-                        {
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
-                        }
-                        else if (connection.SMTPEncryption == MailEncryptionProtocol.TLS)
-                        {
-                            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
-                        }
                     }
 
                     client.UseDefaultCredentials = false;

@@ -169,12 +169,19 @@ namespace TALDAREN.Tests.TALDARENControllers
             ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => c.GetCertHashString() == certificate;
             try
             {
+                var protocols = ServicePointManager.SecurityProtocol;
                 var manager = new SMTPManager(connection);
                 var errors = new List<string>();
                 manager.Error += (s, e) => errors.Add(e.GetException().ToString());
                 Assert.True(manager.SendMail(new EmailConfig { From = "admin@example.com", To = new[] { "site@example.com" }, Subject = "Over TLS", Body = "." }),
                     string.Join(Environment.NewLine, errors));
                 Assert.Contains("Subject: Over TLS", File.ReadAllText(Directory.GetFiles(Path.Combine(hosts.SmtpTlsFolder, "mail", "new")).Single()));
+                // Over SSL as well; neither setting changes the protocols of the process's other connections.
+                connection.SMTPEncryption = MailEncryptionProtocol.SSL;
+                Assert.True(manager.SendMail(new EmailConfig { From = "admin@example.com", To = new[] { "site@example.com" }, Subject = "Over SSL", Body = "." }),
+                    string.Join(Environment.NewLine, errors));
+                Assert.Equal(2, Directory.GetFiles(Path.Combine(hosts.SmtpTlsFolder, "mail", "new")).Length);
+                Assert.Equal(protocols, ServicePointManager.SecurityProtocol);
 
                 Assert.True(manager.CheckConnection(), string.Join(Environment.NewLine, errors));
                 connection.SMTPPassword = new Encryption(EncryptionType.Rijndael).EncryptText("wrong", "SALT_PLACEHOLDER", "INIT_VECTOR_PLACEHOLDER");
