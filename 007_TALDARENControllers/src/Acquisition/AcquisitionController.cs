@@ -33,7 +33,7 @@ namespace TALDAREN.Controllers.Acquisition
         public bool CanEditItem(int id)
         {
             var item = GetOpportunity(id);
-            return (item.Region == null || HasRight(Rights.CanEditOpportunities, item.Region));
+            return item != null && (item.Region == null || HasRight(Rights.CanEditOpportunities, item.Region));
         }
         public bool CanEditItems(Region region)
         {

@@ -80,6 +80,8 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
             using (var controller = new AcquisitionController(db.Manager, TALDARENInitializer.AdminUserName))
             {
                 Assert.Contains(controller.GetOpportunities(), x => x.ID == id);
+                Assert.True(controller.CanEditItem(id));
+                Assert.False(controller.CanEditItem(-1));
                 var copy = controller.GetOpportunity(copyID);
                 Assert.Equal("Ring road (Copy)", copy.Name);
                 Assert.Equal(new[] { 2 }, controller.GetBuildingTypes(copy).Select(x => x.Order));
