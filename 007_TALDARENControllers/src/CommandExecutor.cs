@@ -55,7 +55,7 @@ namespace TALDAREN.Controllers
                 }
             }
             while (counter > 0 && counter < 100);
-            return true;
+            return false;
         }
 
         public T GetFirstOrDefault<T>(DbQuery<T> query)
