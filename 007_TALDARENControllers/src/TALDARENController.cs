@@ -18,6 +18,11 @@ namespace TALDAREN.Controllers
         private List<Guid> uploadedFiles;
         private List<Guid> filesToDelete;
         private static IFileManager fileManager;
+        private EventHandler fileUploading, fileDownloading;
+        private EventHandler<ItemEventArgs<Guid>> fileUploaded;
+        private EventHandler<ItemEventArgs<byte[]>> fileDownloaded;
+        private EventHandler<ProgressEventArgs> fileProgress;
+        private EventHandler<ErrorEventArgs> fileError;
         
 
         public event EventHandler FileUploading;
@@ -34,57 +39,56 @@ namespace TALDAREN.Controllers
             uploadedFiles = new List<Guid>();
             filesToDelete = new List<Guid>();
             if (fileManager == null)
-            {
                 fileManager = FileManagerFactory.Instance.FileManager;
 
-                if (fileManager != null)
+            // Each controller relays the shared manager's events to its own handlers until it is disposed.
+            if (fileManager != null)
+            {
+                fileManager.FileUploading += fileUploading = (object sender, EventArgs e) =>
                 {
-                    fileManager.FileUploading += (object sender, EventArgs e) =>
+                    if (eventsEnabled && (FileUploading != null))
                     {
-                        if (eventsEnabled && (FileUploading != null))
-                        {
-                            FileUploading(this, e);
-                        }
-                    };
+                        FileUploading(this, e);
+                    }
+                };
 
-                    fileManager.FileUploaded += (object sender, ItemEventArgs<Guid> e) =>
+                fileManager.FileUploaded += fileUploaded = (object sender, ItemEventArgs<Guid> e) =>
+                {
+                    if (eventsEnabled && FileUploaded != null)
                     {
-                        if (eventsEnabled && FileUploaded != null)
-                        {
-                            FileUploaded(this, e);
-                        }
-                    };
+                        FileUploaded(this, e);
+                    }
+                };
 
-                    fileManager.FileDownloading += (object sender, EventArgs e) =>
+                fileManager.FileDownloading += fileDownloading = (object sender, EventArgs e) =>
+                {
+                    if (eventsEnabled && FileDownloading != null)
                     {
-                        if (eventsEnabled && FileDownloading != null)
-                        {
-                            FileDownloading(this, e);
-                        }
-                    };
+                        FileDownloading(this, e);
+                    }
+                };
 
-                    fileManager.FileDownloaded += (object sender, ItemEventArgs<byte[]> e) =>
+                fileManager.FileDownloaded += fileDownloaded = (object sender, ItemEventArgs<byte[]> e) =>
+                {
+                    if (eventsEnabled && (FileDownloaded != null))
                     {
-                        if (eventsEnabled && (FileDownloaded != null))
-                        {
-                            FileDownloaded(this, e);
-                        }
-                    };
+                        FileDownloaded(this, e);
+                    }
+                };
 
-                    fileManager.FileProgress += (object sender, ProgressEventArgs e) =>
+                fileManager.FileProgress += fileProgress = (object sender, ProgressEventArgs e) =>
+                {
+                    if (eventsEnabled && FileProgress != null)
                     {
-                        if (eventsEnabled && FileProgress != null)
-                        {
-                            FileProgress(this, e);
-                        }
-                    };
+                        FileProgress(this, e);
+                    }
+                };
 
-                    fileManager.Error += (object sender, ErrorEventArgs e) =>
-                    {
-                        if(eventsEnabled)
-                            OnDataError(e.ErrorException);
-                    };
-                }
+                fileManager.Error += fileError = (object sender, ErrorEventArgs e) =>
+                {
+                    if(eventsEnabled)
+                        OnDataError(e.ErrorException);
+                };
             }
         }
 
@@ -100,11 +104,12 @@ namespace TALDAREN.Controllers
         {
             OnSaving();
 
-            DeleteFiles();
-
             var result = base.SaveChanges();
             if (result)
+            {
+                DeleteFiles();
                 uploadedFiles = null;
+            }
 
             OnSaved();
             return result;
@@ -147,6 +152,15 @@ namespace TALDAREN.Controllers
 
         protected override void Dispose(bool disposing)
         {
+            if (fileManager != null)
+            {
+                fileManager.FileUploading -= fileUploading;
+                fileManager.FileUploaded -= fileUploaded;
+                fileManager.FileDownloading -= fileDownloading;
+                fileManager.FileDownloaded -= fileDownloaded;
+                fileManager.FileProgress -= fileProgress;
+                fileManager.Error -= fileError;
+            }
             UnregisterEvents();
             base.Dispose(disposing);
         }
@@ -251,9 +265,10 @@ namespace TALDAREN.Controllers
         {
             if (File.Exists(fileName))
             {                        
-                var image = System.Drawing.Image.FromFile(fileName);
-                image = BELVOVEX.Tools.Drawing.Images.ChangeSize(image, maxResolution, maxResolution);
-                var bitmap = ES.WPF.Drawing.Images.ConvertImageToBitmapSource(image, ImageFormat.Jpeg);
+                System.Windows.Media.Imaging.BitmapSource bitmap;
+                using (var source = System.Drawing.Image.FromFile(fileName))
+                using (var image = BELVOVEX.Tools.Drawing.Images.ChangeSize(source, maxResolution, maxResolution))
+                    bitmap = ES.WPF.Drawing.Images.ConvertImageToBitmapSource(image, ImageFormat.Jpeg);
                 var array = ES.WPF.Drawing.Images.SaveImage(bitmap);
                 if (array != null)
                 {

@@ -28,15 +28,20 @@ public class AttachmentsController : TALDARENController
     /// </summary>
     /// <param name="fileName">Name of the file.</param>
     /// <param name="attachment">The attachment.</param>
-    /// <returns>The ID of the uploaded file.</returns>
+    /// <returns>The ID of the uploaded file, or null if it cannot be uploaded (the attachment keeps its file).</returns>
     public Guid? UploadFile(string fileName, IFileAttachment attachment)
     {
+        var fileData = UploadFile(fileName);
+        if (fileData == null)
+        {
+            return null;
+        }
+
         if (attachment.GUID != null)
         {
             DeleteFile((Guid)attachment.GUID);
         }
 
-        var fileData = UploadFile(fileName);
         attachment.CRC = fileData.CRC;
         attachment.GUID = fileData.ID;
 

@@ -58,18 +58,30 @@ namespace TALDAREN.Tests.TALDARENControllers
             File.WriteAllText(file, "ground floor");
             var attachment = new CompanyAttachment();
 
+            // The file manager's events reach each controller, not only the first one made.
+            using (new AttachmentsController())
+            {
+            }
             using (var controller = new AttachmentsController())
             {
+                int downloads = 0;
+                controller.FileDownloading += (s, e) => downloads++;
                 var id = controller.UploadFile(file, attachment);
                 Assert.Equal(id, attachment.GUID);
                 Assert.True(File.Exists(Path.Combine(db.Connection.DirectoryPath, id.ToString())));
                 Assert.Equal(File.ReadAllBytes(file), controller.DownloadFile(attachment));
+                Assert.Equal(1, downloads);
 
                 // A new upload replaces the attachment's file.
                 File.WriteAllText(file, "first floor");
                 var second = controller.UploadFile(file, attachment);
                 Assert.NotEqual(id, second);
                 Assert.False(File.Exists(Path.Combine(db.Connection.DirectoryPath, id.ToString())));
+                Assert.Equal("first floor", System.Text.Encoding.UTF8.GetString(controller.DownloadFile(attachment)));
+
+                // A file that cannot be uploaded leaves the attachment with its file.
+                Assert.Null(controller.UploadFile(Path.Combine(db.Folder, "missing.txt"), attachment));
+                Assert.Equal(second, attachment.GUID);
                 Assert.Equal("first floor", System.Text.Encoding.UTF8.GetString(controller.DownloadFile(attachment)));
 
                 Assert.Null(controller.DownloadFile(new CompanyAttachment()));

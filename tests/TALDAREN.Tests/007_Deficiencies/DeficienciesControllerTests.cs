@@ -142,7 +142,8 @@ namespace TALDAREN.Tests.Deficiencies
         }
 
         /// <summary>
-        /// A revert deletes only the files uploaded since the last save, and keeps the files of deletions it undoes.
+        /// A revert deletes only the files uploaded since the last save, and keeps the files of deletions it undoes; a save
+        /// that fails keeps the files of the deletions it did not save.
         /// </summary>
         [Fact]
         public void AttachmentFilesKeptWhenLaterChangesReverted()
@@ -162,6 +163,12 @@ namespace TALDAREN.Tests.Deficiencies
                 deficiency.Comments = "saved";
                 Assert.True(c.SaveChanges());
                 Assert.Equal(attachment.ID, c.GetAttachments(deficiency).Single().ID);
+                Assert.Equal("quay notes", System.Text.Encoding.UTF8.GetString(FileManagerFactory.Instance.FileManager.Download(attachment.GUID.Value)));
+
+                // A save that fails (a causer without its company) keeps the file of a deleted attachment.
+                c.DeleteAttachment(attachment);
+                c.AddDeficiencyCauser(deficiency, null);
+                Assert.False(c.SaveChanges());
                 Assert.Equal("quay notes", System.Text.Encoding.UTF8.GetString(FileManagerFactory.Instance.FileManager.Download(attachment.GUID.Value)));
             }
         }
