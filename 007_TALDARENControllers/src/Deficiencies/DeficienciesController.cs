@@ -94,7 +94,7 @@ namespace TALDAREN.Controllers.Deficiencies
             deficiency.EnteredByClient = CanEditAsClient();
             deficiency.DateEntered = DateTime.Now;
             deficiency.StatusDate = DateTime.Now;
-            deficiency.StatusEnteredBy = User.Employee.Name;
+            deficiency.StatusEnteredBy = User?.Employee?.Name;
             deficiency.Status = context.DeficiencyStatuses.OrderBy(x => x.Order).FirstOrDefault();
             var item = deficiency;
             if (User != null && User.Employee != null)
@@ -149,6 +149,7 @@ namespace TALDAREN.Controllers.Deficiencies
             item.EnteredBy = deficiency.EnteredBy;
             item.EnteredByClient = deficiency.EnteredByClient;
             item.EstimatedCosts = deficiency.EstimatedCosts;
+            item.IsInternal = deficiency.IsInternal;
             item.IsSafetyIssue = deficiency.IsSafetyIssue;
             item.WBSItem = deficiency.WBSItem;
             item.Location = deficiency.Location;
@@ -257,7 +258,7 @@ namespace TALDAREN.Controllers.Deficiencies
             causer.Company = company;
             causer.Deficiency = deficiency;
             causer.StatusDate = DateTime.Now;
-            causer.StatusEnteredBy = User.Employee.Name;
+            causer.StatusEnteredBy = User?.Employee?.Name;
             causer.Status = context.DeficiencyStatuses.OrderBy(x => x.Order).FirstOrDefault();
             context.DeficiencyCausers.Add(causer);
             return causer;

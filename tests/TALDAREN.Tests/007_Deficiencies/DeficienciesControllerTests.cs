@@ -46,6 +46,7 @@ namespace TALDAREN.Tests.Deficiencies
 
                 var first = c.AddDeficiency();
                 first.Description = "Crack in wall";
+                first.IsInternal = true;
                 first.DeficiencyType = c.GetDeficiencyTypes().First();
                 var causer = c.AddDeficiencyCauser(first, company);
                 causer.Deadline = new DateTime(2024, 7, 1);
@@ -62,10 +63,11 @@ namespace TALDAREN.Tests.Deficiencies
                 Assert.Equal(new[] { TALDAREN.ResX.TALDAREN.DeficiencyCreated, "Done" }, history.Select(x => x.Status));
                 Assert.Equal(new[] { "Sam Site", "Site Builders", "Injected" }, new[] { history[1].Employee, history[1].Company, history[1].Comment });
 
-                // A copy has its own number and its own copy of the attachment's file.
+                // A copy has its own number and its own copy of the attachment's file, and stays internal.
                 var copy = c.CopyDeficiency(first);
                 Assert.True(c.SaveChanges());
                 Assert.Equal(2, copy.Number);
+                Assert.True(copy.IsInternal);
                 Assert.Equal(company.ID, c.GetDeficiencyCausers(copy).Single().CompanyID);
                 var copied = c.GetAttachments(copy).Single();
                 Assert.NotEqual(attachment.GUID, copied.GUID);
@@ -97,6 +99,20 @@ namespace TALDAREN.Tests.Deficiencies
                 Assert.True(c.SaveChanges());
                 Assert.Equal(1, own.Number);
                 Assert.Equal(own.ID, c.GetDeficiencyByNumber(1).ID);
+            }
+
+            // A user without an employee records a deficiency and a causer under no name.
+            using (var context = db.NewContext())
+            {
+                context.Users.Add(new User { UserName = "visitor" });
+                context.SaveChanges();
+            }
+            using (var c = new DeficienciesController(db.Manager, other.ProjectID, "visitor"))
+            {
+                var recorded = c.AddDeficiency();
+                var causer = c.AddDeficiencyCauser(recorded, c.GetCompany(other.CompanyID));
+                Assert.True(c.SaveChanges());
+                Assert.Equal(new object[] { 2, null, null, null }, new object[] { recorded.Number, recorded.StatusEnteredBy, recorded.EnteredBy, causer.StatusEnteredBy });
             }
         }
 
