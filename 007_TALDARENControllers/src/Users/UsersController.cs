@@ -364,13 +364,13 @@ namespace TALDAREN.Controllers.Users
                        orderby x.LoginDate descending
                        select x;
 
+            if (user != null)
+                list = list.Where(x => x.User == user.UserName);
+
             if (max == null)
                 list = list.Where(i => i.LoginDate.Value.Year > System.DateTime.Today.Year - 3);
             else
                 list = System.Linq.Queryable.Take(list, max.Value);
-
-            if (user != null)
-                list = list.Where(x => x.User == user.UserName);
 
             return Executor.GetList(list);
         }
