@@ -217,7 +217,8 @@ namespace TALDAREN.Controllers.Configuration
 
         private bool ProcessStatement(DbConnection conn, string statement, DbTransaction transaction = null)
         {
-            if (string.IsNullOrWhiteSpace(statement) || statement.StartsWith("--", StringComparison.Ordinal))
+            // A statement of comment lines only is skipped; comment lines before SQL are run with it
+            if (string.IsNullOrWhiteSpace(statement) || statement.Split('\n').All(x => string.IsNullOrWhiteSpace(x) || x.TrimStart().StartsWith("--", StringComparison.Ordinal)))
             {
                 return true;
             }
@@ -281,6 +282,11 @@ namespace TALDAREN.Controllers.Configuration
             }
 
             DbConnection conn = GetOpenConnection(true);
+            if (conn == null)
+            {
+                return null;
+            }
+
             DbCommand command = conn.CreateCommand();
             command.CommandText = sql;
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using TALDAREN.Controllers.Configuration;
+using TALDAREN.DB;
 using Xunit;
 
 namespace TALDAREN.Tests.TALDARENControllers
@@ -42,6 +43,25 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.Equal(3, Count("ScriptTest"));
             Assert.False(manager.ProcessFile(Path.Combine(db.Folder, "missing.sql")));
             Assert.Equal(2, errors);
+
+            // A statement after a comment line is run.
+            Assert.True(manager.ProcessSQL("-- sixth row\nINSERT INTO `{0}`.ScriptTest VALUES (6, 'f')", true));
+            Assert.Equal(4, Count("ScriptTest"));
+        }
+
+        [Fact]
+        public void Command_WithoutAConnection_IsNoneAndTheErrorReported()
+        {
+            var connection = new DatabaseConnection
+            {
+                DatabaseType = db.Connection.DatabaseType, Server = "127.0.0.1", Port = LocalHosts.FreePort(), User = db.Connection.User,
+                Password = db.Connection.Password, Database = db.Connection.Database,
+            };
+            var manager = new ConnectionManager(connection);
+            var errors = 0;
+            manager.Error += (s, e) => errors++;
+            Assert.Null(manager.GetCommand("SELECT COUNT(*) FROM `{0}`.Users", true));
+            Assert.Equal(1, errors);
         }
     }
 }
