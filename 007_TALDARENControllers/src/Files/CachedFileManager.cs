@@ -148,6 +148,10 @@ internal class CachedFileManager : FileManagerBase
     public override Guid Upload(Stream input)
     {
         var result = uncachedManager.Upload(input);
+        if (result == Guid.Empty)
+        {
+            throw new Exception("Cannot upload file.");
+        }
 
         input.Position = 0;
         using (var ms = new MemoryStream())

@@ -403,6 +403,7 @@ internal class DirectoryManager : FileManagerBase
         catch (Exception ex)
         {
             OnError(ex);
+            newId = Guid.Empty;
             OnFileCopied(newId);
         }
         return newId;

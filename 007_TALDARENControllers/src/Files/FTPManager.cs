@@ -495,14 +495,14 @@ namespace TALDAREN.Controllers.Files
 
 			try
 			{
-                var reqFTP = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + server + "/" + currentFilename));
+                var reqFTP = (FtpWebRequest)WebRequest.Create(new UriBuilder("ftp://" + server + "/" + currentFilename) { Port = port }.Uri);
 				reqFTP.Method = WebRequestMethods.Ftp.Rename;
 				reqFTP.RenameTo = newFilename;
 				reqFTP.UseBinary = true;
 				reqFTP.Credentials = new NetworkCredential(user, password);
 
 				using (var response = (FtpWebResponse)reqFTP.GetResponse())
-					return response.StatusCode == FtpStatusCode.CommandOK;
+					return response.StatusCode == FtpStatusCode.FileActionOK;
 			}
 			catch (Exception exc)
 			{
@@ -522,7 +522,7 @@ namespace TALDAREN.Controllers.Files
 
 			try
 			{
-				var reqFTP = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + server + "/" + dirName));
+				var reqFTP = (FtpWebRequest)WebRequest.Create(new UriBuilder("ftp://" + server + "/" + dirName) { Port = port }.Uri);
 				reqFTP.Method = WebRequestMethods.Ftp.MakeDirectory;
 				reqFTP.UseBinary = true;
 				reqFTP.Credentials = new NetworkCredential(user, password);
@@ -549,9 +549,14 @@ namespace TALDAREN.Controllers.Files
 		{
 			OnFileCopying();
 			var file = Download(id);
-			FileUploaded += (sender, e) => OnFileCopied(e.Item);
+			if (file == null)
+				return Guid.Empty;
 
-			return Upload(file);
+			EventHandler<ItemEventArgs<Guid>> copied = (sender, e) => OnFileCopied(e.Item);
+			FileUploaded += copied;
+			var copy = Upload(file);
+			FileUploaded -= copied;
+			return copy;
 		}
 		#endregion
 

@@ -271,10 +271,10 @@ namespace TALDAREN.Controllers.Files
 			{
 				using (var client = new WebClient())
 				{
-					client.DownloadDataCompleted += (s, e) => OnFileUploaded(id);
 					client.DownloadProgressChanged += (s, e) => OnProgress(e.ProgressPercentage);
 
 					client.DownloadFile(uriBuilder.ToString(), fileName);
+					OnFileDownloaded(null);
 
 					return true;
 				}

@@ -50,8 +50,8 @@ namespace TALDAREN.Tests.TALDARENControllers
             return FileManagerFactory.Instance.FileManager;
         }
 
-        /// <summary>Upload, download (bytes and to a file), copy, list and delete (each request answered after two
-        /// deletes) through the manager.</summary>
+        /// <summary>Upload, download (bytes and to a file, reported once downloaded), copy, list and delete (each request
+        /// answered after two deletes) through the manager.</summary>
         private void UploadDownloadCopyDelete(IFileManager manager)
         {
             var errors = new List<string>();
@@ -68,7 +68,10 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.NotEqual(Guid.Empty, copy);
             Assert.NotEqual(id, copy);
             var target = Path.Combine(folder, "copy.txt");
+            var downloaded = 0;
+            manager.FileDownloaded += (s, e) => downloaded++;
             Assert.True(manager.Download(copy, target));
+            Assert.Equal(1, downloaded);
             Assert.Equal(bytes, File.ReadAllBytes(target));
             Assert.Subset(new HashSet<string>(manager.GetFileList()), new HashSet<string> { id.ToString(), copy.ToString() });
 
@@ -87,6 +90,14 @@ namespace TALDAREN.Tests.TALDARENControllers
             var manager = Use(new DatabaseConnection { FileServerType = FileServerType.Directory, DirectoryPath = directory });
             Assert.Equal(FileServerType.Directory, manager.FileServerType);
             UploadDownloadCopyDelete(manager);
+
+            // A copy that fails (the file held open without sharing) gives and reports no copy.
+            var id = manager.Upload(Encoding.UTF8.GetBytes("held"));
+            var copies = new List<Guid>();
+            manager.FileCopied += (s, e) => copies.Add(e.Item);
+            using (new FileStream(Path.Combine(directory, id.ToString()), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Equal(Guid.Empty, manager.Copy(id));
+            Assert.Equal(new[] { Guid.Empty }, copies);
         }
 
         [Fact]
@@ -103,6 +114,21 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.Equal(FileServerType.FTP, manager.FileServerType);
             Assert.True(manager.CheckConnection());
             UploadDownloadCopyDelete(manager);
+
+            // Each copy is reported once, and a later upload is no copy; a missing file is not copied.
+            var copies = new List<Guid>();
+            manager.FileCopied += (s, e) => copies.Add(e.Item);
+            var id = manager.Upload(Encoding.UTF8.GetBytes("copied twice"));
+            var first = manager.Copy(id);
+            var second = manager.Copy(id);
+            manager.Upload(Encoding.UTF8.GetBytes("not a copy"));
+            Assert.Equal(new[] { first, second }, copies);
+            Assert.Equal(Guid.Empty, manager.Copy(Guid.NewGuid()));
+
+            // A file renamed on the server.
+            var renamed = Guid.NewGuid().ToString();
+            Assert.True((bool)manager.GetType().GetMethod("Rename").Invoke(manager, new object[] { id.ToString(), renamed }));
+            Assert.Contains(renamed, manager.GetFileList());
         }
 
         [Fact]
@@ -128,6 +154,11 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.True(File.Exists(Path.Combine(cache, id.ToString())));
             File.Delete(Path.Combine(directory, id.ToString()));
             Assert.Equal(bytes, manager.Download(id, CRC.GetChecksum(bytes)));
+
+            // An upload the server does not take fails from a stream as from bytes.
+            Directory.Delete(directory, true);
+            Assert.Throws<Exception>(() => manager.Upload(bytes));
+            Assert.Throws<Exception>(() => manager.Upload(new MemoryStream(bytes)));
         }
     }
 }
