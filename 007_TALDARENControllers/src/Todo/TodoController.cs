@@ -39,6 +39,9 @@ namespace TALDAREN.Controllers.Todo
 
         public List<TodoItem> GetTodoItems()
         {
+            if (User.EmployeeID == null)
+                return new List<TodoItem>();
+
             var query = from x in context.TodoItems
                         where x.ResponsibleID == User.EmployeeID.Value
                             || x.CreatorID == User.EmployeeID.Value
@@ -85,6 +88,9 @@ namespace TALDAREN.Controllers.Todo
 
         public List<TodoItem> GetTodoItemsCreated()
         {
+            if (User.EmployeeID == null)
+                return new List<TodoItem>();
+
             var query = from x in context.TodoItems
                         where x.CreatorID == User.EmployeeID.Value
                         select x;
@@ -101,7 +107,8 @@ namespace TALDAREN.Controllers.Todo
             var item = new TodoItem();
             context.TodoItems.Add(item);
 
-            item.Creator = GetEmployee(User.EmployeeID.Value);
+            if (User.EmployeeID != null)
+                item.Creator = GetEmployee(User.EmployeeID.Value);
             item.ProjectID = projectID;
             if (projectID != null)
                 item.ProjectName = GetProject(projectID.Value).Name;

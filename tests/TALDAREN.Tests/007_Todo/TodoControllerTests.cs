@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TALDAREN.Controllers.Todo;
 using TALDAREN.Model;
@@ -66,6 +67,25 @@ namespace TALDAREN.Tests.TALDARENControllers.Modules
                 controller.DeleteTodoItem(item);
                 Modules.Save(controller);
                 Assert.Null(controller.GetTodoItem(id));
+            }
+
+            // A user without an employee has no to-dos of their own (not those of others without a responsible or a
+            // creator) and makes them without a creator.
+            using (var context = db.NewContext())
+            {
+                context.Users.Add(new User { UserName = "guest" });
+                context.TodoItems.Add(new TodoItem { Description = "Unassigned", CreatorID = employee });
+                context.TodoItems.Add(new TodoItem { Description = "Handed over", ResponsibleID = employee });
+                context.SaveChanges();
+            }
+            using (var controller = new TodoController(db.Manager, "guest"))
+            {
+                var errors = new List<Exception>();
+                controller.DataError += (s, e) => errors.Add(e.ErrorException);
+                Assert.Empty(controller.GetTodoItems());
+                Assert.Empty(controller.GetTodoItemsCreated());
+                Assert.Empty(errors);
+                Assert.Null(controller.AddTodoItem(project).Creator);
             }
         }
     }
