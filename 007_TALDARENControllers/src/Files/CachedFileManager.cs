@@ -79,6 +79,9 @@ internal class CachedFileManager : FileManagerBase
         }
 
         var buffer = uncachedManager.Download(id);
+        if (buffer == null)
+            return null;
+
         File.WriteAllBytes(cachedFileName, buffer);
         cacheInfo[id] = CRC.GetChecksum(buffer);
 

@@ -154,6 +154,8 @@ namespace TALDAREN.Tests.TALDARENControllers
             Assert.True(File.Exists(Path.Combine(cache, id.ToString())));
             File.Delete(Path.Combine(directory, id.ToString()));
             Assert.Equal(bytes, manager.Download(id, CRC.GetChecksum(bytes)));
+            // A file the server does not have is not downloaded, as without the cache.
+            Assert.Null(manager.Download(Guid.NewGuid()));
 
             // An upload the server does not take fails from a stream as from bytes.
             Directory.Delete(directory, true);
