@@ -79,6 +79,9 @@ internal class CachedFileManager : FileManagerBase
         }
 
         var buffer = uncachedManager.Download(id);
+        if (buffer == null)
+            return null;
+
         File.WriteAllBytes(cachedFileName, buffer);
         cacheInfo[id] = CRC.GetChecksum(buffer);
 
@@ -148,6 +151,10 @@ internal class CachedFileManager : FileManagerBase
     public override Guid Upload(Stream input)
     {
         var result = uncachedManager.Upload(input);
+        if (result == Guid.Empty)
+        {
+            throw new Exception("Cannot upload file.");
+        }
 
         input.Position = 0;
         using (var ms = new MemoryStream())
