@@ -291,7 +291,7 @@ namespace TALDAREN.DB.MSSQL
 			sb.Append("USE ").Append(this.q(this.Database)).Append("; ");
 			sb.Append("ALTER TABLE ").Append(this.q("model")).Append(".");
 			sb.Append(this.q(tableName));
-			sb.Append(" ALTER COLUMN ").Append(this.q(columnName)).Append(" ").Append(this.q(newColumnName)).Append(" ").Append(this.GetDataType(type, max));
+			sb.Append(" ALTER COLUMN ").Append(this.q(columnName)).Append(" ").Append(this.GetDataType(type, max));
       if (!isNullable)
 			{
 				sb.Append(" NOT NULL");
@@ -303,7 +303,7 @@ namespace TALDAREN.DB.MSSQL
 			sb.Append(";").Append(System.Environment.NewLine);
 			if (columnName.ToLower() != newColumnName.ToLower())
 			{
-				sb.Append("EXEC sp_rename @objname = " + this.t(tableName + "." + columnName) + ", @newname = " +
+				sb.Append("EXEC sp_rename @objname = " + this.t(this.q("model") + "." + this.q(tableName) + "." + this.q(columnName)) + ", @newname = " +
 				          this.t(newColumnName) + ", @objtype = 'COLUMN';");
 			}
 
@@ -333,8 +333,12 @@ namespace TALDAREN.DB.MSSQL
 			{
 				return " DEFAULT " + this.t(defaultValue.ToString());
 			}
+			else if (defaultValue is DateTime || defaultValue is Guid)
+			{
+				return " DEFAULT " + this.GetValue(defaultValue);
+			}
 
-			return " DEFAULT " + defaultValue;
+			return " DEFAULT " + Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
@@ -364,9 +368,10 @@ namespace TALDAREN.DB.MSSQL
 		protected override string OnColumnExists(string tableName, string columnName)
 		{
 			var sb = new StringBuilder();
+			sb.Append("USE ").Append(this.q(this.Database)).Append("; ");
 			sb.Append("SELECT * FROM sys.columns");
 			sb.Append(" WHERE Name = N").Append(this.t(columnName));
-			sb.Append(" AND Object_ID = Object_ID(N").Append(this.t(tableName)).Append(")");
+			sb.Append(" AND Object_ID = Object_ID(N").Append(this.t(this.q("model") + "." + this.q(tableName))).Append(")");
 			sb.Append(";");
 
 			return sb.ToString();
@@ -403,7 +408,7 @@ namespace TALDAREN.DB.MSSQL
 					sb.Append("ON DELETE SET NULL");
 					break;
 				case ForeignKeyUpdateType.Update:
-					sb.Append("ON DELETE UPDATE");
+					sb.Append("ON DELETE SET DEFAULT");
 					break;
 				case ForeignKeyUpdateType.Cascade:
 					sb.Append("ON DELETE CASCADE");
@@ -421,7 +426,7 @@ namespace TALDAREN.DB.MSSQL
 					sb.Append("ON UPDATE SET NULL");
 					break;
 				case ForeignKeyUpdateType.Update:
-					sb.Append("ON UPDATE UPDATE");
+					sb.Append("ON UPDATE SET DEFAULT");
 					break;
 				case ForeignKeyUpdateType.Cascade:
 					sb.Append("ON UPDATE CASCADE");
@@ -688,7 +693,7 @@ namespace TALDAREN.DB.MSSQL
 		/// <returns>String</returns>
 		protected override string GetNumberDataType(int max)
 		{
-			return "[int](" + max + ")";
+			return "[int]";
 		}
 
 		/// <summary>
@@ -707,7 +712,7 @@ namespace TALDAREN.DB.MSSQL
 		/// <returns>String</returns>
 		protected override string GetLargeNumberDataType(int max)
 		{
-			return "[bigint](" + max + ")";
+			return "[bigint]";
 		}
 
 		/// <summary>
@@ -741,7 +746,7 @@ namespace TALDAREN.DB.MSSQL
 
 			if (val is DateTime)
 			{
-				return this.t(((DateTime) val).ToString("yyyy-MM-dd HH:mm:ss"));
+				return this.t(((DateTime) val).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
 			}
 			else if (val is decimal)
 			{

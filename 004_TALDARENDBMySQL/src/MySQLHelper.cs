@@ -144,7 +144,7 @@ namespace TALDAREN.DB.MySQL {
       foreach (PrimaryKeyDefinition item in primaryKeys) {
         if (item != primaryKeys.First())
           sb.Append(", ");
-        sb.Append(item.ColumnName);
+        sb.Append(q(item.ColumnName));
       }
       sb.Append("));");
       return sb.ToString();
@@ -178,10 +178,12 @@ namespace TALDAREN.DB.MySQL {
           return " DEFAULT 1";
         else
           return " DEFAULT 0";
-      } else if (type == typeof(string)) {
+      } else if (type == typeof(string) || defaultValue is Guid) {
         return " DEFAULT " + t(defaultValue.ToString());
+      } else if (defaultValue is DateTime) {
+        return " DEFAULT " + t(((DateTime)defaultValue).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
       } else {
-        return " DEFAULT " + defaultValue.ToString();
+        return " DEFAULT " + Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
       }
     }
 
@@ -294,7 +296,7 @@ namespace TALDAREN.DB.MySQL {
         foreach (DBOrderDefinition orderDef in order) {
           if (!sb.ToString().EndsWith(" ORDER BY ", StringComparison.Ordinal))
             sb.Append(", ");
-          sb.Append(orderDef.ColumnName);
+          sb.Append(q(orderDef.ColumnName));
           if (orderDef.Direction == DBOrderDirection.Ascending) {
             sb.Append(" ASC");
           } else {
@@ -325,7 +327,7 @@ namespace TALDAREN.DB.MySQL {
         if (value == null) {
           sb.Append("NULL");
         } else if (value is DateTime) {
-          sb.Append(t(((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss")));
+          sb.Append(t(((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
         } else if (value is decimal) {
           sb.Append(t(((decimal)value).ToString("G", CultureInfo.InvariantCulture)));
         } else if (value is double) {
@@ -355,18 +357,18 @@ namespace TALDAREN.DB.MySQL {
         if (i != 0)
           sb.Append(", ");
         if (values[i] == null) {
-          sb.Append(columns[i]).Append(" = NULL");
+          sb.Append(q(columns[i])).Append(" = NULL");
         } else if (values[i] is DateTime) {
-          sb.Append(columns[i]).Append(" = ").Append(t(((DateTime)values[i]).ToString("yyyy-MM-dd HH:mm:ss")));
+          sb.Append(q(columns[i])).Append(" = ").Append(t(((DateTime)values[i]).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)));
         } else if (values[i] is bool) {
-          sb.Append(columns[i]).Append(" = ");
+          sb.Append(q(columns[i])).Append(" = ");
           if ((bool)values[i]) {
             sb.Append(1);
           } else {
             sb.Append(0);
           }
         } else {
-          sb.Append(columns[i]).Append(" = ").Append(t(values[i].ToString()));
+          sb.Append(q(columns[i])).Append(" = ").Append(t(Convert.ToString(values[i], CultureInfo.InvariantCulture)));
         }
       }
       if (filter != null)

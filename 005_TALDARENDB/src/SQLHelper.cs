@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace TALDAREN.DB
 {
@@ -322,21 +323,21 @@ namespace TALDAREN.DB
                     switch (dbcolFilt.Operator)
                     {
                         case ComparisonOperator.Equals:
-                            return dbcolFilt.ColumnName + " IS NULL";
+                            return q(dbcolFilt.ColumnName) + " IS NULL";
 
                         case ComparisonOperator.IsNotEqual:
-                            return dbcolFilt.ColumnName + " IS NOT NULL";
+                            return q(dbcolFilt.ColumnName) + " IS NOT NULL";
 
                         default:
                             throw new NotSupportedException("Column filter with NULL values must have equal or not equal as operator.");
                     }
                 }
-                string text = dbcolFilt.Value.ToString();
+                string text = dbcolFilt.Value is DateTime date ? date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : Convert.ToString(dbcolFilt.Value, CultureInfo.InvariantCulture);
                 if (!string.IsNullOrEmpty(TextQuotationEnd))
                 {
                     text = text.Replace(TextQuotationEnd, TextQuotationEnd + TextQuotationEnd);
                 }
-                return dbcolFilt.ColumnName + " " + GetOperator(dbcolFilt.Operator) + " " + t(text);
+                return q(dbcolFilt.ColumnName) + " " + GetOperator(dbcolFilt.Operator) + " " + t(text);
             }
             return "";
         }

@@ -329,9 +329,13 @@ namespace TALDAREN.DB.SQLServerCE
             {
                 return " DEFAULT " + t(defaultValue.ToString());
             }
+            else if (defaultValue is DateTime || defaultValue is Guid)
+            {
+                return " DEFAULT " + GetValue(defaultValue);
+            }
             else
             {
-                return " DEFAULT " + defaultValue;
+                return " DEFAULT " + Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
             }
 
         }
@@ -363,9 +367,9 @@ namespace TALDAREN.DB.SQLServerCE
         {
             StringBuilder sb = new StringBuilder();
 
-            sb.Append("SELECT * FROM sys.columns");
-            sb.Append(" WHERE Name = N").Append(t(columnName));
-            sb.Append(" AND Object_ID = Object_ID(N").Append(t(tableName)).Append("))");
+            sb.Append("SELECT * FROM INFORMATION_SCHEMA.COLUMNS");
+            sb.Append(" WHERE TABLE_NAME = N").Append(t(tableName));
+            sb.Append(" AND COLUMN_NAME = N").Append(t(columnName));
             sb.Append(";");
 
             return sb.ToString();
@@ -401,7 +405,7 @@ namespace TALDAREN.DB.SQLServerCE
                     sb.Append("ON DELETE SET NULL");
                     break;
                 case ForeignKeyUpdateType.Update:
-                    sb.Append("ON DELETE UPDATE");
+                    sb.Append("ON DELETE SET DEFAULT");
                     break;
                 case ForeignKeyUpdateType.Cascade:
                     sb.Append("ON DELETE CASCADE");
@@ -417,7 +421,7 @@ namespace TALDAREN.DB.SQLServerCE
                     sb.Append("ON UPDATE SET NULL");
                     break;
                 case ForeignKeyUpdateType.Update:
-                    sb.Append("ON UPDATE UPDATE");
+                    sb.Append("ON UPDATE SET DEFAULT");
                     break;
                 case ForeignKeyUpdateType.Cascade:
                     sb.Append("ON UPDATE CASCADE");
@@ -440,7 +444,7 @@ namespace TALDAREN.DB.SQLServerCE
 
             sb.Append("ALTER TABLE ");
             sb.Append(q(tableName));
-            sb.Append(" DROP FOREIGN KEY ").Append(q(name));
+            sb.Append(" DROP CONSTRAINT ").Append(q(name));
             sb.Append(";");
 
             return sb.ToString();
@@ -455,7 +459,7 @@ namespace TALDAREN.DB.SQLServerCE
         {
             StringBuilder sb = new StringBuilder();
 
-            sb.Append("DROP INDEX ").Append(q("model"));
+            sb.Append("DROP INDEX ");
             sb.Append(q(tableName)).Append(".").Append(q(name));
             sb.Append(";");
 
@@ -488,7 +492,7 @@ namespace TALDAREN.DB.SQLServerCE
                 foreach (DBOrderDefinition item in order)
                 {
                     if (!sb.ToString().EndsWith(" ORDER BY ", StringComparison.Ordinal)) sb.Append(", "); // Append comma, unless we just added the "ORDER BY "
-                    sb.Append(item.ColumnName);
+                    sb.Append(q(item.ColumnName));
                     if (item.Direction == DBOrderDirection.Ascending) sb.Append(" ASC");
                     else sb.Append(" DESC");
                 }
@@ -551,7 +555,7 @@ namespace TALDAREN.DB.SQLServerCE
             for (int i = 0; i < columns.Length; i++)
             {
                 if (i != 0) sb.Append(", ");
-                sb.Append(columns[i]);
+                sb.Append(q(columns[i]));
                 sb.Append("=").Append(GetValue(values[i]));
             }
             if (filter != null) sb.Append(" WHERE ").Append(GetFilter(filter));
@@ -585,7 +589,7 @@ namespace TALDAREN.DB.SQLServerCE
         /// <returns></returns>
         protected override string GetBinaryDataType()
         {
-            return "[varbinary](max)";
+            return "[image]";
         }
         /// <summary>
         /// Gets the SQL data type for a boolean column
@@ -638,7 +642,7 @@ namespace TALDAREN.DB.SQLServerCE
         }
         protected override string GetNumberDataType(int max)
         {
-            return "[int](" + max + ")";
+            return "[int]";
         }
         /// <summary>
         /// Gets the SQL data type for a long integer column - regular length, maximum length
@@ -650,7 +654,7 @@ namespace TALDAREN.DB.SQLServerCE
         }
         protected override string GetLargeNumberDataType(int max)
         {
-            return "[bigint](" + max + ")";
+            return "[bigint]";
         }
         /// <summary>
         /// Gets the SQL data type for a string column - regular length, maximum length
@@ -658,7 +662,7 @@ namespace TALDAREN.DB.SQLServerCE
         /// <returns></returns>
         protected override string GetTextDataType()
         {
-            return "[nvarchar](max)";
+            return "[ntext]";
         }
         protected override string GetTextDataType(int max)
         {
@@ -680,7 +684,7 @@ namespace TALDAREN.DB.SQLServerCE
             }
             if (val is DateTime)
             {
-                return t(((DateTime)val).ToString("yyyy-MM-dd HH:mm:ss"));
+                return t(((DateTime)val).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
             }
             if (val is decimal)
             {
