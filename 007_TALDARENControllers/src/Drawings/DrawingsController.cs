@@ -525,7 +525,7 @@ namespace TALDAREN.Controllers.Drawings
 						string checkFilename = filename;
 						int i = 2;
 						while (File.Exists(checkFilename))
-							checkFilename = filename + " (" + (i++).ToString() + ")";
+							checkFilename = Path.ChangeExtension(filename, null) + " (" + (i++).ToString() + ")" + Path.GetExtension(filename);
 
 						filename = checkFilename;
 
@@ -1195,7 +1195,8 @@ namespace TALDAREN.Controllers.Drawings
 			for (int i = 0; i < list.Count; i++)
 			{
 				Drawing drawing = list[i];
-				drawing.Number = GetDrawingNumberFromData(drawing);
+				if (drawing.CurrentVersion != null)
+					drawing.Number = GetDrawingNumberFromData(drawing) ?? drawing.Number;
 			}
 		}
 
@@ -1365,23 +1366,25 @@ namespace TALDAREN.Controllers.Drawings
 			return false;
 		}
 
-		public bool SetDataFromFileName(DrawingVersion version, string numberDefinition, string fileName)
+		public bool SetDataFromFileName(DrawingVersion version, string numberDefinition, string fileName, bool withExtension = true)
 		{
 			if (numberDefinition == null || numberDefinition.Length == 0)
 				return true;
 
 			numberDefinition = numberDefinition.ToLower();
-			fileName = Path.GetFileNameWithoutExtension(fileName);
+			if (withExtension)
+				fileName = Path.GetFileNameWithoutExtension(fileName);
 
 			if (numberDefinition.StartsWith("#designer#", StringComparison.Ordinal))
 			{
 				foreach (Designer designer in GetDesigners())
-					if (fileName.ToLower().StartsWith(designer.Symbol.ToLower(), StringComparison.Ordinal))
+					if (!String.IsNullOrEmpty(designer.Symbol) &&
+					fileName.ToLower().StartsWith(designer.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						version.Drawing.Designer = designer;
 						numberDefinition = numberDefinition.Remove(0, "#designer#".Length);
 						fileName = fileName.Remove(0, designer.Symbol.Length);
-						return SetDataFromFileName(version, numberDefinition, fileName);
+						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
 				return false;
@@ -1390,12 +1393,13 @@ namespace TALDAREN.Controllers.Drawings
 			if (numberDefinition.StartsWith("#drawingkind#", StringComparison.Ordinal))
 			{
 				foreach (DrawingKind drawingKind in GetDrawingKinds())
-					if (fileName.ToLower().StartsWith(drawingKind.Symbol.ToLower(), StringComparison.Ordinal))
+					if (!String.IsNullOrEmpty(drawingKind.Symbol) &&
+					fileName.ToLower().StartsWith(drawingKind.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						version.Drawing.DrawingKind = drawingKind;
 						numberDefinition = numberDefinition.Remove(0, "#drawingkind#".Length);
 						fileName = fileName.Remove(0, drawingKind.Symbol.Length);
-						return SetDataFromFileName(version, numberDefinition, fileName);
+						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
 				return false;
@@ -1404,12 +1408,13 @@ namespace TALDAREN.Controllers.Drawings
 			if (numberDefinition.StartsWith("#drawingtype#", StringComparison.Ordinal))
 			{
 				foreach (DrawingType drawingKind in GetDrawingTypes())
-					if (fileName.ToLower().StartsWith(drawingKind.Symbol.ToLower(), StringComparison.Ordinal))
+					if (!String.IsNullOrEmpty(drawingKind.Symbol) &&
+					fileName.ToLower().StartsWith(drawingKind.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						version.Drawing.DrawingType = drawingKind;
 						numberDefinition = numberDefinition.Remove(0, "#drawingtype#".Length);
 						fileName = fileName.Remove(0, drawingKind.Symbol.Length);
-						return SetDataFromFileName(version, numberDefinition, fileName);
+						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
 				return false;
@@ -1418,12 +1423,13 @@ namespace TALDAREN.Controllers.Drawings
 			if (numberDefinition.StartsWith("#designphase#", StringComparison.Ordinal))
 			{
 				foreach (DesignPhase designPhase in GetDesignPhases())
-					if (fileName.ToLower().StartsWith(designPhase.Symbol.ToLower(), StringComparison.Ordinal))
+					if (!String.IsNullOrEmpty(designPhase.Symbol) &&
+					fileName.ToLower().StartsWith(designPhase.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						version.DesignPhase = designPhase;
 						numberDefinition = numberDefinition.Remove(0, "#designphase#".Length);
 						fileName = fileName.Remove(0, designPhase.Symbol.Length);
-						return SetDataFromFileName(version, numberDefinition, fileName);
+						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
 				return false;
@@ -1432,12 +1438,13 @@ namespace TALDAREN.Controllers.Drawings
 			if (numberDefinition.StartsWith("#designstate#", StringComparison.Ordinal))
 			{
 				foreach (DesignState designState in GetDesignStates())
-					if (fileName.ToLower().StartsWith(designState.Symbol.ToLower(), StringComparison.Ordinal))
+					if (!String.IsNullOrEmpty(designState.Symbol) &&
+					fileName.ToLower().StartsWith(designState.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						version.DesignState = designState;
 						numberDefinition = numberDefinition.Remove(0, "#designstate#".Length);
 						fileName = fileName.Remove(0, designState.Symbol.Length);
-						return SetDataFromFileName(version, numberDefinition, fileName);
+						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
 				return false;
@@ -1446,12 +1453,13 @@ namespace TALDAREN.Controllers.Drawings
 			if (numberDefinition.StartsWith("#wbs#", StringComparison.Ordinal))
 			{
 				foreach (WBSItem wbsItem in GetWBSItems())
-					if (fileName.ToLower().StartsWith(wbsItem.Symbol.ToLower(), StringComparison.Ordinal))
+					if (!String.IsNullOrEmpty(wbsItem.Symbol) &&
+					fileName.ToLower().StartsWith(wbsItem.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						version.Drawing.WBSItemID = wbsItem.ID;
 						numberDefinition = numberDefinition.Remove(0, "#wbs#".Length);
 						fileName = fileName.Remove(0, wbsItem.Symbol.Length);
-						return SetDataFromFileName(version, numberDefinition, fileName);
+						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
 				return false;
@@ -1459,14 +1467,14 @@ namespace TALDAREN.Controllers.Drawings
 
 			if (numberDefinition.StartsWith("#date#", StringComparison.Ordinal))
 			{
-				string datestr = fileName.Substring(0, 6);
+				string datestr = fileName.Substring(0, Math.Min(6, fileName.Length));
 				IFormatProvider ifp = new CultureInfo("de-DE");
 				if (DateTime.TryParseExact(datestr, "yyMMdd", ifp, DateTimeStyles.None, out System.DateTime date))
 				{
 					version.DateDrawn = date;
 					numberDefinition = numberDefinition.Remove(0, "#date#".Length);
 					fileName = fileName.Remove(0, 6);
-					return SetDataFromFileName(version, numberDefinition, fileName);
+					return SetDataFromFileName(version, numberDefinition, fileName, false);
 				}
 				else
 					return false;
@@ -1497,7 +1505,7 @@ namespace TALDAREN.Controllers.Drawings
 						numberDefinition.Remove(0, "#number#".Length) : numberDefinition.Remove(0, "#numberX#".Length);
 					fileName = fileName.Remove(0, numberLength);
 
-					return SetDataFromFileName(version, numberDefinition, fileName);
+					return SetDataFromFileName(version, numberDefinition, fileName, false);
 				}
 				catch
 				{
@@ -1505,20 +1513,20 @@ namespace TALDAREN.Controllers.Drawings
 				}
 			}
 
-			if (numberDefinition.StartsWith("#index#", StringComparison.Ordinal))
+			if (numberDefinition.StartsWith("#index#", StringComparison.Ordinal) && fileName.Length > 0)
 			{
 				string index = fileName.Substring(0, 1);
 				version.Index = index;
 				numberDefinition = numberDefinition.Remove(0, "#index#".Length);
 				fileName = fileName.Remove(0, index.Length);
-				return SetDataFromFileName(version, numberDefinition, fileName);
+				return SetDataFromFileName(version, numberDefinition, fileName, false);
 			}
 
 			if (fileName.ToLower().StartsWith(numberDefinition[0].ToString(), StringComparison.Ordinal))
 			{
 				numberDefinition = numberDefinition.Remove(0, 1);
 				fileName = fileName.Remove(0, 1);
-				return SetDataFromFileName(version, numberDefinition, fileName);
+				return SetDataFromFileName(version, numberDefinition, fileName, false);
 			}
 
 			return false;
@@ -1529,7 +1537,7 @@ namespace TALDAREN.Controllers.Drawings
 			return CheckFileName(fileName, GetDrawingNumberDefinition(), out errorMessage);
 		}
 
-		public bool CheckFileName(string fileName, string numberDefinition, out string errorMessage)
+		public bool CheckFileName(string fileName, string numberDefinition, out string errorMessage, bool withExtension = true)
 		{
 			errorMessage = "";
 
@@ -1543,7 +1551,8 @@ namespace TALDAREN.Controllers.Drawings
 			}
 
 			numberDefinition = numberDefinition.ToLower();
-			fileName = Path.GetFileNameWithoutExtension(fileName);
+			if (withExtension)
+				fileName = Path.GetFileNameWithoutExtension(fileName);
 
 			if (numberDefinition.StartsWith("#designer#", StringComparison.Ordinal))
 			{
@@ -1553,7 +1562,7 @@ namespace TALDAREN.Controllers.Drawings
 					{
 						numberDefinition = numberDefinition.Remove(0, "#designer#".Length);
 						fileName = fileName.Remove(0, designer.Symbol.Length);
-						return CheckFileName(fileName, numberDefinition, out errorMessage);
+						return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 					}
 
 				errorMessage = errorMessage + "Der Planer kann nicht zugeordnet werden.";
@@ -1568,7 +1577,7 @@ namespace TALDAREN.Controllers.Drawings
 					{
 						numberDefinition = numberDefinition.Remove(0, "#drawingkind#".Length);
 						fileName = fileName.Remove(0, drawingKind.Symbol.Length);
-						return CheckFileName(fileName, numberDefinition, out errorMessage);
+						return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 					}
 
 				errorMessage = errorMessage + "Die Planart kann nicht zugeordnet werden.";
@@ -1583,7 +1592,7 @@ namespace TALDAREN.Controllers.Drawings
 					{
 						numberDefinition = numberDefinition.Remove(0, "#drawingtype#".Length);
 						fileName = fileName.Remove(0, drawingType.Symbol.Length);
-						return CheckFileName(fileName, numberDefinition, out errorMessage);
+						return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 					}
 
 				errorMessage = errorMessage + "Der Plantyp kann nicht zugeordnet werden.";
@@ -1598,7 +1607,7 @@ namespace TALDAREN.Controllers.Drawings
 					{
 						numberDefinition = numberDefinition.Remove(0, "#designphase#".Length);
 						fileName = fileName.Remove(0, designPhase.Symbol.Length);
-						return CheckFileName(fileName, numberDefinition, out errorMessage);
+						return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 					}
 
 				errorMessage = errorMessage + "Der Planungsphase kann nicht zugeordnet werden.";
@@ -1613,7 +1622,7 @@ namespace TALDAREN.Controllers.Drawings
 					{
 						numberDefinition = numberDefinition.Remove(0, "#designstate#".Length);
 						fileName = fileName.Remove(0, designState.Symbol.Length);
-						return CheckFileName(fileName, numberDefinition, out errorMessage);
+						return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 					}
 
 				errorMessage = errorMessage + "Der Planungsstatus kann nicht zugeordnet werden.";
@@ -1628,7 +1637,7 @@ namespace TALDAREN.Controllers.Drawings
 					{
 						numberDefinition = numberDefinition.Remove(0, "#wbs#".Length);
 						fileName = fileName.Remove(0, wbsItem.Symbol.Length);
-						return CheckFileName(fileName, numberDefinition, out errorMessage);
+						return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 					}
 
 				errorMessage = errorMessage + "Ebene 1 kann nicht zugeordnet werden.";
@@ -1637,13 +1646,13 @@ namespace TALDAREN.Controllers.Drawings
 
 			if (numberDefinition.StartsWith("#date#", StringComparison.Ordinal))
 			{
-				string datestr = fileName.Substring(0, 6);
+				string datestr = fileName.Substring(0, Math.Min(6, fileName.Length));
 				IFormatProvider ifp = new CultureInfo("de-DE");
 				if (DateTime.TryParseExact(datestr, "yyMMdd", ifp, DateTimeStyles.None, out System.DateTime date))
 				{
 					numberDefinition = numberDefinition.Remove(0, "#date#".Length);
 					fileName = fileName.Remove(0, 6);
-					return CheckFileName(fileName, numberDefinition, out errorMessage);
+					return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 				}
 				else
 				{
@@ -1672,7 +1681,7 @@ namespace TALDAREN.Controllers.Drawings
 						numberDefinition.Remove(0, "#number#".Length) : numberDefinition.Remove(0, "#numberX#".Length);
 					fileName = fileName.Remove(0, numberLength);
 
-					return CheckFileName(fileName, numberDefinition, out errorMessage);
+					return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 				}
 				catch
 				{
@@ -1687,7 +1696,7 @@ namespace TALDAREN.Controllers.Drawings
 				numberDefinition = numberDefinition.Remove(0, "#index#".Length);
 				fileName = fileName.Remove(0, index.Length);
 
-				return CheckFileName(fileName, numberDefinition, out errorMessage);
+				return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 			}
 
 			if (fileName.ToLower().StartsWith(numberDefinition[0].ToString(), StringComparison.Ordinal))
@@ -1695,7 +1704,7 @@ namespace TALDAREN.Controllers.Drawings
 				numberDefinition = numberDefinition.Remove(0, 1);
 				fileName = fileName.Remove(0, 1);
 
-				return CheckFileName(fileName, numberDefinition, out errorMessage);
+				return CheckFileName(fileName, numberDefinition, out errorMessage, false);
 			}
 
 			errorMessage = errorMessage + "Der Dateiname stimmt nicht mit der Plannummerndefinition überein.";

@@ -63,6 +63,8 @@ namespace TALDAREN.Tests.TALDARENControllers
 
                 var kind = c.AddDrawingKind("Architecture", "AR");
                 var phase = c.AddDesignPhase("Execution", "E");
+                // a kind without a symbol, listed first, matches no file name
+                c.AddDrawingKind("Sketch", null).Order = -1;
                 c.SetDrawingNumberDefinition(scheme);
                 var first = c.AddDrawing();
                 Assert.Equal("1", first.Number);
@@ -79,6 +81,15 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.Contains("Planart", message);
                 Assert.False(c.CheckFileName("AR-X012-C.pdf", out message));
                 Assert.Contains("Planungsphase", message);
+                // a number with dots; a date too short
+                Assert.True(c.CheckFileName("AR.E012.C.pdf", "#drawingkind#.#designphase##number3#.#index#", out message), message);
+                Assert.False(c.CheckFileName("AR-0612.pdf", "#drawingkind#-#date#", out message));
+                Assert.Contains("date", message);
+
+                Assert.True(c.SetDataFromFileName(version, "#drawingkind#.#designphase##number3#.#index#", "AR.E034.D.pdf"));
+                Assert.Equal(new[] { "034", "D" }, new[] { drawing.Number, version.Index });
+                Assert.False(c.SetDataFromFileName(version, "#drawingkind#-#date#", "AR-0612.pdf"));
+                Assert.False(c.SetDataFromFileName(version, "#drawingkind#-#index#", "AR-.pdf"));
 
                 Assert.True(c.SetDataFromFileName(version, c.GetDrawingNumberDefinition(), "AR-E012-C.pdf"));
                 Assert.Same(kind, drawing.DrawingKind);
@@ -95,6 +106,17 @@ namespace TALDAREN.Tests.TALDARENControllers
             {
                 Assert.Equal(scheme, c.GetDrawingNumberDefinition());
                 Assert.Equal(new[] { "012", "7" }, c.GetDrawings().Select(x => x.Number));
+                // refreshed from the scheme: a drawing without a version keeps its number
+                c.RefreshDrawingsNumbers();
+                Assert.Equal(new[] { "AR-E012-C", "7" }, c.GetDrawings().Select(x => x.Number));
+            }
+            using (var c = Open(NewProject()))
+            {
+                // no scheme: the numbers stay
+                c.AddDrawingVersion(c.AddDrawing());
+                Save(c);
+                c.RefreshDrawingsNumbers();
+                Assert.Equal("1", c.GetDrawings().Single().Number);
             }
             Assert.Empty(errors);
         }
@@ -311,6 +333,9 @@ namespace TALDAREN.Tests.TALDARENControllers
                 c.ExportAllDrawings(exportAll, true);
                 Assert.Equal("old", File.ReadAllText(Path.Combine(exportAll, "Architecture", "old.pdf")));
                 Assert.True(File.Exists(Path.Combine(exportAll, "Architecture", "Execution", "new.pdf")));
+                // exported again: a counter before the extension
+                c.ExportAllDrawings(export, false);
+                Assert.Equal("new", File.ReadAllText(Path.Combine(export, "Architecture", "Execution", "new (2).pdf")));
                 Assert.Empty(errors);
 
                 c.ExportAllDrawings(Path.Combine(export, "missing"), false);
