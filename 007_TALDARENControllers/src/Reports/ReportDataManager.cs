@@ -57,7 +57,7 @@ namespace TALDAREN.Controllers.Reports
                         var files = di.GetFiles("*.frx", SearchOption.TopDirectoryOnly);
                         foreach (var file in files)
                         {
-                            ImportReport(file.FullName, locked: true);
+                            ImportReport(file.FullName, locked: true, module);
                         }
                     }
                 }
@@ -179,7 +179,7 @@ namespace TALDAREN.Controllers.Reports
             {
                 if (reportIDs == null || reportIDs.Contains(report.ID))
                 {
-                    string folderPath = Path.Combine(basePath, report.Module.Name, report.ReportDataType);
+                    string folderPath = Path.Combine(basePath, report.Module?.Name ?? "", report.ReportDataType);
                     string fileName = Path.Combine(folderPath, SystemTools.IO.GetValidFileName(report.Name) + ".frx");
                     ExportReport(fileName, report);
                 }
@@ -202,7 +202,7 @@ namespace TALDAREN.Controllers.Reports
                     {
                         Description = report.Description,
                         FileName = SystemTools.IO.GetValidFileName(report.Name) + ".frx",
-                        Module = report.Module.Name,
+                        Module = report.Module?.Name,
                         Name = report.Name,
                         DataType = report.ReportDataType,
                         Order = report.Order

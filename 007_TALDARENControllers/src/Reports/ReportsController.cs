@@ -517,6 +517,7 @@ namespace TALDAREN.Controllers.Reports
                 else
                 {
                     report.Translations.Add(textItem.Translation);
+                    oldTranslations.Add(textItem);
                 }
             }
 

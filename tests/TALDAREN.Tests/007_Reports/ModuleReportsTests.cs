@@ -18,6 +18,7 @@ using TALDAREN.Controllers.Todo;
 using TALDAREN.Controllers.Users;
 using TALDAREN.Model;
 using Xunit;
+using DummyHelper = TALDAREN.Controllers.Reports.DTO.DummyHelper;
 
 namespace TALDAREN.Tests.TALDARENControllers
 {
@@ -53,15 +54,19 @@ namespace TALDAREN.Tests.TALDARENControllers
                 var project = context.Projects.Add(new Project { Name = "Reported" });
                 var acme = context.Companies.Add(new Company { Name = "Acme (reports)" });
                 project.ProjectCompanies.Add(new ProjectCompany { Company = acme, Responsibility = "Shell" });
+                // a position on the project not yet filled by an employee
+                project.ProjectEmployees.Add(new ProjectEmployee { Responsibility = "Surveyor" });
                 project.ReportTemplates.Add(new ReportTemplate { ReportLogo = new byte[] { 4 } });
                 project.Letters.Add(new ProjectLetter { Name = "Reminder" });
                 context.Links.Add(new Link { Description = "Prices", URL = "http://reports.example/prices", Date = DateTime.Today });
                 context.Links.Add(new Link { Description = "Hidden", URL = "http://reports.example/hidden", Date = DateTime.Today });
                 context.SaveChanges();
                 projectID = project.ID;
-                var drawing = context.Drawings.Add(new Drawing { ProjectID = projectID, Number = "A-100", Description = "Ground floor" });
-                drawing.Versions.Add(new DrawingVersion { Index = "a", Name = "A-100a" });
-                context.SendingItems.Add(new OutgoingSendingItem { ProjectID = projectID, SendingNumber = "T-1" });
+                // drawn by a designer without a company, and sent
+                var drawing = context.Drawings.Add(new Drawing { ProjectID = projectID, Number = "A-100", Description = "Ground floor", Designer = new Designer { ProjectID = projectID, Symbol = "D" } });
+                var drawingVersion = new DrawingVersion { Index = "a", Name = "A-100a" };
+                drawing.Versions.Add(drawingVersion);
+                context.SendingItems.Add(new OutgoingSendingItem { ProjectID = projectID, SendingNumber = "T-1" }).SendingDrawings.Add(new SendingDrawing { Drawing = drawingVersion, Amount = 1 });
                 var type = context.MeetingTypes.Add(new MeetingType { Project = project, Name = "Site meeting" });
                 var meeting = new Meeting { Headline = "Kick-off", Date = new DateTime(2024, 4, 2) };
                 type.Meetings.Add(meeting);
@@ -72,7 +77,7 @@ namespace TALDAREN.Tests.TALDARENControllers
                 deficiency.Causers.Add(new DeficiencyCauser { Company = acme });
                 context.TodoItems.Add(new TodoItem { Description = "Order steel (reports)", CreatorID = context.Users.Single(x => x.UserName == "admin").EmployeeID });
                 context.Opportunities.Add(new Opportunity { Name = "Bridge (reports)" });
-                var concrete = context.Concretes.Add(new Concrete { Company = acme, Number = "C-1", StrengthClass = "C30/37" });
+                var concrete = context.Concretes.Add(new Concrete { Company = acme, Number = "C-1", StrengthClass = "C30/37", CementKind = "CEM I", ChlorideClass = "Cl 0,40" });
                 context.ConcretePlacements.Add(new ConcretePlacement { ProjectID = projectID, PlacementDate = DateTime.Today, Concrete = concrete, Quantity = 12 });
                 context.QCLists.Add(new QCList { ProjectID = projectID, Name = "Walls" });
                 context.SaveChanges();
@@ -171,6 +176,20 @@ namespace TALDAREN.Tests.TALDARENControllers
                     foreach (var source in c.Item4)
                         Assert.True(lines.Any(x => x.StartsWith(source)), report.Name + " without " + source + ": " + string.Join(" | ", lines.Take(12)));
                 }
+            }
+
+            using (var c = new ConcreteReportsController(db.Manager, projectID, "admin"))
+                Assert.Equal("Cl 0,40", DummyHelper.GetDummy(c.GetConcretePlacements()[0]).Concrete.ChlorideClass);
+            // a meeting not yet given a type, with an attendee and a recipient
+            using (var c = new MeetingsController(db.Manager, projectID, "admin"))
+            {
+                var employee = new Employee { FirstName = "Al", LastName = "Bird" };
+                employee.ProjectEmployees.Add(new ProjectEmployee { Project = new Project { Name = "Elsewhere" }, Responsibility = "Surveyor" });
+                var meeting = new Meeting { Headline = "Walk" };
+                meeting.Attendees.Add(new MeetingAttendee { Employee = employee });
+                meeting.DistributionList.Add(new MeetingDistributionItem { Employee = employee });
+                var dto = DummyHelper.GetDummy(meeting, new List<MeetingItemBase>(), c);
+                Assert.Equal(new[] { "Al Bird", "Al Bird" }, dto.Attendees.Select(x => x.Employee).Concat(dto.DistributionList.Select(x => x.Employee)));
             }
         }
     }

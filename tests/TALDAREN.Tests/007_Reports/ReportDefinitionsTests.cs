@@ -53,10 +53,10 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.True(reports.SaveChanges());
                 Assert.Equal(new[] { "fr", "en" }, reports.GetReportLanguages(report, true));
 
-                // the template changed: a text gone, one new; the kept translation stays
+                // the template changed: a text gone, one new; the kept translation stays, the new one is returned with it
                 report.Data = Template.Replace("Name=\"Caption\" Text=\"Address\"", "Name=\"Footer\" Text=\"Page\"");
                 var kept = reports.RefreshReportTranslation(report, fr);
-                Assert.Equal("Liens", Assert.Single(kept).Text);
+                Assert.Equal(new[] { "Title:Liens", "Footer:Page" }, kept.Select(x => x.Key + ":" + x.Text));
                 Assert.True(reports.SaveChanges());
                 Assert.Equal(new[] { "Footer:Page", "Title:Liens" },
                     reports.GetReport(report.ID).Translations.Select(x => x.Name + ":" + x.Text).OrderBy(x => x));
@@ -103,13 +103,16 @@ namespace TALDAREN.Tests.TALDARENControllers
                 list.Translations.Add(new ReportTranslation { Language = "fr", Name = "Title", Text = "Liens" });
                 var sheet = context.Reports.Add(new Report { Module = drawings, Name = "Sheet", ReportDataType = "Item", Data = Template });
                 var other = context.Reports.Add(new Report { Module = drawings, Name = "Not exported", ReportDataType = "Item", Data = Template });
+                var loose = context.Reports.Add(new Report { Name = "No module", ReportDataType = "Item", Data = Template });
                 context.SaveChanges();
 
                 var manager = new ReportDataManager(context);
                 Exception error = null;
                 manager.Error += (s, e) => error = e.ErrorException;
-                manager.ExportReports(folder, new[] { list.ID, sheet.ID });
+                manager.ExportReports(folder, new[] { list.ID, loose.ID, sheet.ID });
                 Assert.Null(error);
+                // a report without a module goes to the folder of its data type
+                Assert.True(File.Exists(Path.Combine(folder, "Item", "No module.frx")));
                 // Module/DataType/valid file name, the report's GUID given on export
                 Assert.Equal(Template, File.ReadAllText(Path.Combine(folder, "Links", "All", "Links_all.frx")));
                 Assert.True(File.Exists(Path.Combine(folder, "Links", "All", "Links_all.xml")));
@@ -120,6 +123,8 @@ namespace TALDAREN.Tests.TALDARENControllers
                 // a translation changed in the definition file: the import takes it over
                 var definition = Path.Combine(folder, "Links", "All", "Links_all.xml");
                 File.WriteAllText(definition, File.ReadAllText(definition).Replace("Liens", "Les liens"));
+                // a template without a definition: its module is the folder's
+                File.WriteAllText(Path.Combine(folder, "Drawings", "Item", "Bare sheet.frx"), Template);
                 for (int i = 0; i < 2; i++)
                 {
                     manager.ImportReports(folder);
@@ -134,6 +139,9 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.Equal("Les liens", Assert.Single(imported[0].Translations).Text);
                 Assert.Single(context.Reports.Where(x => x.GUID == sheet.GUID && x.Locked));
                 Assert.Equal("Links", imported[0].Module.Name);
+                var bare = context.Reports.Where(x => x.Name == "Bare sheet").ToList();
+                Assert.NotEmpty(bare);
+                Assert.All(bare, x => Assert.Equal("Drawings", x.Module?.Name));
                 Assert.Equal("fr", context.ReportTranslations.Single(x => x.ReportID == list.ID).Language);
             }
         }

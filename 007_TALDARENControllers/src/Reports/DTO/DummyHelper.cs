@@ -413,7 +413,7 @@ namespace TALDAREN.Controllers.Reports.DTO
             }
             foreach (var pe in p.ProjectEmployees)
             {
-                var pec = p.ProjectCompanies.FirstOrDefault(x => x.Company == pe.Employee.Company);
+                var pec = p.ProjectCompanies.FirstOrDefault(x => x.Company == pe.Employee?.Company);
                 if (categories != null)
                 {
                     if (pec == null)
@@ -1030,7 +1030,7 @@ namespace TALDAREN.Controllers.Reports.DTO
                     att.PhoneNumber = a.Employee.Mobile;
                     if (string.IsNullOrWhiteSpace(att.PhoneNumber))
                         att.PhoneNumber = a.Employee.Phone;
-					var empproj = a.Employee.ProjectEmployees.FirstOrDefault(x => x.Project == m.MeetingType.Project);
+					var empproj = a.Employee.ProjectEmployees.FirstOrDefault(x => x.Project == m.MeetingType?.Project);
 					if (empproj != null)
 						att.Responsibility = empproj.Responsibility;
 
@@ -1057,7 +1057,7 @@ namespace TALDAREN.Controllers.Reports.DTO
                     dist.PhoneNumber = d.Employee.Mobile;
                     if (string.IsNullOrWhiteSpace(dist.PhoneNumber))
                         dist.PhoneNumber = d.Employee.Phone;
-					var empproj = d.Employee.ProjectEmployees.FirstOrDefault(x => x.Project == m.MeetingType.Project);
+					var empproj = d.Employee.ProjectEmployees.FirstOrDefault(x => x.Project == m.MeetingType?.Project);
 					if (empproj != null)
 						dist.Responsibility = empproj.Responsibility;
 				}
@@ -1389,7 +1389,7 @@ namespace TALDAREN.Controllers.Reports.DTO
         {
             return new Reports.DTO.Designer
             {
-                Name = d.Company.Name,
+                Name = d.Company?.Name,
                 Symbol = d.Symbol,
             };
         }
@@ -1664,7 +1664,7 @@ namespace TALDAREN.Controllers.Reports.DTO
                     Admixtures= p.Concrete.Admixtures,
                     AggregateKind= p.Concrete.AggregateKind,
                     CementKind= p.Concrete.CementKind,
-                    ChlorideClass= p.Concrete.CementKind,
+                    ChlorideClass= p.Concrete.ChlorideClass,
                     Supplier= p.Concrete.Company!=null?GetDummy(p.Concrete.Company):null,
                     ConcreteKind= p.Concrete.ConcreteKind,
                     ConcreteNumberSite= p.Concrete.ConcreteNumberSite,
