@@ -2,7 +2,7 @@
  * Replaces ExifLib (not served): ExifReader(fileName) and GetTagValue<T>(ExifTags, out T) for the tags
  * TALDAREN.Controllers' PhotosController reads, handing on to MetadataExtractor. Dates come as DateTime, texts as
  * string (a numeric tag as its number), rationals as double, the GPS latitude and longitude as double[] of degrees,
- * minutes and seconds, other numbers converted to T.
+ * minutes and seconds (their hemisphere in GPSLatitudeRef "N"/"S" and GPSLongitudeRef "E"/"W"), other numbers converted to T.
  */
 using System;
 using System.Collections.Generic;
@@ -27,6 +27,8 @@ namespace ExifLib
         FocalLength,
         GPSLatitude,
         GPSLongitude,
+        GPSLatitudeRef,
+        GPSLongitudeRef,
     }
 
     public sealed class ExifReader : IDisposable
@@ -46,6 +48,8 @@ namespace ExifLib
             [ExifTags.FocalLength] = Tuple.Create(false, ExifDirectoryBase.TagFocalLength),
             [ExifTags.GPSLatitude] = Tuple.Create(true, GpsDirectory.TagLatitude),
             [ExifTags.GPSLongitude] = Tuple.Create(true, GpsDirectory.TagLongitude),
+            [ExifTags.GPSLatitudeRef] = Tuple.Create(true, GpsDirectory.TagLatitudeRef),
+            [ExifTags.GPSLongitudeRef] = Tuple.Create(true, GpsDirectory.TagLongitudeRef),
         };
 
         private readonly IReadOnlyList<Directory> directories;

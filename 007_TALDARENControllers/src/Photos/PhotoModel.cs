@@ -56,8 +56,11 @@ namespace TALDAREN.Controllers.Photos
                 if (this.photo != value)
                 {
                     this.photo = value;
+                    this.source = null;
+                    this.exifData = null;
                     this.OnPropertyChanged(() => this.Photo);
                     this.OnPropertyChanged(() => this.Source);
+                    this.OnPropertyChanged(() => this.EXIFData);
                 }
             }
         }
@@ -87,18 +90,26 @@ namespace TALDAREN.Controllers.Photos
                     
                     worker.DoWork += (o, e) =>
                     {
-                        var fileManager = FileManagerFactory.Instance.FileManager;
-                        byte[] bytes = fileManager.Download((Guid)e.Argument, null);
-
-                        if (!fullSize)
+                        try
                         {
-                            var img = bytes.ByteArrayToImage();
-                            img = img.ChangeSize(100, 100);
+                            var fileManager = FileManagerFactory.Instance.FileManager;
+                            byte[] bytes = fileManager.Download((Guid)e.Argument, null);
 
-                            bytes = img.ImageToByteArray();
+                            if (!fullSize)
+                            {
+                                var img = bytes.ByteArrayToImage();
+                                img = img.ChangeSize(100, 100);
+
+                                bytes = img.ImageToByteArray();
+                            }
+
+                            this.source = bytes.LoadImage();
                         }
-
-                        this.source = bytes.LoadImage();
+                        catch (Exception)
+                        {
+                            // download or decoding failed: the broken-file image below
+                            this.source = null;
+                        }
 
                         if (this.source == null)
                         {

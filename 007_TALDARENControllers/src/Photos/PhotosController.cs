@@ -289,11 +289,11 @@ namespace TALDAREN.Controllers.Photos
                     double[] gps;
                     if (reader.GetTagValue(ExifLib.ExifTags.GPSLatitude, out gps))
                     {
-                        newItem.GPSLatitude = gps[0] + gps[1] / 60 + gps[2] / 3600;
+                        newItem.GPSLatitude = (gps[0] + gps[1] / 60 + gps[2] / 3600) * (reader.GetTagValue(ExifLib.ExifTags.GPSLatitudeRef, out value) && value == "S" ? -1 : 1);
                     }
                     if (reader.GetTagValue(ExifLib.ExifTags.GPSLongitude, out gps))
                     {
-                        newItem.GPSLongitude = gps[0] + gps[1] / 60 + gps[2] / 3600;
+                        newItem.GPSLongitude = (gps[0] + gps[1] / 60 + gps[2] / 3600) * (reader.GetTagValue(ExifLib.ExifTags.GPSLongitudeRef, out value) && value == "W" ? -1 : 1);
                     }
                     if (reader.GetTagValue(ExifLib.ExifTags.FocalLength, out val))
                     {

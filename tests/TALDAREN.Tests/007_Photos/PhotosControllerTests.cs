@@ -72,6 +72,17 @@ namespace TALDAREN.Tests.Photos
                 Assert.Null(photo.Compression);
                 Assert.Equal("Sam Site", photo.PhotoTakenBy.Name);
                 Assert.Empty(errors);
+
+                // a photo taken south of the equator and west of Greenwich
+                var south = Path.Combine(db.Folder, "south.jpg");
+                File.WriteAllBytes(south, ExifJpeg("S", "W"));
+                error = Record.Exception(() => c.AddPhoto(south, null, null, null, null, null, null, null, null, false, false));
+                Assert.True(error == null || error.Message.Contains("PresentationCore"), error?.Message);
+                Assert.True(c.SaveChanges());
+                var southern = c.GetPhotos().Single(x => x.FileName == "south.jpg");
+                Assert.Equal(-52.52, southern.GPSLatitude.Value, 6);
+                Assert.Equal(-13.41, southern.GPSLongitude.Value, 6);
+                Assert.Empty(errors);
             }
             using (var reports = new DailyReportsController(db.Manager, site.ProjectID, Site.UserName))
             {
@@ -122,14 +133,15 @@ namespace TALDAREN.Tests.Photos
 
         /// <summary>
         /// A small JPEG with an Exif segment: camera, artist, description, the time taken, exposure and the GPS position
-        /// 52° 31' 12" N, 13° 24' 36" E. An IFD entry is (tag, type, count, value); longer values follow their IFD.
+        /// 52° 31' 12" N, 13° 24' 36" E (or the hemispheres given). An IFD entry is (tag, type, count, value); longer values
+        /// follow their IFD.
         /// </summary>
-        private static byte[] ExifJpeg()
+        private static byte[] ExifJpeg(string latitudeRef = "N", string longitudeRef = "E")
         {
             var ifd0 = new[] { Ascii(0x010E, "Quay at low tide"), Ascii(0x010F, "TestCam"), Ascii(0x0110, "TC-1"), Ascii(0x013B, "Sam Site"), Long(0x8769, 0), Long(0x8825, 0) };
             var exif = new[] { Rational(0x829A, 1, 250), Rational(0x829D, 28, 10), ((ushort)0x8827, (ushort)3, 1, BitConverter.GetBytes((ushort)200)),
                 Ascii(0x9003, "2023:06:15 10:30:00"), Rational(0x920A, 35, 1) };
-            var gps = new[] { Ascii(0x0001, "N"), Rational(0x0002, 52, 1, 31, 1, 12, 1), Ascii(0x0003, "E"), Rational(0x0004, 13, 1, 24, 1, 36, 1) };
+            var gps = new[] { Ascii(0x0001, latitudeRef), Rational(0x0002, 52, 1, 31, 1, 12, 1), Ascii(0x0003, longitudeRef), Rational(0x0004, 13, 1, 24, 1, 36, 1) };
             int exifOffset = 8 + Block(ifd0, 8).Length, gpsOffset = exifOffset + Block(exif, exifOffset).Length;
             ifd0[4] = Long(0x8769, exifOffset);
             ifd0[5] = Long(0x8825, gpsOffset);
