@@ -20,6 +20,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
@@ -47,6 +48,9 @@ namespace TALDAREN.Controllers.Projects
 
         public event EventHandler<MessageEventArgs> StatusChanged;
         public event EventHandler<ProgressEventArgs> Progress;
+
+        // The tags built for the page (InlineTag): put into another tag as they are; any other content is text, and encoded.
+        private readonly HashSet<string> markup = new HashSet<string>();
 
         private readonly string[] emptyTags = new string[] {
             "area", "base", "basefont", "br", "col", "frame", "hr", "img", "input", "isindex", "link", "meta", "param",
@@ -329,11 +333,11 @@ namespace TALDAREN.Controllers.Projects
                             new[] {ResX.TALDAREN.PhoneNumber + ":", pc.Company.Phone},
                             new[] {ResX.TALDAREN.FaxNumber + ":", pc.Company.Fax},
                         }, false, true);
-                    if (project.ProjectEmployees.Any(x => x.Employee.Company == pc.Company))
+                    if (project.ProjectEmployees.Any(x => x.Employee?.Company == pc.Company))
                     {
                         List<string[]> t = new List<string[]>();
                         t.Add(new[] { ResX.TALDAREN.LastName, ResX.TALDAREN.FirstName, ResX.TALDAREN.Function, ResX.TALDAREN.PhoneNumber, ResX.TALDAREN.FaxNumber, ResX.TALDAREN.MobilePhoneNumber, ResX.TALDAREN.EmailAddress });
-                        foreach (ProjectEmployee pe in project.ProjectEmployees.OrderBy(x => x.Employee).Where(x => x.Employee.Company == pc.Company))
+                        foreach (ProjectEmployee pe in project.ProjectEmployees.OrderBy(x => x.Employee).Where(x => x.Employee?.Company == pc.Company))
                         {
                             t.Add(new[] { pe.Employee.LastName, pe.Employee.FirstName, pe.Responsibility, pe.Employee.Phone, pe.Employee.Fax, pe.Employee.Mobile, pe.Employee.Email });
                         }
@@ -1211,7 +1215,7 @@ namespace TALDAREN.Controllers.Projects
                 },
             };
             foreach (Photo p in photos)
-                tableLines.Add(new[] { InlineTag("a",new Dictionary<string, string> { {"href","photo_"+p.GUID.Value.ToString()+".html"}},p.Headline), p.WBSItem?.Name, p.Location, p.PhotoTakenBy?.Name, p.PhotoTaken?.ToShortDateString(), p.FileName});
+                tableLines.Add(new[] { p.GUID != null ? InlineTag("a",new Dictionary<string, string> { {"href","photo_"+p.GUID.Value.ToString()+".html"}},p.Headline) : p.Headline, p.WBSItem?.Name, p.Location, p.PhotoTakenBy?.Name, p.PhotoTaken?.ToShortDateString(), p.FileName});
 
             content += Table(tableLines, true, false);
             content += EndTagNewLine("div");
@@ -1343,6 +1347,9 @@ namespace TALDAREN.Controllers.Projects
                 Image large = img.ChangeSize(200, 200, ImageResizeOptions.ShortestLength, ImageQualityOptions.High);
                 File.WriteAllBytes(fileNameThumb, large.ImageToByteArray());
                 File.WriteAllBytes(fileName, thumb.ImageToByteArray());
+                large.Dispose();
+                thumb.Dispose();
+                img.Dispose();
             }
 
             writtenPhotos.Add(p.GUID.Value);
@@ -1454,6 +1461,7 @@ namespace TALDAREN.Controllers.Projects
 
         private string HtmlStart(string headline, string name, int sublevels)
         {
+            markup.Clear();
             string content = "";
             content += StartTagNewLine("html", new Dictionary<string, string> { { "lang", "de" } });
 
@@ -1591,16 +1599,17 @@ namespace TALDAREN.Controllers.Projects
             if (attributes != null)
             {
                 foreach (var p in attributes)
-                    s += " " + p.Key + "=\"" + p.Value + "\"";
+                    s += " " + p.Key + "=\"" + WebUtility.HtmlEncode(p.Value) + "\"";
             }
             if (emptyTags.Contains(tag.ToLower()))
                 s += ">";
             else
             {
                 s += ">";
-                s += content;
+                s += content != null && markup.Contains(content) ? content : WebUtility.HtmlEncode(content);
                 s += "</" + tag + ">";
             }
+            markup.Add(s);
             return s;
         }
 

@@ -39,13 +39,15 @@ namespace TALDAREN.Tests.TALDARENControllers
             int projectID, deficiencyID, drawingID, versionID, meetingID;
             using (var context = db.NewContext())
             {
-                var project = context.Projects.Add(new Project { Name = "Harbour", Contract = new Contract { Name = "Quay wall", Number = "Q-7" } });
+                var project = context.Projects.Add(new Project { Name = "Harbour", Description = "Depth < 5 m & tide", Contract = new Contract { Name = "Quay wall", Number = "Q-7" } });
                 var acme = context.Companies.Add(new Company { Name = "Acme" });
                 var beta = context.Companies.Add(new Company { Name = "Beta" });
                 project.ProjectCompanies.Add(new ProjectCompany { Company = beta });
                 project.ProjectCompanies.Add(new ProjectCompany { Company = acme });
                 project.ProjectEmployees.Add(new ProjectEmployee { Employee = new Employee { FirstName = "Zoe", LastName = "Ward", Company = acme }, Responsibility = "Site manager" });
                 project.ProjectEmployees.Add(new ProjectEmployee { Employee = new Employee { FirstName = "Al", LastName = "Bird", Company = acme } });
+                // a position not yet filled by an employee
+                project.ProjectEmployees.Add(new ProjectEmployee { Responsibility = "Surveyor" });
                 project.ReportTemplates.Add(new ReportTemplate());
                 context.SaveChanges();
                 projectID = project.ID;
@@ -85,6 +87,8 @@ namespace TALDAREN.Tests.TALDARENControllers
             string Page(params string[] parts) => File.ReadAllText(Path.Combine(new[] { path }.Concat(parts).ToArray()));
             Assert.Contains("<a href=\"Reports\\Project sheet.pdf\">Project sheet</a>", Page("index.html"));
             Assert.Contains("Q-7", Page("index.html"));
+            // text is encoded in the HTML
+            Assert.Contains("<p>Depth &lt; 5 m &amp; tide</p>", Page("index.html"));
             Assert.Contains("..\\Style\\site.css", Page("Companies", "companies.html"));
             // companies and their employees sorted by name
             var companies = Page("Companies", "companies.html");
