@@ -1,5 +1,5 @@
 /*
- * Stand-in replacing Devart dotConnect for MySQL (not served here): the provider factory 004 hands out,
+ * Stand-in replacing Devart dotConnect for MySQL (not served here): the provider factory TALDAREN.DB.MySQL hands out,
  * passing on to MySql.Data's MySqlClientFactory, so its connections are MySql.Data MySqlConnections
  * (usable by EF6 with MySql.Data.Entity). Its static constructor applies the MariaDB character-set fix once.
  */

@@ -1,6 +1,6 @@
 /*
  * Stand-in for SQL Server Compact 4.0 (System.Data.SqlServerCe, not served; its engine is Windows-only):
- * only the connection string builder 006 calls. The engine itself is not replaced, so
+ * only the connection string builder TALDAREN.DB.SQLServerCE calls. The engine itself is not replaced, so
  * DbProviderFactories.GetFactory("System.Data.SqlServerCe.4.0") fails as on a machine without it.
  */
 using System.Data.Common;

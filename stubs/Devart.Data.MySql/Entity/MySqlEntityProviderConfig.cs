@@ -1,5 +1,5 @@
 /*
- * Part of the stand-in replacing Devart dotConnect for MySQL: the Entity Framework provider settings 004 sets.
+ * Part of the stand-in replacing Devart dotConnect for MySQL: the Entity Framework provider settings TALDAREN.DB.MySQL sets.
  * MySql.Data.Entity, which serves EF6 here, has no such switch: IgnoreSchemaName is only kept as set.
  */
 namespace Devart.Data.MySql.Entity.Configuration

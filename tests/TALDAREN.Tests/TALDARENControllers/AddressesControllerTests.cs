@@ -228,7 +228,7 @@ namespace TALDAREN.Tests.TALDARENControllers
 
         /// <summary>
         /// ExportVCard asks for the file through WPF's SaveFileDialog (not run here), then writes the card
-        /// VCardHelper fills; that filling is reached directly and the card written through 001's VCard. The country is
+        /// VCardHelper fills; that filling is reached directly and the card written through BELVOVEX.Tools' VCard. The country is
         /// one the administration adds (by its name only).
         /// </summary>
         [Fact]

@@ -105,7 +105,7 @@ namespace TALDAREN.Tests.BELVOVEXTools
                 Assert.Equal(new DateTime(2024, 3, 5), picker.Value);
             }
 
-            // The editor is internal and no column of 001 hosts it.
+            // The editor is internal and no column of BELVOVEX.Tools hosts it.
             var editType = typeof(NullableDateTimePicker).Assembly.GetType("BELVOVEX.Tools.Windows.Forms.NullableDateTimePickerEditingControl");
             var value = EditCell(new DataGridViewTextBoxColumn { ValueType = typeof(DateTime) }, c =>
             {
