@@ -73,6 +73,12 @@ namespace TALDAREN.Tests.TALDARENControllers
                 Assert.Null(context.Set<T>().Find(item));
                 Assert.NotNull(context.Set<T>().Find(locked));
                 Assert.Equal(replacement, Id(read(references(context).Find(reference))));
+
+                // What is left goes, so the lists of the shared database are as the other tests expect them.
+                references(context).Remove(references(context).Find(reference));
+                context.Set<T>().Remove(context.Set<T>().Find(locked));
+                context.Set<T>().Remove(context.Set<T>().Find(replacement));
+                context.SaveChanges();
             }
         }
 
