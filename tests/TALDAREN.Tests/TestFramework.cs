@@ -3,9 +3,9 @@ using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 
-[assembly: TestFramework("TALDAREN.Tests.TALDARENControllers.TestFramework", "TALDAREN.Tests")]
+[assembly: TestFramework("TALDAREN.Tests.TestFramework", "TALDAREN.Tests")]
 
-namespace TALDAREN.Tests.TALDARENControllers
+namespace TALDAREN.Tests
 {
     /// <summary>
     /// xunit's test framework, which first registers an encoding provider answering code page 0 (the system's default)
