@@ -19,7 +19,7 @@ namespace BELVOVEX.Tools.Windows.Forms
         /// </summary>
         protected int margin;
         protected int boxWidth;
-        private Color c;
+        private Color selectedColor;
 
         /// <summary>
         /// class constructor
@@ -48,7 +48,7 @@ namespace BELVOVEX.Tools.Windows.Forms
         // Set the selected element of Combobox to the color stored in the Color property
         public Color Color
         {
-            get { return c; }
+            get { return selectedColor; }
 
             set
             {
@@ -56,12 +56,12 @@ namespace BELVOVEX.Tools.Windows.Forms
                 // known-colour state. A colour built from ARGB components therefore does not match
                 // the named entry with the same components. When nothing matches, the selection
                 // stays as it was.
-                foreach (Color i in Items)
+                foreach (Color itemColor in Items)
                 {
                     //If the current color matches one of the combobox element's colors, set that as the selected element
-                    if (i == value)
+                    if (itemColor == value)
                     {
-                        this.SelectedIndex = Items.IndexOf(i);
+                        this.SelectedIndex = Items.IndexOf(itemColor);
                     }
                 }
             }
@@ -76,11 +76,11 @@ namespace BELVOVEX.Tools.Windows.Forms
             //foreach value get the color and set the combobox item to the color if it is not a system color
             foreach (KnownColor knownColor in colors)
             {
-                Color knowColor = Color.FromKnownColor(knownColor);
+                Color color = Color.FromKnownColor(knownColor);
                 // System colours, the theme colours of the KnownColor enumeration, are skipped, so
                 // only fixed named colours appear.
-                if (!knowColor.IsSystemColor)
-                    Items.Add(knowColor);
+                if (!color.IsSystemColor)
+                    Items.Add(color);
             }
         }
 
@@ -90,7 +90,7 @@ namespace BELVOVEX.Tools.Windows.Forms
             base.OnSelectedIndexChanged(e);
 
             //Set the color property to the element that is selected from the dropdown
-            c = (Color)Items[SelectedIndex];
+            selectedColor = (Color)Items[SelectedIndex];
         }
 
         //Override the OnDrawItem method, draw the combobox with owner drawn design
