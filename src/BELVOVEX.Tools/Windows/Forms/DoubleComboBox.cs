@@ -46,11 +46,11 @@ namespace BELVOVEX.Tools.Windows.Forms
                 // source's items (a table's columns). With no data source or a BindingSource the
                 // name is stored as given. Otherwise a matching property stores its exact name, so
                 // "code" becomes "Code"; no match leaves the previous value.
-                Type Members = DataSource?.GetType();
+                Type dataSourceType = DataSource?.GetType();
                 PropertyDescriptorCollection props = ListBindingHelper.GetListItemProperties(DataSource);
                 PropertyDescriptor findMatch = props.Find(value, true);
 
-                if (Members == null || Members == typeof(BindingSource))
+                if (dataSourceType == null || dataSourceType == typeof(BindingSource))
                     displayMember2 = value;
                 else
                 if (findMatch != null)

@@ -43,11 +43,11 @@ namespace BELVOVEX.Tools.Windows.Forms
                 // name is stored as given. Otherwise a match is stored with the property's own
                 // casing, so "name" becomes "Name" when the items have a Name property. With no
                 // match the previous value stays.
-                Type Members = DataSource?.GetType();
+                Type dataSourceType = DataSource?.GetType();
                 PropertyDescriptorCollection props = ListBindingHelper.GetListItemProperties(DataSource);
                 PropertyDescriptor findMatch = props.Find(value, true);
 
-                if (Members == null || Members == typeof(BindingSource))
+                if (dataSourceType == null || dataSourceType == typeof(BindingSource))
                     displayMember2 = value;
                 else
                 if (findMatch != null)
