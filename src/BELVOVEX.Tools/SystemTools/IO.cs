@@ -177,7 +177,7 @@ namespace BELVOVEX.Tools.SystemTools
                 File.Delete(outputFile);
             }
 
-            using (var sw = new FileStream(outputFile, FileMode.CreateNew, FileAccess.Write))
+            using (var outputStream = new FileStream(outputFile, FileMode.CreateNew, FileAccess.Write))
             {
                 var bytesRead = 0;
                 var data = new byte[4096];
@@ -185,7 +185,7 @@ namespace BELVOVEX.Tools.SystemTools
                 // 0; the input stream is left open.
                 while ((bytesRead = inputStream.Read(data, 0, 4096)) != 0)
                 {
-                    sw.Write(data, 0, bytesRead);
+                    outputStream.Write(data, 0, bytesRead);
                 }
             }
         }
@@ -240,31 +240,31 @@ namespace BELVOVEX.Tools.SystemTools
                 // Both are FIFO queues, giving a breadth-first walk. Each directory, starting with
                 // the root, is changed as it is dequeued, while files are collected and changed
                 // only after all directories.
-                var directoryStack = new Queue<string>();
-                var fileStack = new Queue<string>();
+                var directoryQueue = new Queue<string>();
+                var fileQueue = new Queue<string>();
 
-                directoryStack.Enqueue(fileSystemInfo.FullName);
+                directoryQueue.Enqueue(fileSystemInfo.FullName);
 
-                while (directoryStack.Count > 0)
+                while (directoryQueue.Count > 0)
                 {
-                    var path = directoryStack.Dequeue();
+                    var path = directoryQueue.Dequeue();
 
                     foreach (var directory in Directory.GetDirectories(path))
                     {
-                        directoryStack.Enqueue(directory);
+                        directoryQueue.Enqueue(directory);
                     }
                     foreach (var file in Directory.GetFiles(path))
                     {
-                        fileStack.Enqueue(file);
+                        fileQueue.Enqueue(file);
                     }
                     var dirInfo = new DirectoryInfo(path);
                     // OR adds the given flags and keeps all others already set.
                     dirInfo.Attributes |= attributes;
                 }
 
-                while (fileStack.Count > 0)
+                while (fileQueue.Count > 0)
                 {
-                    var fileInfo = new FileInfo(fileStack.Dequeue());
+                    var fileInfo = new FileInfo(fileQueue.Dequeue());
                     fileInfo.Attributes |= attributes;
                 }
             }
@@ -295,21 +295,21 @@ namespace BELVOVEX.Tools.SystemTools
             // Same walk as in AddAttributes, clearing flags instead of setting them.
             if (recursive && ((fileSystemInfo.Attributes & FileAttributes.Directory) == FileAttributes.Directory))
             {
-                var directoryStack = new Queue<string>();
-                var fileStack = new Queue<string>();
+                var directoryQueue = new Queue<string>();
+                var fileQueue = new Queue<string>();
 
-                directoryStack.Enqueue(fileSystemInfo.FullName);
-                while (directoryStack.Count > 0)
+                directoryQueue.Enqueue(fileSystemInfo.FullName);
+                while (directoryQueue.Count > 0)
                 {
-                    var path = directoryStack.Dequeue();
+                    var path = directoryQueue.Dequeue();
 
                     foreach (var directory in Directory.GetDirectories(path))
                     {
-                        directoryStack.Enqueue(directory);
+                        directoryQueue.Enqueue(directory);
                     }
                     foreach (var file in Directory.GetFiles(path))
                     {
-                        fileStack.Enqueue(file);
+                        fileQueue.Enqueue(file);
                     }
 
                     var dirInfo = new DirectoryInfo(path);
@@ -319,9 +319,9 @@ namespace BELVOVEX.Tools.SystemTools
                     dirInfo.Attributes &= ~attributes;
                 }
 
-                while (fileStack.Count > 0)
+                while (fileQueue.Count > 0)
                 {
-                    var fileInfo = new FileInfo(fileStack.Dequeue());
+                    var fileInfo = new FileInfo(fileQueue.Dequeue());
                     fileInfo.Attributes &= ~attributes;
                 }
             }
