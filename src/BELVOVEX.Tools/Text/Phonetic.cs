@@ -32,12 +32,12 @@ namespace BELVOVEX.Tools.Text
         {
             searchText = searchText == null ? string.Empty : searchText.ToLower();
 
-            string text1 = GetPhonetic(text);
-            string search1 = GetPhonetic(searchText);
+            string textCode = GetPhonetic(text);
+            string searchCode = GetPhonetic(searchText);
 
             // Ordinal substring test on the codes; a null or blank search text codes to empty and
             // so is contained in every text.
-            return text1.Contains(search1);
+            return textCode.Contains(searchCode);
         }
 
         private static string GetPhonetic(string text)
@@ -113,9 +113,9 @@ namespace BELVOVEX.Tools.Text
         {
             try
             {
-                string result = text.Substring(1, 1);
+                string letter = text.Substring(1, 1);
 
-                switch (result)
+                switch (letter)
                 {
                     case "a":
                         inc = 1;
