@@ -30,9 +30,9 @@ namespace BELVOVEX.Tools.EntityFramework
         private static int GetStringMaxLength(ObjectContext context, object obj, string field)
         {
             Type objType = ObjectContext.GetObjectType(obj.GetType());
-            EntityType x = context.MetadataWorkspace.GetItem<EntityType>(objType.FullName, DataSpace.CSpace);
+            EntityType entityType = context.MetadataWorkspace.GetItem<EntityType>(objType.FullName, DataSpace.CSpace);
 
-            return (int)x.Properties[field].TypeUsage.Facets["MaxLength"].Value;
+            return (int)entityType.Properties[field].TypeUsage.Facets["MaxLength"].Value;
         }
 
         /// <summary>
