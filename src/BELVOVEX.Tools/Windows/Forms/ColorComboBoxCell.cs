@@ -83,7 +83,7 @@ namespace BELVOVEX.Tools.Windows.Forms
                 graphics.FillRectangle(cellBackground, colorBoxRect);
                 graphics.DrawRectangle(Pens.Black, colorBoxRect);
                 if (value is Color cellColor)
-                    graphics.DrawString(cellColor.Name.ToString(), cellStyle.Font, Brushes.Black, textBoxRect);
+                    graphics.DrawString(cellColor.Name, cellStyle.Font, Brushes.Black, textBoxRect);
             }
         }
 
