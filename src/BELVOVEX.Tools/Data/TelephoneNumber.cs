@@ -15,11 +15,11 @@ namespace BELVOVEX.Tools.Data
 
         public override string ToString()
         {
-            StringBuilder quote = new StringBuilder();
-            quote.Append("TEL;" + Enum.GetName(typeof(TelephoneNumberType), PhoneNumberType) + ":");
-            quote.Append(PhoneNumber + Environment.NewLine);
+            StringBuilder line = new StringBuilder();
+            line.Append("TEL;" + Enum.GetName(typeof(TelephoneNumberType), PhoneNumberType) + ":");
+            line.Append(PhoneNumber + Environment.NewLine);
 
-            return quote.ToString();
+            return line.ToString();
         }
     }
 }
