@@ -26,20 +26,20 @@ namespace TALDAREN.DB.MSSQL
 		/// <returns>String</returns>
 		public override string GetConnectionString(DatabaseConnection connection, bool hasDB, bool usePooling = true)
 		{
-			var s = new System.Data.SqlClient.SqlConnectionStringBuilder();
-			s.DataSource = connection.Server + "," + connection.Port;
-			s.UserID = connection.User;
+			var builder = new System.Data.SqlClient.SqlConnectionStringBuilder();
+			builder.DataSource = connection.Server + "," + connection.Port;
+			builder.UserID = connection.User;
 			var crypto = new Encryption(EncryptionType.Default);
-			s.Password = crypto.DecryptText(connection.Password, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_IV_PLACEHOLDER");
-			s.PersistSecurityInfo = true;
-			s.Pooling = usePooling;
+			builder.Password = crypto.DecryptText(connection.Password, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_IV_PLACEHOLDER");
+			builder.PersistSecurityInfo = true;
+			builder.Pooling = usePooling;
 
 			if (hasDB && !string.IsNullOrWhiteSpace(connection.Database))
 			{
-				s.InitialCatalog = connection.Database;
+				builder.InitialCatalog = connection.Database;
 			}
 
-			return s.ConnectionString;
+			return builder.ConnectionString;
 		}
 	}
 }
