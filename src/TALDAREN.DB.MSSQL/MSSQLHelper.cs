@@ -172,10 +172,10 @@ namespace TALDAREN.DB.MSSQL
 				{
 					continue;
 				}
-				var p = line.IndexOf(" add constraint " + this.QuotationStart, StringComparison.Ordinal);
-				if (p > 0 && p < line.Length - 17)
+				var index = line.IndexOf(" add constraint " + this.QuotationStart, StringComparison.Ordinal);
+				if (index > 0 && index < line.Length - 17)
 				{
-					sb.AppendLine(line.Insert(p + 17, "FK_"));
+					sb.AppendLine(line.Insert(index + 17, "FK_"));
 				}
 				else
 				{
