@@ -299,15 +299,15 @@ namespace TALDAREN.DB.SQLServerCE
         /// <returns></returns>
         protected override string OnChangeColumn(string tableName, string columnName, string newColumnName, Type type, int? max, bool isNullable, object defaultValue)
         {
-            string newColumn = columnName + "_temp";
+            string tempColumn = columnName + "_temp";
             StringBuilder sb = new StringBuilder();
 
-            sb.Append(OnAddColumn(tableName, newColumn, type, max, isNullable, defaultValue)).Append(Environment.NewLine);
-            sb.Append("UPDATE ").Append(q(tableName)).Append(" SET ").Append(q(newColumn)).Append(" = ").Append(q(columnName)).Append(";").Append(Environment.NewLine);
+            sb.Append(OnAddColumn(tableName, tempColumn, type, max, isNullable, defaultValue)).Append(Environment.NewLine);
+            sb.Append("UPDATE ").Append(q(tableName)).Append(" SET ").Append(q(tempColumn)).Append(" = ").Append(q(columnName)).Append(";").Append(Environment.NewLine);
             sb.Append(OnDeleteColumn(tableName, columnName)).Append(Environment.NewLine);
             sb.Append(OnAddColumn(tableName, newColumnName, type, max, isNullable, defaultValue)).Append(Environment.NewLine);
-            sb.Append("UPDATE ").Append(q(tableName)).Append(" SET ").Append(q(newColumnName)).Append(" = ").Append(q(newColumn)).Append(";").Append(Environment.NewLine);
-            sb.Append(OnDeleteColumn(tableName, newColumn));
+            sb.Append("UPDATE ").Append(q(tableName)).Append(" SET ").Append(q(newColumnName)).Append(" = ").Append(q(tempColumn)).Append(";").Append(Environment.NewLine);
+            sb.Append(OnDeleteColumn(tableName, tempColumn));
 
             return sb.ToString();
         }
