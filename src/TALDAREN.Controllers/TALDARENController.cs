@@ -280,7 +280,7 @@ namespace TALDAREN.Controllers
                         {
                             ID = result,
                             FileName = fileName,
-                            FileSize = (int)array.Length / 1024,
+                            FileSize = array.Length / 1024,
                             Width = bitmap.PixelWidth,
                             Height = bitmap.PixelHeight,
                             HorizontalResolution = Convert.ToInt32(bitmap.DpiX),

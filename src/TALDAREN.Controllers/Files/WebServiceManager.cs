@@ -73,7 +73,7 @@ namespace TALDAREN.Controllers.Files
 							requestStream.Write(buffer, 0, bytesRead);
 
 							read += bytesRead;
-							bool cancel = OnProgress(Convert.ToInt32(Convert.ToInt64(read) * 100 / fileStream.Length));
+							bool cancel = OnProgress(Convert.ToInt32(read * 100 / fileStream.Length));
 							if (cancel)
 							{
 								OnFileUploaded(Guid.Empty);
@@ -140,7 +140,7 @@ namespace TALDAREN.Controllers.Files
 						requestStream.Write(buffer, 0, bytesRead);
 
 						read += bytesRead;
-						bool cancel = OnProgress(Convert.ToInt32(Convert.ToInt64(read) * 100 / input.Length));
+						bool cancel = OnProgress(Convert.ToInt32(read * 100 / input.Length));
 						if (cancel)
 						{
 							OnFileUploaded(Guid.Empty);
@@ -210,7 +210,7 @@ namespace TALDAREN.Controllers.Files
 							requestStream.Write(buffer, 0, bytesRead);
 
 							read += bytesRead;
-							bool cancel = OnProgress(Convert.ToInt32(Convert.ToInt64(read) * 100 / fileStream.Length));
+							bool cancel = OnProgress(Convert.ToInt32(read * 100 / fileStream.Length));
 							if (cancel)
 							{
 								OnFileUploaded(Guid.Empty);
