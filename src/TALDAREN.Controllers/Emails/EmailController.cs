@@ -164,7 +164,7 @@ namespace TALDAREN.Controllers.Emails
             DeleteItem(item, context.Emails);
         }
 
-        public new void SaveAttachment(EmailAttachment attachment, string fileName)
+        public void SaveAttachment(EmailAttachment attachment, string fileName)
         {
             if (attachment?.GUID == null)
             {
@@ -179,7 +179,7 @@ namespace TALDAREN.Controllers.Emails
             DownloadFile(attachment.GUID.Value, fileName, (uint?)attachment.CRC);
         }
 
-        public new byte[] SaveAttachment(EmailAttachment attachment)
+        public byte[] SaveAttachment(EmailAttachment attachment)
         {
             if (attachment?.GUID != null)
             {
