@@ -222,7 +222,7 @@ namespace TALDAREN.Controllers
                 var file = new ImageData()
                 {
                     ID = result,
-                    CRC = CRC.GetChecksum((array))
+                    CRC = CRC.GetChecksum(array)
                 };
                 FileUploaded?.Invoke(this, new ItemEventArgs<Guid>(result));
                 return file;
@@ -285,7 +285,7 @@ namespace TALDAREN.Controllers
                             Height = bitmap.PixelHeight,
                             HorizontalResolution = Convert.ToInt32(bitmap.DpiX),
                             VerticalResolution = Convert.ToInt32(bitmap.DpiY),
-                            CRC = CRC.GetChecksum((array))
+                            CRC = CRC.GetChecksum(array)
                         };
                         return file;
                     }

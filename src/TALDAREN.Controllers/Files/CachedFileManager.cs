@@ -69,7 +69,7 @@ internal class CachedFileManager : FileManagerBase
         return false;
     }
 
-    public override byte[] Download(Guid id, uint? crc = new uint?())
+    public override byte[] Download(Guid id, uint? crc = null)
     {
         var cachedFileName = Path.Combine(path, id.ToString());
 
@@ -88,7 +88,7 @@ internal class CachedFileManager : FileManagerBase
         return buffer;
     }
 
-    public override bool Download(Guid id, string fileName, uint? crc = new uint?())
+    public override bool Download(Guid id, string fileName, uint? crc = null)
     {
         var cachedFileName = Path.Combine(path, id.ToString());
         if (crc != null && cacheInfo.ContainsKey(id) && cacheInfo[id] == crc.Value && File.Exists(cachedFileName))

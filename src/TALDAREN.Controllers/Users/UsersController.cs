@@ -370,7 +370,7 @@ namespace TALDAREN.Controllers.Users
             if (max == null)
                 list = list.Where(i => i.LoginDate.Value.Year > System.DateTime.Today.Year - 3);
             else
-                list = System.Linq.Queryable.Take(list, max.Value);
+                list = list.Take(max.Value);
 
             return Executor.GetList(list);
         }
