@@ -184,8 +184,7 @@ namespace TALDAREN.Controllers
 			var project = context.Projects
 				.Include(x => x.Country).Include(x => x.Currencies).Include(x => x.Region).Include(x => x.Modifications).Include(x => x.Contract)
 				.Where(x => x.ID == id && x.Deleted == false);
-			var result = Executor.GetFirstOrDefault(project);
-			return result;
+			return Executor.GetFirstOrDefault(project);
 		}
 
 

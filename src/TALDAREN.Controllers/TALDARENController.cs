@@ -308,8 +308,7 @@ namespace TALDAREN.Controllers
         {
             if (id == Guid.Empty)
                 return null;
-            var result = fileManager.Download(id, crc);
-            return result;
+            return fileManager.Download(id, crc);
         }
 
         #endregion

@@ -146,15 +146,13 @@ namespace TALDAREN.Controllers.Emails
         {
             try
             {
-                bool valid = SMTPHelper.ValidateCredentials(
+                return SMTPHelper.ValidateCredentials(
                     connection.SMTPUser,
                     GetPassword(connection.SMTPPassword),
                     connection.SMTPServer,
                     connection.SMTPPort,
                     connection.SMTPEncryption != MailEncryptionProtocol.None
                     );
-
-                return valid;
             }
             catch (Exception ex)
             {

@@ -394,8 +394,7 @@ namespace TALDAREN.Controllers.Users
 
         public ApplicationSetting GetSettings()
         {
-            ApplicationSetting item = context.ApplicationSettings.FirstOrDefault();
-            return item;
+            return context.ApplicationSettings.FirstOrDefault();
         }
 
     #endregion
