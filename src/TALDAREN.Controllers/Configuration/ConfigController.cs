@@ -9,10 +9,10 @@ namespace TALDAREN.Controllers.Configuration {
         public ConfigController(ConnectionManager connectionManager) : base(connectionManager) { }
 
 		public List<CleanupAttachmentInfo> GetFilesToCleanup() {
-			var newHandler = FileManagerFactory.Instance.FileManager;
+			var fileManager = FileManagerFactory.Instance.FileManager;
 			var cleanupInfo = new List<CleanupAttachmentInfo>();
 
-			List<string> remoteFileGuids = newHandler.GetFileList().ToList();
+			List<string> remoteFileGuids = fileManager.GetFileList().ToList();
 			foreach (var f in context.CompanyAttachments.Where(x => x.GUID != null))
 				CheckAttachment(cleanupInfo, remoteFileGuids, f);
 			foreach (var f in context.CertificateAttachments.Where(x => x.GUID != null))
@@ -55,10 +55,10 @@ namespace TALDAREN.Controllers.Configuration {
 		}
 		public int CleanupFiles(List<CleanupAttachmentInfo> list) {
 			int cnt = 0;
-			var newHandler = FileManagerFactory.Instance.FileManager;
+			var fileManager = FileManagerFactory.Instance.FileManager;
 
 			foreach (var item in list) {
-				if (item.Cleanup(newHandler))
+				if (item.Cleanup(fileManager))
 					cnt++;
 			}
 			context.SaveChanges();

@@ -229,13 +229,13 @@ namespace TALDAREN.Controllers.Files
                             long responseLength = response.ContentLength;
                             const int bufferSize = 2048;
                             var buffer = new byte[bufferSize];
-                            int container = stream.Read(buffer, 0, bufferSize);
+                            int bytesRead = stream.Read(buffer, 0, bufferSize);
 
-                            while (container > 0)
+                            while (bytesRead > 0)
                             {
-                                outputStream.Write(buffer, 0, container);
-                                container = stream.Read(buffer, 0, bufferSize);
-                                downloadedSize += container;
+                                outputStream.Write(buffer, 0, bytesRead);
+                                bytesRead = stream.Read(buffer, 0, bufferSize);
+                                downloadedSize += bytesRead;
                                 bool cancel = OnProgress(Convert.ToInt32(downloadedSize * 100 / size));
                                 if (cancel)
                                 {
@@ -289,13 +289,13 @@ namespace TALDAREN.Controllers.Files
                             long responseLength = response.ContentLength;
                             const int bufferSize = 2048;
                             var buffer = new byte[bufferSize];
-                            int container = stream.Read(buffer, 0, bufferSize);
+                            int bytesRead = stream.Read(buffer, 0, bufferSize);
 
-                            while (container > 0)
+                            while (bytesRead > 0)
                             {
-                                outputStream.Write(buffer, 0, container);
-                                container = stream.Read(buffer, 0, bufferSize);
-                                downloadedSize += container;
+                                outputStream.Write(buffer, 0, bytesRead);
+                                bytesRead = stream.Read(buffer, 0, bufferSize);
+                                downloadedSize += bytesRead;
                                 bool cancel = OnProgress(Convert.ToInt32(downloadedSize * 100 / size));
                                 if (cancel)
                                 {

@@ -84,8 +84,8 @@ public class ApplicationSettingsController : TALDARENController
         }
 
         //get projects
-        var userCompaniesQuery = context.VisibleProjects.Where(x => x.User.ID == user.ID).Select(x => x.Project);
-        return Executor.GetList(userCompaniesQuery);
+        var visibleProjectsQuery = context.VisibleProjects.Where(x => x.User.ID == user.ID).Select(x => x.Project);
+        return Executor.GetList(visibleProjectsQuery);
     }
 
     /// <summary>
