@@ -94,11 +94,11 @@ namespace TALDAREN.Controllers
 
 						if (role.Rights.Any(x => x.Name == right))
 						{
-							var pom = await context.Projects
+							var regionProjects = await context.Projects
 								.Include(x => x.Country).Include(x => x.Currencies).Include(x => x.Region).Include(x => x.Modifications).Include(x => x.Contract)
 								.Where(x => x.Deleted == false && x.InArchive == false && x.RegionID != null && x.RegionID.Value == role.RegionID).ToListAsync();
 
-							foreach (var p in pom)
+							foreach (var p in regionProjects)
 							{
 								// A project can match the regions of several roles; this check
 								// keeps only one copy.
@@ -152,11 +152,11 @@ namespace TALDAREN.Controllers
 							var projs = context.Projects
 								.Include(x => x.Country).Include(x => x.Currencies).Include(x => x.Region).Include(x => x.Modifications).Include(x => x.Contract)
 								.Where(x => x.Deleted == false && x.InArchive == showArchive && x.RegionID != null && x.RegionID.Value == role.RegionID);
-							var nn = Executor.GetList(projs);
-							foreach (var n in nn)
+							var regionProjects = Executor.GetList(projs);
+							foreach (var project in regionProjects)
 							{
-								if (!ret.Contains(n))
-									ret.Add(n);
+								if (!ret.Contains(project))
+									ret.Add(project);
 							}
 						}
 					}

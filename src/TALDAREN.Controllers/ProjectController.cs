@@ -75,33 +75,33 @@ namespace TALDAREN.Controllers
         public List<string> GetLocations()
         {
             List<string> result = new List<string>();
-            var query = context.Deficiencies.Where(i => i.ProjectID == ProjectID).Select(i => i.Location);
-            var list = Executor.GetList(query);
-            foreach (var item in list)
+            var deficiencyQuery = context.Deficiencies.Where(i => i.ProjectID == ProjectID).Select(i => i.Location);
+            var deficiencyLocations = Executor.GetList(deficiencyQuery);
+            foreach (var item in deficiencyLocations)
             {
                 if (item != null && !result.Contains(item))
                     result.Add(item);
             }
 
-            var query1 = context.WorkItems.Where(i => i.DailyReport.ProjectID == ProjectID).Select(i => i.Location);
-            var list1 = Executor.GetList(query1);
-            foreach (var item in list1)
+            var workItemQuery = context.WorkItems.Where(i => i.DailyReport.ProjectID == ProjectID).Select(i => i.Location);
+            var workItemLocations = Executor.GetList(workItemQuery);
+            foreach (var item in workItemLocations)
             {
                 if (item != null && !result.Contains(item))
                     result.Add(item);
             }
 
-            var query2 = context.Photos.Where(i => i.ProjectID == ProjectID).Select(i => i.Location);
-            var list2 = Executor.GetList(query2);
-            foreach (var item in list2)
+            var photoQuery = context.Photos.Where(i => i.ProjectID == ProjectID).Select(i => i.Location);
+            var photoLocations = Executor.GetList(photoQuery);
+            foreach (var item in photoLocations)
             {
                 if (item != null && !result.Contains(item))
                     result.Add(item);
             }
 
-            var query3 = context.QCItems.Where(i => i.QCList.ProjectID == ProjectID).Select(i => i.Location);
-            var list3 = Executor.GetList(query3);
-            foreach (var item in list3)
+            var qcItemQuery = context.QCItems.Where(i => i.QCList.ProjectID == ProjectID).Select(i => i.Location);
+            var qcItemLocations = Executor.GetList(qcItemQuery);
+            foreach (var item in qcItemLocations)
             {
                 if (item != null && !result.Contains(item))
                     result.Add(item);

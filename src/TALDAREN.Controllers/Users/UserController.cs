@@ -96,8 +96,8 @@ namespace TALDAREN.Controllers.Users
 			if (user != null)
 			{
 				roles = GetGeneralProjectRoles(userName);
-				IQueryable<Role> query2 = from x in context.Roles where x.Projects.Any(y => y.ProjectID == projectID && y.UserID == user.ID) select x;
-				foreach (var role in Executor.GetList(query2))
+				IQueryable<Role> query = from x in context.Roles where x.Projects.Any(y => y.ProjectID == projectID && y.UserID == user.ID) select x;
+				foreach (var role in Executor.GetList(query))
 					if (!roles.Contains(role))
 						roles.Add(role);
 			}
