@@ -222,7 +222,7 @@ namespace TALDAREN.Controllers
                 var file = new ImageData()
                 {
                     ID = result,
-                    CRC = CRC.GetChecksum((array))
+                    CRC = CRC.GetChecksum(array)
                 };
                 FileUploaded?.Invoke(this, new ItemEventArgs<Guid>(result));
                 return file;
@@ -280,12 +280,12 @@ namespace TALDAREN.Controllers
                         {
                             ID = result,
                             FileName = fileName,
-                            FileSize = (int)array.Length / 1024,
+                            FileSize = array.Length / 1024,
                             Width = bitmap.PixelWidth,
                             Height = bitmap.PixelHeight,
                             HorizontalResolution = Convert.ToInt32(bitmap.DpiX),
                             VerticalResolution = Convert.ToInt32(bitmap.DpiY),
-                            CRC = CRC.GetChecksum((array))
+                            CRC = CRC.GetChecksum(array)
                         };
                         return file;
                     }
@@ -308,8 +308,7 @@ namespace TALDAREN.Controllers
         {
             if (id == Guid.Empty)
                 return null;
-            var result = fileManager.Download(id, crc);
-            return result;
+            return fileManager.Download(id, crc);
         }
 
         #endregion
