@@ -153,7 +153,7 @@ namespace TALDAREN.Controllers.Addresses
 
         public void DeleteCompany(Company company, string reason)
         {
-            ((DbContext)context).Entry<Company>(company).LoadCollectionIfNotLoaded(x => x.Employees);
+            context.Entry<Company>(company).LoadCollectionIfNotLoaded(x => x.Employees);
             foreach(Employee employee in company.Employees)
             {
                 DeleteEmployee(employee, string.Format(TALDAREN.ResX.TALDAREN.CompanyWasDeleted, company, reason));
@@ -192,7 +192,7 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Address3 = company2.Address3;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Attachments);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Attachments);
             foreach (CompanyAttachment item in company2.Attachments.ToList())
             {
                 item.Company = company1;
@@ -201,7 +201,7 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Category = company2.Category;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Certificates);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Certificates);
             foreach (Certificate item in company2.Certificates.ToList())
             {
                 item.Company = company1;
@@ -210,12 +210,12 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Comment = company2.Comment;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.ContractingPointOfContactOpportunity);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.ContractingPointOfContactOpportunity);
             foreach (OpportunityContractingPointOfContact item in company2.ContractingPointOfContactOpportunity.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.ContractingPointOfContactProject);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.ContractingPointOfContactProject);
             foreach (ProjectContractingPointOfContact item in company2.ContractingPointOfContactProject.ToList())
             {
                 item.Company = company1;
@@ -224,32 +224,32 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Country = company2.Country;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DailyReportMachines);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DailyReportMachines);
             foreach (MachineOperation item in company2.DailyReportMachines.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DailyReportMaterialDeliveries);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DailyReportMaterialDeliveries);
             foreach (MaterialDelivery item in company2.DailyReportMaterialDeliveries.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DailyReportWorkers);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DailyReportWorkers);
             foreach (Worker item in company2.DailyReportWorkers.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Deficiencies);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Deficiencies);
             foreach (DeficiencyCauser item in company2.Deficiencies.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Departments);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Departments);
             foreach (Department item in company2.Departments.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DrawingDesigners);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.DrawingDesigners);
             foreach (Designer item in company2.DrawingDesigners.ToList())
             {
                 item.Company = company1;
@@ -262,7 +262,7 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Email = company2.Email;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Employees);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Employees);
             foreach (Employee item in company2.Employees.ToList())
             {
                 if(!item.Deleted)
@@ -290,12 +290,12 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Phone = company2.Phone;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Photos);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.Photos);
             foreach (PhotoResponsible item in company2.Photos.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.ProjectCompanies);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.ProjectCompanies);
             foreach (ProjectCompany item in company2.ProjectCompanies.ToList())
             {
                 item.Company = company1;
@@ -304,12 +304,12 @@ namespace TALDAREN.Controllers.Addresses
             {
                 company1.Street = company2.Street;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.TechnicalPointOfContactOpportunity);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.TechnicalPointOfContactOpportunity);
             foreach (OpportunityTechnicalPointOfContact item in company2.TechnicalPointOfContactOpportunity.ToList())
             {
                 item.Company = company1;
             }
-            ((DbContext)context).Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.TechnicalPointOfContactProject);
+            context.Entry<Company>(company2).LoadCollectionIfNotLoaded(x => x.TechnicalPointOfContactProject);
             foreach (ProjectTechnicalPointOfContact item in company2.TechnicalPointOfContactProject.ToList())
             {
                 item.Company = company1;
@@ -426,7 +426,7 @@ namespace TALDAREN.Controllers.Addresses
 
         public void DeleteCertificate(Certificate item)
         {
-            ((DbContext)context).Entry<Certificate>(item).LoadCollectionIfNotLoaded(x => x.Attachments);
+            context.Entry<Certificate>(item).LoadCollectionIfNotLoaded(x => x.Attachments);
             item.Attachments.ToList().ForEach(x => DeleteCertificateAttachment(x));
             DeleteItem(item, context.Certificates);
         }
@@ -457,7 +457,7 @@ namespace TALDAREN.Controllers.Addresses
 
         public void DeleteCertificateAttachment(CertificateAttachment item)
         {
-            if(((DbContext)context).Entry<CertificateAttachment>(item).State != EntityState.Deleted && ((DbContext)context).Entry<CertificateAttachment>(item).State != EntityState.Added)
+            if(context.Entry<CertificateAttachment>(item).State != EntityState.Deleted && context.Entry<CertificateAttachment>(item).State != EntityState.Added)
             {
                 if (item.GUID != null)
                 {
@@ -560,7 +560,7 @@ namespace TALDAREN.Controllers.Addresses
 
         public void DeleteAttachment(CertificateAttachment item)
         {
-            if (((DbContext)context).Entry<CertificateAttachment>(item).State != EntityState.Deleted && ((DbContext)context).Entry<CertificateAttachment>(item).State != EntityState.Added)
+            if (context.Entry<CertificateAttachment>(item).State != EntityState.Deleted && context.Entry<CertificateAttachment>(item).State != EntityState.Added)
             {
                 if (item.GUID != null)
                 {
@@ -796,9 +796,9 @@ namespace TALDAREN.Controllers.Addresses
 
         public void DeleteEmployeeCertificate(EmployeeCertificate item)
         {
-            if (((DbContext)context).Entry<EmployeeCertificate>(item).State != EntityState.Deleted && ((DbContext)context).Entry<EmployeeCertificate>(item).State != EntityState.Added)
+            if (context.Entry<EmployeeCertificate>(item).State != EntityState.Deleted && context.Entry<EmployeeCertificate>(item).State != EntityState.Added)
             {
-                ((DbContext)context).Entry<EmployeeCertificate>(item).LoadCollectionIfNotLoaded(x => x.Attachments);
+                context.Entry<EmployeeCertificate>(item).LoadCollectionIfNotLoaded(x => x.Attachments);
                 item.Attachments.ToList().ForEach(x => DeleteAttachment(x));
                 DeleteItem(item, context.EmployeeCertificates);
             }
@@ -848,7 +848,7 @@ namespace TALDAREN.Controllers.Addresses
 
         public void DeleteAttachment(EmployeeCertificateAttachment item)
         {
-            if (((DbContext)context).Entry<EmployeeCertificateAttachment>(item).State != EntityState.Deleted && ((DbContext)context).Entry<EmployeeCertificateAttachment>(item).State != EntityState.Added)
+            if (context.Entry<EmployeeCertificateAttachment>(item).State != EntityState.Deleted && context.Entry<EmployeeCertificateAttachment>(item).State != EntityState.Added)
             {
                 if (item.GUID != null)
                 {
@@ -922,11 +922,11 @@ namespace TALDAREN.Controllers.Addresses
 
         private void DeleteAttachment<T>(T item, DbSet<T> collection) where T : class, IGeneralFileAttachment
         {
-            if (((DbContext)context).Entry<T>(item).State != EntityState.Added)
+            if (context.Entry<T>(item).State != EntityState.Added)
             {
-                if (((IAttachment)item).GUID != null)
+                if (item.GUID != null)
                 {
-                    FilesToDelete.Add(((IAttachment)item).GUID.Value);
+                    FilesToDelete.Add(item.GUID.Value);
                 }
                 DeleteItem(item, collection);
             }
