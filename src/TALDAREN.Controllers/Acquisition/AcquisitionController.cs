@@ -661,7 +661,7 @@ namespace TALDAREN.Controllers.Acquisition
         }
         public List<String> GetClients()
         {
-            var query = (from Opportunity i in     context.Opportunities  where i.Client != null orderby i.Client select i.Client);
+            var query = (from i in     context.Opportunities  where i.Client != null orderby i.Client select i.Client);
             return new List<String >(Executor.GetList(query).Distinct());
         }
         public List<Region> GetRegions()
@@ -713,7 +713,7 @@ namespace TALDAREN.Controllers.Acquisition
 
         public List<String> GetAwardedCompanies()
         {
-            var query = (from Opportunity i in     context.Opportunities  where i.AwardedCompany != null orderby i.AwardedCompany select i.AwardedCompany).Distinct();
+            var query = (from i in     context.Opportunities  where i.AwardedCompany != null orderby i.AwardedCompany select i.AwardedCompany).Distinct();
             var result =  Executor.GetList(query);
             result.Sort();
             return result;
