@@ -251,35 +251,35 @@ namespace TALDAREN.Controllers.Time
                     continue;
                 }
 
-                TimeStandard obj = new TimeStandard { EmployeeID = User.EmployeeID.Value, DayOfWeek = (int)day };
+                TimeStandard standard = new TimeStandard { EmployeeID = User.EmployeeID.Value, DayOfWeek = (int)day };
                 switch (day)
                 {
                     case DayOfWeek.Monday:
                     case DayOfWeek.Tuesday:
                     case DayOfWeek.Wednesday:
                     case DayOfWeek.Thursday:
-                        obj.Start = new TimeSpan(8, 0, 0);
-                        obj.End = new TimeSpan(17, 0, 0);
-                        obj.Break = new TimeSpan(0, 30, 0);
-                        obj.CategoryID = (int)TimeCategories.Work;
+                        standard.Start = new TimeSpan(8, 0, 0);
+                        standard.End = new TimeSpan(17, 0, 0);
+                        standard.Break = new TimeSpan(0, 30, 0);
+                        standard.CategoryID = (int)TimeCategories.Work;
                         break;
                     case DayOfWeek.Friday:
-                        obj.Start = new TimeSpan(8, 0, 0);
-                        obj.End = new TimeSpan(14, 30, 0);
-                        obj.Break = new TimeSpan(0, 30, 0);
-                        obj.CategoryID = (int)TimeCategories.Work;
+                        standard.Start = new TimeSpan(8, 0, 0);
+                        standard.End = new TimeSpan(14, 30, 0);
+                        standard.Break = new TimeSpan(0, 30, 0);
+                        standard.CategoryID = (int)TimeCategories.Work;
                         break;
                     case DayOfWeek.Sunday:
                     case DayOfWeek.Saturday:
-                        obj.Start = new TimeSpan(0, 0, 0);
-                        obj.End = new TimeSpan(0, 0, 0);
-                        obj.Break = new TimeSpan(0, 0, 0);
-                        obj.CategoryID = 5;
+                        standard.Start = new TimeSpan(0, 0, 0);
+                        standard.End = new TimeSpan(0, 0, 0);
+                        standard.Break = new TimeSpan(0, 0, 0);
+                        standard.CategoryID = 5;
                         break;
                 }
 
-                context.TimeStandards.Add(obj);
-                list.Add(obj);
+                context.TimeStandards.Add(standard);
+                list.Add(standard);
                 needSave = true;
             }
 
