@@ -793,14 +793,14 @@ namespace TALDAREN.Controllers.Admin
                     this.OnDataError(new ApplicationException(String.Format(TALDAREN.OptionAndReplacementAreEqual, item)));
                     return;
                 }
-                foreach (Opportunity order in context.Opportunities.Include(x => x.BuildingTypes).ToList())
+                foreach (Opportunity opportunity in context.Opportunities.Include(x => x.BuildingTypes).ToList())
                 {
-                    while (order.BuildingTypes.ToList().Contains(item))
+                    while (opportunity.BuildingTypes.ToList().Contains(item))
                     {
-                        order.BuildingTypes.Remove(item);
-                        if (replacement != null && !order.BuildingTypes.Contains(replacement))
+                        opportunity.BuildingTypes.Remove(item);
+                        if (replacement != null && !opportunity.BuildingTypes.Contains(replacement))
                         {
-                            order.BuildingTypes.Add(replacement);
+                            opportunity.BuildingTypes.Add(replacement);
                         }
                     }
                 }
@@ -1448,7 +1448,7 @@ namespace TALDAREN.Controllers.Admin
                     {
                         z.Items.ToList().ForEach(c =>
                         {
-                            c.History.ToList().ForEach(__ => DeleteItem(__, context.MeetingHistoryItems));
+                            c.History.ToList().ForEach(h => DeleteItem(h, context.MeetingHistoryItems));
                             DeleteItem(c, context.MeetingItemsBase);
                         });
                         DeleteItem(z, context.Topics);
