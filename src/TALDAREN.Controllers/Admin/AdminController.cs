@@ -905,8 +905,7 @@ namespace TALDAREN.Controllers.Admin
         public List<LetterTemplate> GetLetterTemplates()
         {
             var query = from i in context.LetterTemplates orderby i.Name select i;
-            List<LetterTemplate> list = Executor.GetList(query);
-            return list;
+            return Executor.GetList(query);
         }
 
         public LetterTemplate AddLetterTemplate()

@@ -43,8 +43,7 @@ namespace TALDAREN.Controllers.Time
         public List<TimeDay> GetAllDays()
         {
             var query = context.TimeDays.OrderBy(i => i.Day);
-            var list = Executor.GetList(query);
-            return list;
+            return Executor.GetList(query);
         }
 
 
@@ -113,8 +112,7 @@ namespace TALDAREN.Controllers.Time
             }
 
             var query = context.TimeDays.Where(i => i.Day == day && i.EmployeeID == User.EmployeeID.Value);
-            var item = Executor.GetFirstOrDefault(query);
-            return item;
+            return Executor.GetFirstOrDefault(query);
         }
         #endregion
 
@@ -309,8 +307,7 @@ namespace TALDAREN.Controllers.Time
         public List<TimeCategory> GetTimeCategories()
         {
             var query = context.TimeCategories.OrderBy(i => i.Order);
-            var list = Executor.GetList(query);
-            return list;
+            return Executor.GetList(query);
         }
         #endregion
 
