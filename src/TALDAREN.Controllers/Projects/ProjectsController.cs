@@ -150,18 +150,18 @@ namespace TALDAREN.Controllers.Projects
             {
                 foreach (DailyReport daily in project.DailyReports)
                 {
-                    ((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.MachineOperations);
-                    ((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.MaterialDeliveries);
-                    ((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.Workers);
-					((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.WorkItems);
-					((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.Distortions);
-					((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.Instructions);
+                    context.Entry(daily).LoadCollectionIfNotLoaded(x => x.MachineOperations);
+                    context.Entry(daily).LoadCollectionIfNotLoaded(x => x.MaterialDeliveries);
+                    context.Entry(daily).LoadCollectionIfNotLoaded(x => x.Workers);
+					context.Entry(daily).LoadCollectionIfNotLoaded(x => x.WorkItems);
+					context.Entry(daily).LoadCollectionIfNotLoaded(x => x.Distortions);
+					context.Entry(daily).LoadCollectionIfNotLoaded(x => x.Instructions);
 				}
                 foreach (Deficiency def in project.Deficiencies)
                 {
-                    ((DbContext)context).Entry(def).LoadCollectionIfNotLoaded(x => x.Causers);
-                    ((DbContext)context).Entry(def).LoadReferenceIfNotLoaded(x => x.DeficiencyType);
-                    ((DbContext)context).Entry(def).LoadReferenceIfNotLoaded(x => x.Status);
+                    context.Entry(def).LoadCollectionIfNotLoaded(x => x.Causers);
+                    context.Entry(def).LoadReferenceIfNotLoaded(x => x.DeficiencyType);
+                    context.Entry(def).LoadReferenceIfNotLoaded(x => x.Status);
                 }
             }
         }
