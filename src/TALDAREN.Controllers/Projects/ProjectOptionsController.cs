@@ -237,98 +237,98 @@ namespace TALDAREN.Controllers.Projects
             }
             Image image = Image.FromFile(fileName);
 
-            Bitmap mnb = new Bitmap(image);
+            Bitmap bitmap = new Bitmap(image);
 
             image.Dispose();
-            return BELVOVEX.Tools.Drawing.Images.ImageToByteArray(mnb);
+            return BELVOVEX.Tools.Drawing.Images.ImageToByteArray(bitmap);
         }
 
         public void CopyOptionsFromProject(int id, bool copyProjectData, bool copyMachines, bool copyDesignManagementItems)
         {
-            var fromProject = GetProject(ProjectID);
-            var toProject = GetProject(id);
-            if (fromProject == null || toProject == null)
+            var targetProject = GetProject(ProjectID);
+            var sourceProject = GetProject(id);
+            if (targetProject == null || sourceProject == null)
             {
                 throw new ApplicationException("Project or other is null");
             }
             if (copyProjectData)
             {
-                context.Entry(toProject).LoadCollectionIfNotLoaded(x => x.Letters);
-                context.Entry(toProject).LoadCollectionIfNotLoaded(x => x.ReportTemplates);
-                context.Entry(toProject).LoadCollectionIfNotLoaded(x => x.WBSItems);
-                context.Entry(toProject).LoadCollectionIfNotLoaded(x => x.EmailLists);
+                context.Entry(sourceProject).LoadCollectionIfNotLoaded(x => x.Letters);
+                context.Entry(sourceProject).LoadCollectionIfNotLoaded(x => x.ReportTemplates);
+                context.Entry(sourceProject).LoadCollectionIfNotLoaded(x => x.WBSItems);
+                context.Entry(sourceProject).LoadCollectionIfNotLoaded(x => x.EmailLists);
 
                 //WBS
-                fromProject.WBSName = toProject.WBSName;
-                fromProject.LocationName = toProject.LocationName;
-                CopyWBSItems(fromProject, new System.Collections.ObjectModel.ObservableCollection<WBSItem>(toProject.WBSItems.Where(x => x.ParentID == null)), fromProject.WBSItems);
+                targetProject.WBSName = sourceProject.WBSName;
+                targetProject.LocationName = sourceProject.LocationName;
+                CopyWBSItems(targetProject, new System.Collections.ObjectModel.ObservableCollection<WBSItem>(sourceProject.WBSItems.Where(x => x.ParentID == null)), targetProject.WBSItems);
 
-                foreach (var item in toProject.Letters)
+                foreach (var item in sourceProject.Letters)
                 {
                     var pl = item.Clone();
                     context.ProjectLetters.Add(pl);
-                    fromProject.Letters.Add(pl);
+                    targetProject.Letters.Add(pl);
                 }
-                foreach (var item in toProject.ReportTemplates)
+                foreach (var item in sourceProject.ReportTemplates)
                 {
                     var pl = item.Clone();
                     context.ReportTemplates.Add(pl);
-                    fromProject.ReportTemplates.Add(pl);
+                    targetProject.ReportTemplates.Add(pl);
                 }
-                foreach (var item in toProject.EmailLists)
+                foreach (var item in sourceProject.EmailLists)
                 {
                     var pl = item.Clone();
                     context.EmailLists.Add(pl);
-                    fromProject.EmailLists.Add(pl);
+                    targetProject.EmailLists.Add(pl);
                 }
             }
             if (copyMachines)
             {
-                context.Entry(toProject).LoadCollectionIfNotLoaded(x => x.Machines);
-                foreach (var item in toProject.Machines)
+                context.Entry(sourceProject).LoadCollectionIfNotLoaded(x => x.Machines);
+                foreach (var item in sourceProject.Machines)
                 {
                     var pl = item.Clone();
                     context.Machines.Add(pl);
-                    fromProject.Machines.Add(pl);
+                    targetProject.Machines.Add(pl);
                 }
             }
             if (copyDesignManagementItems)
             {
-                context.Entry(toProject).LoadCollectionIfNotLoaded(x => x.DrawingCustomAttributes);
-                fromProject.DrawingCustomAttributesName = toProject.DrawingCustomAttributesName;
-                foreach (var item in toProject.DrawingCustomAttributes)
+                context.Entry(sourceProject).LoadCollectionIfNotLoaded(x => x.DrawingCustomAttributes);
+                targetProject.DrawingCustomAttributesName = sourceProject.DrawingCustomAttributesName;
+                foreach (var item in sourceProject.DrawingCustomAttributes)
                 {
                     var pl = item.Clone();
                     context.DrawingCustomAttributes.Add(pl);
-                    fromProject.DrawingCustomAttributes.Add(pl);
+                    targetProject.DrawingCustomAttributes.Add(pl);
                 }
-                fromProject.DesignPhasesName = toProject.DesignPhasesName;
-                foreach (var item in toProject.DesignPhases)
+                targetProject.DesignPhasesName = sourceProject.DesignPhasesName;
+                foreach (var item in sourceProject.DesignPhases)
                 {
                     var pl = item.Clone();
                     context.DesignPhases.Add(pl);
-                    fromProject.DesignPhases.Add(pl);
+                    targetProject.DesignPhases.Add(pl);
                 }
-                fromProject.DesignStatesName = toProject.DesignStatesName;
-                foreach (var item in toProject.DesignStates)
+                targetProject.DesignStatesName = sourceProject.DesignStatesName;
+                foreach (var item in sourceProject.DesignStates)
                 {
                     var pl = item.Clone();
                     context.DesignStates.Add(pl);
-                    fromProject.DesignStates.Add(pl);
+                    targetProject.DesignStates.Add(pl);
                 }
-                fromProject.DrawingKindsName = toProject.DrawingKindsName;
-                foreach (var item in toProject.DrawingKinds)
+                targetProject.DrawingKindsName = sourceProject.DrawingKindsName;
+                foreach (var item in sourceProject.DrawingKinds)
                 {
                     var pl = item.Clone();
                     context.DrawingKinds.Add(pl);
-                    fromProject.DrawingKinds.Add(pl);
+                    targetProject.DrawingKinds.Add(pl);
                 }
-                fromProject.DrawingTypesName = toProject.DrawingTypesName;
-                foreach (var item in toProject.DrawingTypes)
+                targetProject.DrawingTypesName = sourceProject.DrawingTypesName;
+                foreach (var item in sourceProject.DrawingTypes)
                 {
                     var pl = item.Clone();
                     context.DrawingTypes.Add(pl);
-                    fromProject.DrawingTypes.Add(pl);
+                    targetProject.DrawingTypes.Add(pl);
                 }
             }
         }

@@ -145,8 +145,8 @@ namespace TALDAREN.Controllers.Projects
                 .Include(x => x.MeetingTypes.Select(y => y.Meetings))
                 .Include(x => x.Photos)
                 .Where(x => ids.Contains(x.ID));
-            List<Project> items2 = Executor.GetList(query);
-            foreach (Project project in items2)
+            List<Project> loadedProjects = Executor.GetList(query);
+            foreach (Project project in loadedProjects)
             {
                 foreach (DailyReport daily in project.DailyReports)
                 {
@@ -557,9 +557,9 @@ namespace TALDAREN.Controllers.Projects
 
         public void AddExecutingCompany(Company company, Project project)
         {
-            ProjectCompany ProjectCompany = company.ProjectCompanies.FirstOrDefault(x => x.ProjectID == project.ID);
-            if (ProjectCompany != null)
-                ProjectCompany.IsExecutingCompany = true;
+            ProjectCompany projectCompany = company.ProjectCompanies.FirstOrDefault(x => x.ProjectID == project.ID);
+            if (projectCompany != null)
+                projectCompany.IsExecutingCompany = true;
         }
 
         public void DeleteExecutingCompany(Company company, Project project)
