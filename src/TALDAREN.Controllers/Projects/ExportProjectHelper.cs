@@ -1058,17 +1058,17 @@ namespace TALDAREN.Controllers.Projects
             content += Menu(1);
 
             string submenu = InlineTag("a", new Dictionary<string, string> { { "href", "meetings.html" } }, ResX.TALDAREN.Meetings);
-            List<Meeting> mettings = m.MeetingType.Meetings.OrderBy(x => x.Date).ToList();
-            if (m != mettings.First())
+            List<Meeting> meetings = m.MeetingType.Meetings.OrderBy(x => x.Date).ToList();
+            if (m != meetings.First())
             {
                 submenu += " | ";
-                Meeting nPred = mettings[mettings.IndexOf(m) - 1];
+                Meeting nPred = meetings[meetings.IndexOf(m) - 1];
                 submenu += InlineTag("a", new Dictionary<string, string> { { "href", "meeting_" + nPred.ID.ToString() + ".html" } }, ResX.TALDAREN.PreviousItem);
             }
-            if (m != mettings.Last())
+            if (m != meetings.Last())
             {
                 submenu += " | ";
-                Meeting nSucc = mettings[mettings.IndexOf(m) + 1];
+                Meeting nSucc = meetings[meetings.IndexOf(m) + 1];
                 submenu += InlineTag("a", new Dictionary<string, string> { { "href", "meeting_" + nSucc.ID.ToString() + ".html" } }, ResX.TALDAREN.NextItem);
             }
 
@@ -1342,13 +1342,13 @@ namespace TALDAREN.Controllers.Projects
             {
                 Image img = data.ByteArrayToImage();
                 string fileName = path + "Images\\" + p.GUID.Value.ToString() + ".jpg";
-                Image thumb = img.ChangeSize(800, 800, ImageResizeOptions.ShortestLength, ImageQualityOptions.High);
+                Image large = img.ChangeSize(800, 800, ImageResizeOptions.ShortestLength, ImageQualityOptions.High);
                 string fileNameThumb = path + "Images\\" + p.GUID.Value.ToString() + "_thumb.jpg";
-                Image large = img.ChangeSize(200, 200, ImageResizeOptions.ShortestLength, ImageQualityOptions.High);
-                File.WriteAllBytes(fileNameThumb, large.ImageToByteArray());
-                File.WriteAllBytes(fileName, thumb.ImageToByteArray());
-                large.Dispose();
+                Image thumb = img.ChangeSize(200, 200, ImageResizeOptions.ShortestLength, ImageQualityOptions.High);
+                File.WriteAllBytes(fileNameThumb, thumb.ImageToByteArray());
+                File.WriteAllBytes(fileName, large.ImageToByteArray());
                 thumb.Dispose();
+                large.Dispose();
                 img.Dispose();
             }
 

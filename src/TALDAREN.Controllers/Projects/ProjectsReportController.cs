@@ -81,16 +81,16 @@ namespace TALDAREN.Controllers.Projects
             {
                 this.manager.LoadAllProjectDetails(new List<Model.Project> { currentProject });
 
-                var daliyReports = new List<TALDAREN.Controllers.Reports.DTO.DailyReport>();
+                var dailyReports = new List<TALDAREN.Controllers.Reports.DTO.DailyReport>();
                 var controller = new DailyReportsController(currentProject.ID, this.manager.UserName);
                 var meetingController = new MeetingsController(currentProject.ID, this.manager.UserName);
 
-                foreach (var report1 in currentProject.DailyReports)
+                foreach (var dailyReport in currentProject.DailyReports)
                 {
-                    daliyReports.Add(DummyHelper.GetDummy(report1, report.CultureInfo, controller));
+                    dailyReports.Add(DummyHelper.GetDummy(dailyReport, report.CultureInfo, controller));
                 }
 
-                RegisterItems<DTO.DailyReport>(report, fastReport, daliyReports);
+                RegisterItems<DTO.DailyReport>(report, fastReport, dailyReports);
 
                 var deficiencies = new List<TALDAREN.Controllers.Reports.DTO.Deficiency>();
                 var deficienciesController = new DeficienciesController(currentProject.ID, this.manager.UserName);
@@ -110,9 +110,9 @@ namespace TALDAREN.Controllers.Projects
                     {
                         var meetingItems = new List<MeetingItemBase>();
 
-                        foreach (var tt in meeting.Topics)
+                        foreach (var topic in meeting.Topics)
                         {
-                            foreach (var item in tt.Items)
+                            foreach (var item in topic.Items)
                             {
                                 meetingItems.Add(item);
                             }
