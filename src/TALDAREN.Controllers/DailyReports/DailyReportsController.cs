@@ -134,11 +134,11 @@ namespace TALDAREN.Controllers.DailyReports
             // If the 'day' parameter contains time, only the date will be taken.
             var item = new DailyReport { Day = day.Date, ProjectID = this.ProjectID };
 
-            var lastReport = context.DailyReports
+            var lastReportQuery = context.DailyReports
                 .Where(x => x.ProjectID == this.ProjectID)
                 .OrderByDescending(x => x.Day);
 
-            var report = Executor.GetFirstOrDefault(lastReport);
+            var report = Executor.GetFirstOrDefault(lastReportQuery);
 
             if (report != null)
             {
@@ -818,13 +818,13 @@ namespace TALDAREN.Controllers.DailyReports
         public List<DailyReportMeeting> GetMeetings(DailyReport report)
         {
             var drQuery = context.DailyReportMeetings.Where(x => x.DailyReportID == report.ID);
-            var dayReports = Executor.GetList(drQuery);
+            var reportMeetings = Executor.GetList(drQuery);
 
             var query = context.Meetings.Where(x => x.Date == report.Day.Date && x.MeetingType.ProjectID == report.ProjectID);
             var meetings = Executor.GetList(query);
 
             // Updating existing Daily Report Meetings based on Meetings and adding new ones
-            foreach (var item in dayReports.Where(x => x.MeetingID.HasValue).ToList())
+            foreach (var item in reportMeetings.Where(x => x.MeetingID.HasValue).ToList())
             {
                 var meeting = meetings.FirstOrDefault(x => x.ID == item.MeetingID);
 
@@ -832,7 +832,7 @@ namespace TALDAREN.Controllers.DailyReports
                 {
                     DeleteMeeting(item);
                     report.Meetings.Remove(item);
-                    dayReports.Remove(item);
+                    reportMeetings.Remove(item);
                 }
                 else
                 {
@@ -846,7 +846,7 @@ namespace TALDAREN.Controllers.DailyReports
 
             foreach (var meeting in meetings)
             {
-                if (!dayReports.Any(x => x.MeetingID == meeting.ID))
+                if (!reportMeetings.Any(x => x.MeetingID == meeting.ID))
                 {
                     var newMeeting = new DailyReportMeeting
                     {
@@ -858,13 +858,13 @@ namespace TALDAREN.Controllers.DailyReports
                         MeetingID = meeting.ID
                     };
                     report.Meetings.Add(newMeeting);
-                    dayReports.Add(newMeeting);
+                    reportMeetings.Add(newMeeting);
 
                     context.DailyReportMeetings.Add(newMeeting);
                 }
             }
 
-            return dayReports;
+            return reportMeetings;
         }
 
         /// <summary>
