@@ -90,7 +90,7 @@ namespace TALDAREN.Controllers.Deficiencies
         {
             Deficiency deficiency = new Deficiency();
             deficiency.Project = GetProject(projectID);
-            deficiency.Number = GetNextDeficiencyID();
+            deficiency.Number = GetNextDeficiencyNumber();
             deficiency.EnteredByClient = CanEditAsClient();
             deficiency.DateEntered = DateTime.Now;
             deficiency.StatusDate = DateTime.Now;
@@ -153,7 +153,7 @@ namespace TALDAREN.Controllers.Deficiencies
             item.IsSafetyIssue = deficiency.IsSafetyIssue;
             item.WBSItem = deficiency.WBSItem;
             item.Location = deficiency.Location;
-            item.Number = GetNextDeficiencyID();
+            item.Number = GetNextDeficiencyNumber();
             item.Occasion = deficiency.Occasion;
             item.Project = deficiency.Project;
             item.Status = deficiency.Status;
@@ -208,14 +208,14 @@ namespace TALDAREN.Controllers.Deficiencies
             var query = context.Deficiencies.Where(i => i.ProjectID == projectID && i.Number.Value == n);
             return Executor.GetFirstOrDefault(query);
         }
-        Int32 GetNextDeficiencyID()
+        Int32 GetNextDeficiencyNumber()
         {
-            var query = context.Deficiencies
+            var maxNumber = context.Deficiencies
                 .Where(item => item.ProjectID == this.projectID)
                 .Max(item => (Int32?)item.Number);
-            if (query.HasValue)
+            if (maxNumber.HasValue)
             {
-                return query.Value + 1;
+                return maxNumber.Value + 1;
             }
             else
             {
