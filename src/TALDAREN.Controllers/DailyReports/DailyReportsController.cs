@@ -949,9 +949,7 @@ namespace TALDAREN.Controllers.DailyReports
                 .OrderBy(i => i.Name)
                 .Where(i => i.ProjectID == projectID);
 
-            var result = Executor.GetList(query);
-
-            return result;
+            return Executor.GetList(query);
         }
 
         /// <summary>

@@ -96,12 +96,11 @@ namespace TALDAREN.Controllers.Deficiencies
             deficiency.StatusDate = DateTime.Now;
             deficiency.StatusEnteredBy = User?.Employee?.Name;
             deficiency.Status = context.DeficiencyStatuses.OrderBy(x => x.Order).FirstOrDefault();
-            var item = deficiency;
             if (User != null && User.Employee != null)
             {
-                item.EnteredBy = User.Employee.Name;
+                deficiency.EnteredBy = User.Employee.Name;
             }
-            context.Deficiencies.Add(item);
+            context.Deficiencies.Add(deficiency);
             DeficiencyHistoryItem history = new DeficiencyHistoryItem();
             if (User != null && User.Employee != null)
             {
@@ -109,8 +108,8 @@ namespace TALDAREN.Controllers.Deficiencies
             }
             history.Status = TALDAREN.ResX.TALDAREN.DeficiencyCreated;
             history.Date = DateTime.Now;
-            item.History.Add(history);
-            return item;
+            deficiency.History.Add(history);
+            return deficiency;
         }
         public Deficiency CopyDeficiency(Deficiency deficiency)
         {

@@ -1643,8 +1643,7 @@ namespace TALDAREN.Controllers.Projects
         private string EndTagNewLine(string tag)
         {
             openTags--;
-            string s = WhiteSpace() + "</" + tag + ">" + Environment.NewLine;
-            return s;
+            return WhiteSpace() + "</" + tag + ">" + Environment.NewLine;
 
         }
 
