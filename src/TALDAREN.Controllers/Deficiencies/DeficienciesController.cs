@@ -90,18 +90,17 @@ namespace TALDAREN.Controllers.Deficiencies
         {
             Deficiency deficiency = new Deficiency();
             deficiency.Project = GetProject(projectID);
-            deficiency.Number = GetNextDeficiencyID();
+            deficiency.Number = GetNextDeficiencyNumber();
             deficiency.EnteredByClient = CanEditAsClient();
             deficiency.DateEntered = DateTime.Now;
             deficiency.StatusDate = DateTime.Now;
             deficiency.StatusEnteredBy = User?.Employee?.Name;
             deficiency.Status = context.DeficiencyStatuses.OrderBy(x => x.Order).FirstOrDefault();
-            var item = deficiency;
             if (User != null && User.Employee != null)
             {
-                item.EnteredBy = User.Employee.Name;
+                deficiency.EnteredBy = User.Employee.Name;
             }
-            context.Deficiencies.Add(item);
+            context.Deficiencies.Add(deficiency);
             DeficiencyHistoryItem history = new DeficiencyHistoryItem();
             if (User != null && User.Employee != null)
             {
@@ -109,8 +108,8 @@ namespace TALDAREN.Controllers.Deficiencies
             }
             history.Status = TALDAREN.ResX.TALDAREN.DeficiencyCreated;
             history.Date = DateTime.Now;
-            item.History.Add(history);
-            return item;
+            deficiency.History.Add(history);
+            return deficiency;
         }
         public Deficiency CopyDeficiency(Deficiency deficiency)
         {
@@ -153,7 +152,7 @@ namespace TALDAREN.Controllers.Deficiencies
             item.IsSafetyIssue = deficiency.IsSafetyIssue;
             item.WBSItem = deficiency.WBSItem;
             item.Location = deficiency.Location;
-            item.Number = GetNextDeficiencyID();
+            item.Number = GetNextDeficiencyNumber();
             item.Occasion = deficiency.Occasion;
             item.Project = deficiency.Project;
             item.Status = deficiency.Status;
@@ -208,14 +207,14 @@ namespace TALDAREN.Controllers.Deficiencies
             var query = context.Deficiencies.Where(i => i.ProjectID == projectID && i.Number.Value == n);
             return Executor.GetFirstOrDefault(query);
         }
-        Int32 GetNextDeficiencyID()
+        Int32 GetNextDeficiencyNumber()
         {
-            var query = context.Deficiencies
+            var maxNumber = context.Deficiencies
                 .Where(item => item.ProjectID == this.projectID)
                 .Max(item => (Int32?)item.Number);
-            if (query.HasValue)
+            if (maxNumber.HasValue)
             {
-                return query.Value + 1;
+                return maxNumber.Value + 1;
             }
             else
             {

@@ -145,23 +145,23 @@ namespace TALDAREN.Controllers.Projects
                 .Include(x => x.MeetingTypes.Select(y => y.Meetings))
                 .Include(x => x.Photos)
                 .Where(x => ids.Contains(x.ID));
-            List<Project> items2 = Executor.GetList(query);
-            foreach (Project project in items2)
+            List<Project> loadedProjects = Executor.GetList(query);
+            foreach (Project project in loadedProjects)
             {
                 foreach (DailyReport daily in project.DailyReports)
                 {
-                    ((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.MachineOperations);
-                    ((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.MaterialDeliveries);
-                    ((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.Workers);
-					((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.WorkItems);
-					((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.Distortions);
-					((DbContext)context).Entry(daily).LoadCollectionIfNotLoaded(x => x.Instructions);
+                    context.Entry(daily).LoadCollectionIfNotLoaded(x => x.MachineOperations);
+                    context.Entry(daily).LoadCollectionIfNotLoaded(x => x.MaterialDeliveries);
+                    context.Entry(daily).LoadCollectionIfNotLoaded(x => x.Workers);
+					context.Entry(daily).LoadCollectionIfNotLoaded(x => x.WorkItems);
+					context.Entry(daily).LoadCollectionIfNotLoaded(x => x.Distortions);
+					context.Entry(daily).LoadCollectionIfNotLoaded(x => x.Instructions);
 				}
                 foreach (Deficiency def in project.Deficiencies)
                 {
-                    ((DbContext)context).Entry(def).LoadCollectionIfNotLoaded(x => x.Causers);
-                    ((DbContext)context).Entry(def).LoadReferenceIfNotLoaded(x => x.DeficiencyType);
-                    ((DbContext)context).Entry(def).LoadReferenceIfNotLoaded(x => x.Status);
+                    context.Entry(def).LoadCollectionIfNotLoaded(x => x.Causers);
+                    context.Entry(def).LoadReferenceIfNotLoaded(x => x.DeficiencyType);
+                    context.Entry(def).LoadReferenceIfNotLoaded(x => x.Status);
                 }
             }
         }
@@ -557,9 +557,9 @@ namespace TALDAREN.Controllers.Projects
 
         public void AddExecutingCompany(Company company, Project project)
         {
-            ProjectCompany ProjectCompany = company.ProjectCompanies.FirstOrDefault(x => x.ProjectID == project.ID);
-            if (ProjectCompany != null)
-                ProjectCompany.IsExecutingCompany = true;
+            ProjectCompany projectCompany = company.ProjectCompanies.FirstOrDefault(x => x.ProjectID == project.ID);
+            if (projectCompany != null)
+                projectCompany.IsExecutingCompany = true;
         }
 
         public void DeleteExecutingCompany(Company company, Project project)
