@@ -1013,8 +1013,8 @@ namespace TALDAREN.Controllers.Drawings
 		{
 			if (drawingNumberDefinition == null)
 			{
-				IQueryable<string> entities2 = from i in context.Projects where i.ID == projectID select i.DrawingNumberDefinition;
-				drawingNumberDefinition = Executor.GetFirstOrDefault(entities2);
+				IQueryable<string> entities = from i in context.Projects where i.ID == projectID select i.DrawingNumberDefinition;
+				drawingNumberDefinition = Executor.GetFirstOrDefault(entities);
 			}
 
 			return drawingNumberDefinition;
@@ -1022,8 +1022,8 @@ namespace TALDAREN.Controllers.Drawings
 
 		public void SetDrawingNumberDefinition(string number)
 		{
-			IQueryable<Project> entities2 = from i in context.Projects where i.ID == projectID select i;
-			Project project = Executor.GetFirstOrDefault(entities2);
+			IQueryable<Project> entities = from i in context.Projects where i.ID == projectID select i;
+			Project project = Executor.GetFirstOrDefault(entities);
 			if (project != null)
 				project.DrawingNumberDefinition = number;
 			drawingNumberDefinition = number;
@@ -1078,11 +1078,11 @@ namespace TALDAREN.Controllers.Drawings
 
 			if (numberDefinition.StartsWith("#drawingtype#", StringComparison.Ordinal))
 			{
-				foreach (DrawingType drawingKind in drawingTypes)
-					if (name.Substring(start).ToLower().StartsWith(drawingKind.Symbol.ToLower(), StringComparison.Ordinal))
+				foreach (DrawingType drawingType in drawingTypes)
+					if (name.Substring(start).ToLower().StartsWith(drawingType.Symbol.ToLower(), StringComparison.Ordinal))
 					{
 						numberDefinition = numberDefinition.Remove(0, "#drawingtype#".Length);
-						start += drawingKind.Symbol.Length;
+						start += drawingType.Symbol.Length;
 						return FindIndex(name, numberDefinition, start, false, designers, drawingKinds, drawingTypes, designPhases, designStates);
 					}
 
@@ -1407,13 +1407,13 @@ namespace TALDAREN.Controllers.Drawings
 
 			if (numberDefinition.StartsWith("#drawingtype#", StringComparison.Ordinal))
 			{
-				foreach (DrawingType drawingKind in GetDrawingTypes())
-					if (!String.IsNullOrEmpty(drawingKind.Symbol) &&
-					fileName.ToLower().StartsWith(drawingKind.Symbol.ToLower(), StringComparison.Ordinal))
+				foreach (DrawingType drawingType in GetDrawingTypes())
+					if (!String.IsNullOrEmpty(drawingType.Symbol) &&
+					fileName.ToLower().StartsWith(drawingType.Symbol.ToLower(), StringComparison.Ordinal))
 					{
-						version.Drawing.DrawingType = drawingKind;
+						version.Drawing.DrawingType = drawingType;
 						numberDefinition = numberDefinition.Remove(0, "#drawingtype#".Length);
-						fileName = fileName.Remove(0, drawingKind.Symbol.Length);
+						fileName = fileName.Remove(0, drawingType.Symbol.Length);
 						return SetDataFromFileName(version, numberDefinition, fileName, false);
 					}
 
@@ -1774,17 +1774,17 @@ namespace TALDAREN.Controllers.Drawings
 				{
 					if (!String.IsNullOrEmpty(version.Drawing.Number))
 					{
-						int index = Int32.MinValue;
-						if (Int32.TryParse(version.Drawing.Number, out index))
+						int number = Int32.MinValue;
+						if (Int32.TryParse(version.Drawing.Number, out number))
 						{
 							if (result.Contains("#number#"))
-								result = result.Replace("#number#", index.ToString());
+								result = result.Replace("#number#", number.ToString());
 							else if (result.Contains("#number2#"))
-								result = result.Replace("#number2#", index.ToString("00"));
+								result = result.Replace("#number2#", number.ToString("00"));
 							else if (result.Contains("#number3#"))
-								result = result.Replace("#number3#", index.ToString("000"));
+								result = result.Replace("#number3#", number.ToString("000"));
 							else if (result.Contains("#number4#"))
-								result = result.Replace("#number4#", index.ToString("0000"));
+								result = result.Replace("#number4#", number.ToString("0000"));
 						}
 						else
 						{
