@@ -643,9 +643,7 @@ namespace TALDAREN.Controllers.Drawings
 			IQueryable<DrawingChange> entities =
 					   from x in context.DrawingChanges where x.DrawingVersion.ID == drawing.ID select x;
 
-			List<DrawingChange> lst = Executor.GetList(entities);
-
-			return lst;
+			return Executor.GetList(entities);
 		}
 
 		public List<DrawingChange> GetDrawingChanges(Drawing drawing)
