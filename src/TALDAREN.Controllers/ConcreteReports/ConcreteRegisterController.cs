@@ -28,8 +28,7 @@ namespace TALDAREN.Controllers.ConcreteReports {
 
 		public List<Concrete> GetAllConcretes() {
 			var query = context.Concretes.OrderBy(x => x.Company.Name).ThenBy(x => x.Number);
-			var res = Executor.GetList(query);
-			return res;
+			return Executor.GetList(query);
 		}
 
 		public Concrete AddConcrete(Company company) {

@@ -75,9 +75,7 @@ namespace TALDAREN.Controllers.ConcreteReports
 				.Include(x => x.Curings)
 				.OrderBy(x => x.PlacementDate).Where(x => x.ProjectID == projectID);
 
-			List<ConcretePlacement> result = Executor.GetList(query);
-
-			return result;
+			return Executor.GetList(query);
 		}
 
 		/// <summary>
