@@ -392,9 +392,7 @@ namespace TALDAREN.Controllers.QC
         public List<QCTemplate> GetQCTemplates()
         {
             var query = context.QCTemplates;
-            var items = Executor.GetList(query).OrderByDescending(x => x.Sort).ToList();
-
-            return items;
+            return Executor.GetList(query).OrderByDescending(x => x.Sort).ToList();
         }
 
         public QCTemplate AddQCTemplate(QCItem item)
@@ -560,8 +558,7 @@ namespace TALDAREN.Controllers.QC
         {
             if (ok.HasValue)
             {
-                var isok = ok.GetValueOrDefault();
-                if (isok)
+                if (ok.GetValueOrDefault())
                 {
                     return TALDAREN.ResX.TALDAREN.OK;
                 }
