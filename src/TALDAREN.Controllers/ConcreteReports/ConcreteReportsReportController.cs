@@ -84,9 +84,9 @@ namespace TALDAREN.Controllers.ConcreteReports
             {
                 if (i % 25 == 0)
                     ApplicationHelper.DoEvents();
-                ConcreteDeliverySlip cp = deliverySlips[i];
+                ConcreteDeliverySlip deliverySlip = deliverySlips[i];
 
-                data.Add(DummyHelper.GetDummy(cp));
+                data.Add(DummyHelper.GetDummy(deliverySlip));
                 OnProgress(i * 100d / deliverySlips.Count);
             }
             OnProgressEnd();
@@ -100,9 +100,9 @@ namespace TALDAREN.Controllers.ConcreteReports
             {
                 if (i % 25 == 0)
                     ApplicationHelper.DoEvents();
-                ConcreteTest cp = concreteTests[i];
+                ConcreteTest concreteTest = concreteTests[i];
 
-                data.Add(DummyHelper.GetDummy(cp));
+                data.Add(DummyHelper.GetDummy(concreteTest));
                 OnProgress(i * 100d / concreteTests.Count);
             }
             OnProgressEnd();
