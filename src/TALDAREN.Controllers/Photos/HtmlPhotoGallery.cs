@@ -144,39 +144,39 @@ namespace TALDAREN.Controllers.Photos
 
         private string ProcessTemplate(List<Photo> photos, TALDAREN.Model.Project project)
         {
-            var t = LoadTemplate();
+            var template = LoadTemplate();
 
             var wbsItems = this.GetWBSItems(photos);
-            t = t.Replace("##Project##", HttpUtility.HtmlEncode(project.Name));
-            t = ReplaceWBSItems(t, wbsItems);
+            template = template.Replace("##Project##", HttpUtility.HtmlEncode(project.Name));
+            template = ReplaceWBSItems(template, wbsItems);
 
-            return t;
+            return template;
         }
 
         private Dictionary<string, Dictionary<string, List<Photo>>> GetWBSItems(List<Photo> photos)
         {
-            var t = new Dictionary<string, Dictionary<string, List<Photo>>>();
+            var groups = new Dictionary<string, Dictionary<string, List<Photo>>>();
 
             foreach (var photo in photos)
             {
-                var tt = GetLevels(photo.WBSItem);
-                var level1 = tt.Item1;
-                var level2 = tt.Item2;
+                var levels = GetLevels(photo.WBSItem);
+                var level1 = levels.Item1;
+                var level2 = levels.Item2;
 
-                if (!t.ContainsKey(level1))
+                if (!groups.ContainsKey(level1))
                 {
-                    t.Add(level1, new Dictionary<string, List<Photo>>());
+                    groups.Add(level1, new Dictionary<string, List<Photo>>());
                 }
 
-                if (!t[level1].ContainsKey(level2))
+                if (!groups[level1].ContainsKey(level2))
                 {
-                    t[level1].Add(level2, new List<Photo>());
+                    groups[level1].Add(level2, new List<Photo>());
                 }
 
-                t[level1][level2].Add(photo);
+                groups[level1][level2].Add(photo);
             }
 
-            return t;
+            return groups;
         }
 
         private Tuple<string, string> GetLevels(WBSItem wbsItem)
@@ -217,14 +217,14 @@ namespace TALDAREN.Controllers.Photos
             return ret;
         }
 
-        private string GetLevel1Text(string t, string level1Header, Dictionary<string, List<Photo>> wbs)
+        private string GetLevel1Text(string template, string level1Header, Dictionary<string, List<Photo>> wbs)
         {
-            t = t.Replace(level1Tag, HttpUtility.HtmlEncode(level1Header));
+            template = template.Replace(level1Tag, HttpUtility.HtmlEncode(level1Header));
 
-            var level2Start = t.IndexOf(groupLevel2StartTag);
-            var level2End = t.IndexOf(groupLevel2EndTag) + groupLevel2EndTag.Length;
-            var level2Text = t.Substring(level2Start, level2End - level2Start);
-            var ret = t.Replace(level2Text, "");
+            var level2Start = template.IndexOf(groupLevel2StartTag);
+            var level2End = template.IndexOf(groupLevel2EndTag) + groupLevel2EndTag.Length;
+            var level2Text = template.Substring(level2Start, level2End - level2Start);
+            var ret = template.Replace(level2Text, "");
 
             level2Text = level2Text.Replace(groupLevel2StartTag, "").Replace(groupLevel2EndTag, "");
 
@@ -241,14 +241,14 @@ namespace TALDAREN.Controllers.Photos
             return ret;
         }
 
-        private string GetLevel2Text(string t, string level2Header, List<Photo> photos)
+        private string GetLevel2Text(string template, string level2Header, List<Photo> photos)
         {
-            t = t.Replace(level2Tag, HttpUtility.HtmlEncode(level2Header));
+            template = template.Replace(level2Tag, HttpUtility.HtmlEncode(level2Header));
 
-            var imageStart = t.IndexOf(groupImageStartTag);
-            var imageEnd = t.IndexOf(groupImageEndTag) + groupImageEndTag.Length;
-            var imageText = t.Substring(imageStart, imageEnd - imageStart);
-            var ret = t.Replace(imageText, "");
+            var imageStart = template.IndexOf(groupImageStartTag);
+            var imageEnd = template.IndexOf(groupImageEndTag) + groupImageEndTag.Length;
+            var imageText = template.Substring(imageStart, imageEnd - imageStart);
+            var ret = template.Replace(imageText, "");
 
             imageText = imageText.Replace(groupImageStartTag, "").Replace(groupImageEndTag, "");
 
