@@ -564,7 +564,7 @@ namespace TALDAREN.Controllers.Drawings
 			version.Files.Add(item);
 
             FileInfo fileInfo = new FileInfo(fileName);
-			item.FileSize = (int)(fileInfo.Length / 1024);
+			item.FileSize = (int)(fileInfo.Length / IO.Kilobyte);
 			item.FileName = Path.GetFileName(fileName);
             item.FileDate = fileInfo.LastWriteTime;
             FileData fileData = UploadFile(fileName);
