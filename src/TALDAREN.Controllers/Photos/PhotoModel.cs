@@ -189,7 +189,7 @@ namespace TALDAREN.Controllers.Photos
 
                     if (this.photo.FileSize != null)
                     {
-                        this.exifData.Add(new ExifItem(TALDAREN.ResX.TALDAREN.FileSize, (this.photo.FileSize.Value * 1024L).FileSize()));
+                        this.exifData.Add(new ExifItem(TALDAREN.ResX.TALDAREN.FileSize, (this.photo.FileSize.Value * IO.Kilobyte).FileSize()));
                     }
 
                     if (this.photo.Width != null)
