@@ -773,23 +773,23 @@ namespace TALDAREN.Controllers.Reports.DTO
                 op.Number = m.Number;
                 result.MachineOperations.Add(op);
             }
-            foreach (var d2 in d.MaterialDeliveries)
+            foreach (var md in d.MaterialDeliveries)
             {
                 var deliv = new MaterialDelivery
                 {
                     Day = d.Day,
-                    Comment = d2.Comment
+                    Comment = md.Comment
                 };
-                if (d2.Company != null)
+                if (md.Company != null)
                 {
-                    deliv.Company = d2.Company.Name;
-                    var com = d2.Company.ProjectCompanies.FirstOrDefault(x=>x.ProjectID == d.ProjectID);
+                    deliv.Company = md.Company.Name;
+                    var com = md.Company.ProjectCompanies.FirstOrDefault(x=>x.ProjectID == d.ProjectID);
                     if (com != null)
                         deliv.Responsibility = com.Responsibility;
                 }
-                deliv.Material = d2.Material;
-                deliv.Quantity = d2.Quantity;
-                deliv.Unit = d2.Unit;
+                deliv.Material = md.Material;
+                deliv.Quantity = md.Quantity;
+                deliv.Unit = md.Unit;
                 result.MaterialDeliveries.Add(deliv);
             }
             foreach (var i in d.Instructions)
