@@ -492,22 +492,22 @@ namespace TALDAREN.Controllers.Reports
 
             data = data.StripBOM();
             var oldTranslations = GetReportTranslation(report, ci);
-            var textNode = GetTextItems(data, ci);
-            if (textNode == null)
+            var textItems = GetTextItems(data, ci);
+            if (textItems == null)
             {
                 return null;
             }
 
             foreach (var translation in oldTranslations.ToList())
             {
-                if (textNode.All(x => x.Key != translation.Key || x.Language != language))
+                if (textItems.All(x => x.Key != translation.Key || x.Language != language))
                 {
                     context.ReportTranslations.Remove(translation.Translation);
                     oldTranslations.Remove(translation);
                 }
             }
 
-            foreach (var textItem in textNode.ToList())
+            foreach (var textItem in textItems.ToList())
             {
                 var item = oldTranslations.FirstOrDefault(x => x.Key == textItem.Key);
                 if (item != null)
