@@ -255,7 +255,7 @@ namespace TALDAREN.Controllers.Reports.DTO
             result.Fax = employee.Fax;
             result.FirstName = employee.FirstName;
             result.HealthInsurance = employee.HealthInsurance;
-            result.HealthInsuranceNumber = employee.HealthInsuranceNumber; ;
+            result.HealthInsuranceNumber = employee.HealthInsuranceNumber;
             result.LastName = employee.LastName;
             result.Mobile = employee.Mobile;
             result.SpeedDial = employee.SpeedDial;
